@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TelnoZa.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class WishlistBuyButton : Button
+    {
+        public WishlistBuyButton()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Prism.Mvvm;
+
+namespace TelnoZa.Models
+{
+    public class BaseModel : BindableBase
+    {
+        public string Id { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace TelnoZa.Contracts
+{
+    public interface ISettingsHelper
+    {
+        void OpenNotificationSettings();
+        void OpenGPSSettings();
+    }
+}

@@ -1,0 +1,6 @@
+using Xamarin.Forms;
+
+namespace TelnoZa.Effects
+{
+    public enum TouchActionType { Entered, Pressed, Moved, Released, Exited, Cancelled }
+}

@@ -1,0 +1,9 @@
+namespace TelnoZa.Models
+{
+    public enum Gender
+    {
+        None = 0,
+        male = 1,
+        feminine = 2
+    }
+}

@@ -1,0 +1,10 @@
+namespace TelnoZa.Models
+{
+    public enum HintType
+    {
+        AddedToWishlist,
+        RemovedFromWishlist,
+        AddedToCart,
+        None
+    }
+}

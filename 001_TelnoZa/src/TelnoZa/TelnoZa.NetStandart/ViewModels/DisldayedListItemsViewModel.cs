@@ -1,0 +1,11 @@
+namespace TelnoZa.ViewModels
+{
+    public enum ProductsLoadStatus
+    {
+        ProductsLoaded,
+        EmptyListLoaded,
+        Failure,
+        Loading,
+        None
+    }
+}

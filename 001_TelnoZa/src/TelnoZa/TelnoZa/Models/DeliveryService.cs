@@ -1,0 +1,6 @@
+namespace TelnoZa.Models
+{
+    public class DeliveryService : BaseHydraModel
+    {
+    }
+}

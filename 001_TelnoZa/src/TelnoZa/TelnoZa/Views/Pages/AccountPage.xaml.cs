@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TelnoZa.Views.Pages {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AccountPage : ContentPage {
+        
+        public AccountPage() {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TelnoZa.Views.Pages
+{
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LabeledFiltersPage : ContentPage
+    {
+        public LabeledFiltersPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace TelnoZa.Views.Controls
+{
+    public class CustomFrame : Frame
+    {
+        public CustomFrame()
+        {
+
+        }
+    }
+}

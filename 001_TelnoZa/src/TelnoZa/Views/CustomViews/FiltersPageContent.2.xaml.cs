@@ -1,0 +1,18 @@
+using System.Runtime.CompilerServices;
+using TelnoZa.Models;
+using TelnoZa.ViewModels;
+using TelnoZa.Views.Controls;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TelnoZa.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class FiltersPageContent : Grid
+    {
+        public bool IsCategorySelectionEnabled { get; set; } = false;
+        public static BindableProperty IsCategorySelectionEnabledProperty =
+            BindableProperty.Create(nameof(IsCategorySelectionEnabled), typeof(bool),
+                typeof(FiltersPageContent), false, BindingMode.OneWay);
+    }
+}

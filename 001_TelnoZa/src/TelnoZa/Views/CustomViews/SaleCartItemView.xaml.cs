@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using TelnoZa.Models;
+using TelnoZa.Views.Controls;
+
+namespace TelnoZa.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SaleCartItemView : CartItemView
+    {
+        public SaleCartItemView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,98 @@
+using Xamarin.CommunityToolkit.Converters;
+using Xamarin.Forms;
+using TelnoZa.ViewModels;
+
+namespace TelnoZa.Views.Pages
+{
+    public partial class CheckOutPage : ContentPage
+    {
+        private View CreateCheckoutDetails()
+        {
+            var cashbackEntry = new Entry { Keyboard = Keyboard.Numeric };
+            cashbackEntry.SetBinding(Entry.TextProperty, "Checkout.Cashback.Used", BindingMode.TwoWay);
+
+            var cashbackUsedLabel = new Label();
+            cashbackUsedLabel.SetBinding(Label.TextProperty, "Checkout.Cashback.Used");
+
+            var cashbackLimitLabel = new Label();
+            cashbackLimitLabel.SetBinding(Label.TextProperty, "Checkout.Cashback.Limit");
+
+            var cashbackButton = new Button();
+            cashbackButton.SetBinding(Button.CommandProperty, nameof(CheckOutPageViewModel.OnCashbackValueSelectedCommand));
+            cashbackButton.SetBinding(VisualElement.IsEnabledProperty, "Checkout.Cashback.IsValid");
+
+            var promoEntry = new Entry();
+            promoEntry.SetBinding(Entry.TextProperty, nameof(CheckOutPageViewModel.PromoCode), BindingMode.TwoWay);
+
+            var appliedPromoLabel = new Label();
+            appliedPromoLabel.SetBinding(Label.TextProperty, nameof(CheckOutPageViewModel.AppliedPromo));
+
+            var applyPromoButton = new Button();
+            applyPromoButton.SetBinding(Button.CommandProperty, nameof(CheckOutPageViewModel.ApplyPromoCommand));
+
+            var paymentNameLabel = new Label();
+            paymentNameLabel.SetBinding(Label.TextProperty, "SelectedPaymentMethod.Name");
+
+            var paymentNameAdditionLabel = new Label();
+            paymentNameAdditionLabel.SetBinding(Label.TextProperty, "SelectedPaymentMethod.NameAddition");
+
+            var selectedPaymentLayout = new StackLayout
+            {
+                Children = { paymentNameLabel, paymentNameAdditionLabel }
+            };
+            selectedPaymentLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(CheckOutPageViewModel.IsSelectedPaymentMethod));
+
+            var noPaymentLabel = new Label();
+            noPaymentLabel.SetBinding(VisualElement.IsVisibleProperty, nameof(CheckOutPageViewModel.IsSelectedPaymentMethod), converter: new InvertedBoolConverter());
+
+            var commentEditor = new Editor { AutoSize = EditorAutoSizeOption.TextChanges };
+            commentEditor.SetBinding(Editor.TextProperty, nameof(CheckOutPageViewModel.Comment), BindingMode.TwoWay);
+            commentEditor.SetBinding(VisualElement.IsFocusedProperty, nameof(CheckOutPageViewModel.IsCommentFocus), BindingMode.OneWayToSource);
+
+            var promoDiscountLabel = new Label();
+            promoDiscountLabel.SetBinding(Label.TextProperty, "Checkout.PromoDiscountChekcoutLabel");
+
+            var totalLabel = new Label { FontAttributes = FontAttributes.Bold };
+            totalLabel.SetBinding(Label.TextProperty, "Checkout.TotalLabel");
+
+            var freeSumLabel = new Label();
+            freeSumLabel.SetBinding(Label.TextProperty, "Checkout.ShippingMethod.FreeSum");
+            freeSumLabel.SetBinding(VisualElement.IsVisibleProperty, "Checkout.ShippingMethod.ShowFreeSumInfo");
+
+            var shippingCostLabel = new Label();
+            shippingCostLabel.SetBinding(Label.TextProperty, nameof(CheckOutPageViewModel.ShippingCostLabel));
+            shippingCostLabel.SetBinding(VisualElement.IsVisibleProperty, "Checkout.ShippingMethod.ShowFreeSumInfo");
+
+            var confirmButton = new Button();
+            confirmButton.SetBinding(Button.TextProperty, nameof(CheckOutPageViewModel.ConfirmButtonLabel));
+            confirmButton.SetBinding(Button.CommandProperty, nameof(CheckOutPageViewModel.ConfirmCommand));
+
+            var busyIndicator = new ActivityIndicator();
+            busyIndicator.SetBinding(ActivityIndicator.IsRunningProperty, nameof(CheckOutPageViewModel.IsBusy));
+            busyIndicator.SetBinding(VisualElement.IsVisibleProperty, nameof(CheckOutPageViewModel.IsBusy));
+
+            return new StackLayout
+            {
+                Children =
+                {
+                    cashbackEntry,
+                    cashbackUsedLabel,
+                    cashbackLimitLabel,
+                    cashbackButton,
+                    promoEntry,
+                    appliedPromoLabel,
+                    applyPromoButton,
+                    selectedPaymentLayout,
+                    noPaymentLabel,
+                    commentEditor,
+                    promoDiscountLabel,
+                    totalLabel,
+                    freeSumLabel,
+                    shippingCostLabel,
+                    confirmButton,
+                    busyIndicator
+                }
+            };
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System.ComponentModel;
+using TelnoZa.ViewModels;
+using TelnoZa.Views.Controls;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TelnoZa.Views.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ContractPage : ContentPage
+    {
+        public ContractPage()
+        {
+            InitializeComponent();
+
+            webView.PropertyChanged += Source_PropertyChanged;
+
+        }
+
+        private void WebViewNavigating(object sender, WebNavigatingEventArgs e)
+        {
+            (BindingContext as ContractPageViewModel).IsBusy = true;
+        }
+
+        private void Source_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            PDFWebView webview = sender as PDFWebView;
+
+            if (webview is not null)
+            {
+                if (!string.IsNullOrWhiteSpace(webview.Url))
+                {
+                    if (e.PropertyName == nameof(webview.Url))
+                        webview.Reload();
+                }
+            }
+
+        }
+
+        private void WebViewNavigated(object sender, WebNavigatedEventArgs e)
+        {
+            var vm = BindingContext as ContractPageViewModel;
+            if (vm is not null)
+            {
+                vm.IsBusy = false;
+            }
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using TelnoZa.Models;
+using TelnoZa.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace TelnoZa.Views.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class FilterPage : ContentPage
+    {
+        public FilterPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System.Threading;
+using System.Threading.Tasks;
+using Android.Content;
+using Android.Content.Res;
+using TelnoZa.Contracts;
+
+[assembly: Xamarin.Forms.Dependency(typeof(TelnoZa.Droid.Implementations.Native_Android))]
+
+namespace TelnoZa.Droid.Implementations
+{
+    public class Native_Android : INative
+    {
+        Android.Content.Context context = global::Android.App.Application.Context;
+
+        public double GetBottomInsetSize()
+        {
+            try
+            {
+                var displayMetrics = context.Resources.DisplayMetrics;
+                float width = displayMetrics.WidthPixels;
+                float density = Resources.System.DisplayMetrics.Density;
+                return MainActivity.SoftKeysHeight / density;
+            }
+            catch
+            {
+                return 0;
+            }
+        }
+
+        public double GetStatusBarHeight()
+        {
+            try
+            {
+                var displayMetrics = context.Resources.DisplayMetrics;
+                float width = displayMetrics.WidthPixels;
+                float density = Resources.System.DisplayMetrics.Density;
+                return MainActivity.StatusBarHeight / density;
+            }
+            catch
+            {
+                return 0;
+            }
+
+        }
+
+        public void ResetNotificationBadge()
+        {
+
+        }
+
+        public Task SetAppIconAsync(string name, CancellationToken cancellationToken = default)
+        {
+
+
+            return Task.CompletedTask;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System.ComponentModel;
+using Android.Content;
+using Android.Net;
+using TelnoZa.Views.Controls;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+namespace TelnoZa.Droid.Renderers
+{
+    public class PDFWebView_Droid : WebViewRenderer
+    {
+        public PDFWebView_Droid(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement != null)
+            {
+                var nativeWebView = Element as PDFWebView;
+                if (!string.IsNullOrWhiteSpace(nativeWebView.Url))
+                {
+                    Control.Settings.AllowUniversalAccessFromFileURLs = true;
+                    Control.LoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + nativeWebView.Url);
+
+                }
+
+            }
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            var nativeWebView = Element as PDFWebView;
+            if (e.PropertyName == "Url")
+            {
+                if (!string.IsNullOrWhiteSpace(nativeWebView.Url))
+                {
+                    Control.Settings.AllowUniversalAccessFromFileURLs = true;
+                    Control.LoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + nativeWebView.Url);
+                }
+            }
+        }
+    }
+}
