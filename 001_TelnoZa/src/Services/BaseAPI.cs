@@ -11,8 +11,6 @@ using Newtonsoft.Json.Linq;
 using TelnoZa.Extentions;
 using System.Net;
 using System.Net.Http.Headers;
-using TelnoZa.Contants;
-using TelnoZa.Views;
 using Prism.Navigation;
 using System.Linq;
 using Xamarin.Forms;
@@ -26,6 +24,11 @@ namespace TelnoZa.Services
 {
     public class BaseAPI : IBaseAPI
     {
+        /// <summary>
+        /// The back end's address (TELNOZA_API_URL) in place of https://shop.example; unset, the code's address stays.
+        /// </summary>
+        private static readonly Uri ApiUrl = Uri.TryCreate(Environment.GetEnvironmentVariable("TELNOZA_API_URL"), UriKind.Absolute, out var apiUrl) ? apiUrl : null;
+
         private readonly IAuthService AuthService;
         private readonly ILogService _logService;
 
@@ -166,10 +169,10 @@ namespace TelnoZa.Services
         }
 
         public Task<ApiServiceResponse<T>> SendAsync<T>(string url, RequestMethodType type = RequestMethodType.GET,
-            object keys = null, Func<string, ApiServiceResponse<T>> deserializer = default,
+            object keys = null, Func<string, ApiServiceResponse<T>> deserializeFunc = default,
             Dictionary<string, string> headers = null, bool refreshIfUnauthorize = true, CancellationToken cancellationToken = default)
             where T : new()
-            => SendAsync(url, type, keys, deserializer, headers, refreshIfBadGatewayTries: 5, afterRefresh: !refreshIfUnauthorize, cancellationToken: cancellationToken);
+            => SendAsync(url, type, keys, deserializeFunc, headers, refreshIfBadGatewayTries: 5, afterRefresh: !refreshIfUnauthorize, cancellationToken: cancellationToken);
 
         async Task<ApiServiceResponse<T>> SendAsync<T>(string url, RequestMethodType type, object keys,
             Func<string, ApiServiceResponse<T>> deserializer, Dictionary<string, string> headers,
@@ -226,10 +229,10 @@ namespace TelnoZa.Services
             }
         }
 
-        public Task<ApiServiceResponse<T>> SendMultipartAsync<T>(string url, List<string> files = null, object body = null, RequestMethodType type = RequestMethodType.POST, Func<string, ApiServiceResponse<T>> deserializer = default,
+        public Task<ApiServiceResponse<T>> SendMultipartAsync<T>(string url, List<string> files = null, object body = null, RequestMethodType type = RequestMethodType.POST, Func<string, ApiServiceResponse<T>> deserializeFunc = default,
             Dictionary<string, string> headers = null, bool refreshIfUnauthorize = true, CancellationToken cancellationToken = default)
             where T : new()
-            => SendMultipartAsync(url, files, body, type, deserializer, headers, refreshIfBadGatewayTries: 5, afterRefresh: !refreshIfUnauthorize, cancellationToken: cancellationToken);
+            => SendMultipartAsync(url, files, body, type, deserializeFunc, headers, refreshIfBadGatewayTries: 5, afterRefresh: !refreshIfUnauthorize, cancellationToken: cancellationToken);
 
         async Task<ApiServiceResponse<T>> SendMultipartAsync<T>(string url, List<string> files, object body, RequestMethodType type,
             Func<string, ApiServiceResponse<T>> deserializer, Dictionary<string, string> headers,
@@ -257,7 +260,7 @@ namespace TelnoZa.Services
                     RequestMethodType.DELETE => HttpMethod.Delete,
                     _ => HttpMethod.Get
                 };
-                using var message = new HttpRequestMessage(method, url);
+                using var message = new HttpRequestMessage(method, ToApiUrl(url));
                 using (MultipartFormDataContent content = new MultipartFormDataContent())
                 {
                     if (headers is null || !headers.TryGetValue("Accept", out string mediaType))
@@ -389,7 +392,7 @@ namespace TelnoZa.Services
                 RequestMethodType.DELETE => HttpMethod.Delete,
                 _ => HttpMethod.Get
             };
-            var message = new HttpRequestMessage(method, url);
+            var message = new HttpRequestMessage(method, ToApiUrl(url));
 
             if (headers is null || !headers.TryGetValue("Accept", out string mediaType))
             {
@@ -404,6 +407,15 @@ namespace TelnoZa.Services
                 message.Headers.Add(x.Key, x.Value);
             });
             return message;
+        }
+
+        static string ToApiUrl(string url)
+        {
+            if (ApiUrl is null || !Uri.TryCreate(url, UriKind.Absolute, out var uri) || uri.Host != "shop.example")
+            {
+                return url;
+            }
+            return new UriBuilder(uri) { Scheme = ApiUrl.Scheme, Host = ApiUrl.Host, Port = ApiUrl.Port }.Uri.ToString();
         }
 
         StringContent GetStringContent(object content, string contentType = "appliction/json")
@@ -427,7 +439,7 @@ namespace TelnoZa.Services
                 {
                     { "tcs", ConnectionTCS }
                 };
-                await NavigationService.NavigateAsync(nameof(ConnectionErrorPopUp), parameter);
+                await NavigationService.NavigateAsync("ConnectionErrorPopUp", parameter);
                 var result = await ConnectionTCS.Task;
                 ConnectionTCS.TrySetResult(result);
                 return result;

@@ -24,7 +24,7 @@ namespace TelnoZa.Services
                 _loggerId = sessionId ?? Guid.NewGuid().ToString();
                 _source = source ?? $"{DeviceInfo.Platform}: {DeviceInfo.Version}; Version: {VersionTracking.CurrentVersion} ({VersionTracking.CurrentBuild})";
                 
-                using var stream = typeof(App).Assembly.GetManifestResourceStream("TelnoZa.nlog.config");
+                using var stream = typeof(LogService).Assembly.GetManifestResourceStream("TelnoZa.nlog.config");
                 using var reader = new StreamReader(stream);
 
                 var config = NLog.Config.XmlLoggingConfiguration.CreateFromXmlString(reader.ReadToEnd());

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Prism.Mvvm;
 using TelnoZa.Contracts;
+using TelnoZa.CoreResources;
 using TelnoZa.Exceptions;
 using TelnoZa.Extentions;
 using TelnoZa.Models;
@@ -131,7 +132,7 @@ namespace TelnoZa.Services
             uriBuilder.Query = query.ToQuery();
             var url = uriBuilder.ToString();
 
-            var response = await BaseAPI.SendAsync<List<Message>>(url, RequestMethodType.GET, deserializeMethod: BaseAPI.DeserializeHydraMember<List<Message>>, cancellationToken: cancellationToken);
+            var response = await BaseAPI.SendAsync<List<Message>>(url, RequestMethodType.GET, deserializeFunc: BaseAPI.DeserializeHydraMember<List<Message>>, cancellationToken: cancellationToken);
             if (!response.Succeed) throw new ResponseException(response);
 
             return response.ResponseObject;

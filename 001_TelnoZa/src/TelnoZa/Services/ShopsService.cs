@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TelnoZa.Contracts;
+using TelnoZa.CoreResources;
 using TelnoZa.Localization;
 using TelnoZa.Models;
 
@@ -25,7 +26,7 @@ namespace TelnoZa.Services
             try
             {
                 var response = await BaseAPI.SendAsync<List<ShopModel>>(Constants.SHOPS_URL, RequestMethodType.GET,
-                                                                        deserializeMethod: DeserializeShops, headers: BaseAPI.GetHydraHeaders());
+                                                                        deserializeFunc: DeserializeShops, headers: BaseAPI.GetHydraHeaders());
                 if (!response.Succeed) throw new Exception(response.Errors);
 
                 return response.ResponseObject;

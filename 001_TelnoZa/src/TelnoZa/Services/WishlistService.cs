@@ -6,6 +6,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using TelnoZa.Contracts;
+using TelnoZa.CoreResources;
 using TelnoZa.Exceptions;
 using TelnoZa.Extentions;
 using TelnoZa.Models;
@@ -111,7 +112,7 @@ namespace TelnoZa.Services
                 var userId = ProfileService.UserId;
                 var response = await BaseAPI.SendAsync<List<WishlistItem>>($"{Constants.USERS_URL}{userId}/wishlist_items",
                                                                           RequestMethodType.GET, 
-                                                                          deserializeMethod: BaseAPI.DeserializeHydraMember<List<WishlistItem>>, 
+                                                                          deserializeFunc: BaseAPI.DeserializeHydraMember<List<WishlistItem>>, 
                                                                           headers: BaseAPI.GetHydraHeaders());
 
                 if (response.StatusCode == HttpStatusCode.Unauthorized)

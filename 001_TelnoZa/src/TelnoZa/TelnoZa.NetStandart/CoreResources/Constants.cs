@@ -2,6 +2,25 @@ namespace TelnoZa.CoreResources
 {
     public static class Constants
     {
+        public const string USERS_URL = "https://shop.example/_user/users/";
+        public const string WISHLIST_URL = "https://shop.example/_user/wishlist_items";
+        public const string SHOPS_URL = "https://shop.example/_common/shops";
+        public const string MESSAGES_URL = "https://shop.example/_common/messages";
+        public const string COMMON_API_URL = "https://shop.example/_common";
+
+        public const string EMAIL_REGEX = @"^[^@\s]+@[^@\s]+\.[^@\s]+$";
+
+        public const string AUTH_BEFORE_CHECKOUT = Keys.AuthorizationBeforeCheckout;
+        public const string CONTINUE_CHECKOUT = Keys.ContinueCheckout;
+        public const string CATALOGS = Keys.Categories;
+        public const string CATEGORY = Keys.Category;
+        public const string IS_SEARCH = Keys.HasBackButton;
+        public const string SORT = Keys.Sort;
+        public const string SORTING_ITEMS = Keys.SortingItems;
+        public const string SIZES = Keys.Sizes;
+        public const string TCS = Keys.TCS;
+        public const string IMAGE_URL = Keys.ImageURL;
+
         public static class Keys
         {
             public const string Buy = "buy";

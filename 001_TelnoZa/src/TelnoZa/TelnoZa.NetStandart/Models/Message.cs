@@ -1,5 +1,31 @@
 namespace TelnoZa.Models
 {
+    public class Message : Prism.Mvvm.BindableBase
+    {
+        private bool _processing;
+
+        public string Id { get; set; }
+
+        public int Type { get; set; }
+
+        public string Title { get; set; }
+
+        public string Content { get; set; }
+
+        public string OrderId { get; set; }
+
+        public string OrderToken { get; set; }
+
+        public System.DateTime CreatedAt { get; set; }
+
+        [Newtonsoft.Json.JsonIgnore]
+        public bool Processing
+        {
+            get => _processing;
+            set => SetProperty(ref _processing, value);
+        }
+    }
+
     public enum MessageType
     {
         Default,

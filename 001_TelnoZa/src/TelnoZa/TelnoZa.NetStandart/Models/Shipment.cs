@@ -1,5 +1,17 @@
 namespace TelnoZa.Models
 {
+    public class Shipment
+    {
+        public string TrackingNumber { get; set; }
+
+        public ShipmentDetails Details { get; set; }
+    }
+
+    public class ShipmentDetails
+    {
+        public ShipmentStatus Status { get; set; }
+    }
+
     public enum ShipmentStatus
     {
         unknown,

@@ -40,7 +40,7 @@ namespace TelnoZa.Services
 
 				var requestUrl = $"https://shop.example/_cashback/cashbacks/{userId}";
 
-				var response = await BaseAPI.SendAsync<Cashback>(requestUrl, method: RequestMethodType.GET);
+				var response = await BaseAPI.SendAsync<Cashback>(requestUrl, type: RequestMethodType.GET);
 
 				if (!response.Succeed)
 					throw new Exception(response.Errors);
@@ -60,7 +60,7 @@ namespace TelnoZa.Services
 		{
 			var requestUrl = $"https://shop.example/_common/cashbacks";
 
-			var response = await BaseAPI.SendAsync<CashbackPageItemsResponse>(requestUrl, method: RequestMethodType.GET);
+			var response = await BaseAPI.SendAsync<CashbackPageItemsResponse>(requestUrl, type: RequestMethodType.GET);
 			var client = BaseAPI.Client;
 
 			var tasks = new List<Task<CashbackPageItem>>();

@@ -27,7 +27,7 @@ namespace TelnoZa.Services
 				var requestUrl = $"https://shop.example/_product/categories";
 
 				var response = await BaseAPI.SendAsync<List<Category>>(requestUrl,
-					deserialazingMethod: BaseAPI.DeserializeHydraMember<List<Category>>,
+					deserializeFunc: BaseAPI.DeserializeHydraMember<List<Category>>,
 					headers: BaseAPI.GetHydraHeaders());
 
 				if (!response.Succeed)
@@ -78,7 +78,7 @@ namespace TelnoZa.Services
 				throw new Exception(categoryResponse.Errors);
 
 			var response = await BaseAPI.SendAsync<List<Category>>("https://shop.example/_product/categories",
-					deserialazingMethod: BaseAPI.DeserializeHydraMember<List<Category>>,
+					deserializeFunc: BaseAPI.DeserializeHydraMember<List<Category>>,
 					headers: BaseAPI.GetHydraHeaders());
 
 			if (!response.Succeed)

@@ -46,7 +46,7 @@ namespace TelnoZa.Services
 
 			var commentsResponse = await _baseAPI.SendAsync<List<Comment>>(
 				url: builder.ToString(),
-				deserialazingMethod: _baseAPI.DeserializeHydraMember<List<Comment>>,
+				deserializeFunc: _baseAPI.DeserializeHydraMember<List<Comment>>,
 				cancellationToken: cancellationToken);
 
 			if (!commentsResponse.Succeed)
@@ -93,7 +93,7 @@ namespace TelnoZa.Services
 				var response = await _baseAPI.SendMultipartAsync<Comment>(
 						url,
 						photos,
-						method: RequestMethodType.POST);
+						type: RequestMethodType.POST);
 
 				if(!response.Succeed)
 					throw new ResponseException(response);

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+
+namespace TelnoZa.Extentions
+{
+    public static class InternetAccess
+    {
+        public static Task<bool> CheckInternetConnectionAsync() =>
+            Task.FromResult(Connectivity.NetworkAccess == NetworkAccess.Internet);
+    }
+}

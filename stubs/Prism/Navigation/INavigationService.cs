@@ -1,0 +1,28 @@
+// Stand-in for Prism.Forms (Prism.Navigation): the navigation service contract the app calls.
+using System;
+using System.Threading.Tasks;
+
+namespace Prism.Navigation
+{
+    public interface INavigationResult
+    {
+        bool Success { get; }
+        Exception Exception { get; }
+    }
+
+    public class NavigationResult : INavigationResult
+    {
+        public bool Success { get; set; }
+        public Exception Exception { get; set; }
+    }
+
+    public interface INavigationService
+    {
+        Task<INavigationResult> GoBackAsync();
+        Task<INavigationResult> GoBackAsync(INavigationParameters parameters);
+        Task<INavigationResult> NavigateAsync(string name);
+        Task<INavigationResult> NavigateAsync(string name, INavigationParameters parameters);
+        Task<INavigationResult> NavigateAsync(Uri uri);
+        Task<INavigationResult> NavigateAsync(Uri uri, INavigationParameters parameters);
+    }
+}
