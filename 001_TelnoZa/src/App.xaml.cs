@@ -7,7 +7,6 @@ using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Pages;
 using TelnoZa.Converters;
 using TelnoZa.Views;
-using TelnoZa.Views.Cashbacks;
 using TelnoZa.Views.Controls;
 using TelnoZa.Views.DataTemplateSelectors;
 using TelnoZa.Views.Pages;
@@ -123,7 +122,7 @@ namespace TelnoZa
                 },
             });
 
-            resources.Add("CartItemStyle", new Style(typeof(CartItemView))
+            resources.Add("CartItemStyle", new Style(typeof(Views.Controls.CartItemView))
             {
                 ApplyToDerivedTypes = true,
                 Setters =
@@ -241,7 +240,7 @@ namespace TelnoZa
             cartItemNotEnoughLoader.parentValues = new object[] { cartItemNotEnoughTemplate, resources, this };
             resources.Add("CartItemNotEnoughTemplate", cartItemNotEnoughTemplate);
 
-            var saleCartItemLoader = new bn { root = this };
+            var saleCartItemLoader = new SaleCartItemTemplate { root = this };
             var saleCartItemTemplate = new DataTemplate(saleCartItemLoader.LoadDataTemplate);
             saleCartItemLoader.parentValues = new object[] { saleCartItemTemplate, resources, this };
             resources.Add("SaleCartItemTemplate", saleCartItemTemplate);
@@ -259,12 +258,12 @@ namespace TelnoZa
                 DefaultTemplate = cartItemTemplate,
             });
 
-            var labelLoader = new bp { root = this };
+            var labelLoader = new CashbackLabelTemplate { root = this };
             var labelTemplate = new DataTemplate(labelLoader.LoadDataTemplate);
             labelLoader.parentValues = new object[] { labelTemplate, resources, this };
             resources.Add("LabelTemplate", labelTemplate);
 
-            var imageLoader = new bq { root = this };
+            var imageLoader = new CashbackImageTemplate { root = this };
             var imageTemplate = new DataTemplate(imageLoader.LoadDataTemplate);
             imageLoader.parentValues = new object[] { imageTemplate, resources, this };
             resources.Add("ImageTemplate", imageTemplate);

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Prism;
 using Prism.AppModel;
 using Prism.Commands;
 using Prism.Common;
@@ -79,7 +80,7 @@ namespace TelnoZa.ViewModels
     /// <value>
     /// The view title.
     /// </value>
-    [AutoInitialize(key: "_title_key_")]
+    [AutoInitialize(name: "_title_key_")]
     public string Title
     {
       get => _title;

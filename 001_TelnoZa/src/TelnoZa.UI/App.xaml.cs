@@ -19,18 +19,22 @@ namespace TelnoZa
     {
         private sealed partial class SaleCartItemTemplate
         {
-            internal object LoadDataTemplate()
+            internal App root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate() => BindCartItemCommands(new SaleCartItemView());
+
+            internal static object BindCartItemCommands(Views.Controls.CartItemView view)
             {
-                var view = new SaleCartItemNotEnoughView();
                 NameScope.SetNameScope(view, new NameScope());
 
-                view.SetBinding(CartItemView.ColorCommandProperty,
+                view.SetBinding(Views.Controls.CartItemView.ColorCommandProperty,
                     new Binding("ColorCommand", source: CartPageSource()));
-                view.SetBinding(CartItemView.SizeCommandProperty,
+                view.SetBinding(Views.Controls.CartItemView.SizeCommandProperty,
                     new Binding("SizeCommand", source: CartPageSource()));
-                view.SetBinding(CartItemView.QuantityCommandProperty,
+                view.SetBinding(Views.Controls.CartItemView.QuantityCommandProperty,
                     new Binding("QuantityCommand", source: CartPageSource()));
-                view.SetBinding(CartItemView.DeleteCommandProperty,
+                view.SetBinding(Views.Controls.CartItemView.DeleteCommandProperty,
                     new Binding("BindingContext.RemoveItemCommand", source: CartPageSource()));
 
                 return view;
@@ -44,6 +48,9 @@ namespace TelnoZa
 
         private sealed class CashbackLabelTemplate
         {
+            internal App root;
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var label = new Label();
@@ -61,6 +68,9 @@ namespace TelnoZa
 
         private sealed class CashbackImageTemplate
         {
+            internal App root;
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var image = new SkiaSvgImage();

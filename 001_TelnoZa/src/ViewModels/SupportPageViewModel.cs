@@ -14,7 +14,7 @@ using TelnoZa.Localization;
 
 using System.Windows.Input;
 using Xamarin.Forms;
-using TelnoZa.Pages;
+using TelnoZa.Views;
 
 namespace TelnoZa.ViewModels
 {

@@ -12,7 +12,7 @@ using Xamarin.Forms;
 using TelnoZa.Contracts;
 using TelnoZa.Localization;
 using TelnoZa.Models;
-using TelnoZa.Pages;
+using TelnoZa.Views.Pages;
 
 namespace TelnoZa.ViewModels
 {

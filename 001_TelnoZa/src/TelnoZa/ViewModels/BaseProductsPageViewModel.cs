@@ -162,7 +162,7 @@ namespace TelnoZa.ViewModels {
 
                 IsInitialized = true;
             } catch (Exception ex) {
-                Logger.Debug(this, ex: ex);
+                Logger.Debug(this, exception: ex);
             }
             finally { 
                 IsRefreshing = false;
@@ -228,7 +228,7 @@ namespace TelnoZa.ViewModels {
                     .ForEach(x => x.IsInWishlist = true);
 
                 Products.AddRange(newProducts, System.Collections.Specialized.NotifyCollectionChangedAction.Add);
-                Status = Products.Any() ? ProductsLoadStatus.Loaded : ProductsLoadStatus.Empty;
+                Status = Products.Any() ? ProductsLoadStatus.ProductsLoaded : ProductsLoadStatus.EmptyListLoaded;
                 CanLoadMore = products.Count() == PageSize;
 
                 LoadWishlistItemsAsync();

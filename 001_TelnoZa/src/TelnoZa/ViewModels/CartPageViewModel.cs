@@ -147,11 +147,11 @@ namespace TelnoZa.ViewModels
             try
             {
                 IsLoading = !IsRefreshing;
-                if (!ignoreBusy || Status != ProductsLoadStatus.Success)
+                if (!ignoreBusy || Status != ProductsLoadStatus.ProductsLoaded)
                     Status = ProductsLoadStatus.Loading;
                 Cart = await OrderService.GetDetailedCartAsync();
                 CartItems = Cart.Items;
-                Status = CartItems.Count == 0 ? ProductsLoadStatus.Empty : ProductsLoadStatus.Success;
+                Status = CartItems.Count == 0 ? ProductsLoadStatus.EmptyListLoaded : ProductsLoadStatus.ProductsLoaded;
 
                 IsInitialized = true;
             }

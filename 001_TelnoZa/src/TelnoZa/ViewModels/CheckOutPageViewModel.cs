@@ -14,7 +14,6 @@ using TelnoZa.Extentions;
 using TelnoZa.Localization;
 using TelnoZa.Models;
 using TelnoZa.Utils;
-using TelnoZa.Views.CheckOut;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using TelnoZa.Contracts;
 using TelnoZa.Models;
-using TelnoZa.Services.Api;
 using TelnoZa.Utils;
 using Prism.Navigation;
 using Prism.Services;

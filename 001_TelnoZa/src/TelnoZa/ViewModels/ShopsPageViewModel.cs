@@ -81,7 +81,7 @@ namespace TelnoZa.ViewModels
 
         private async void OpenShopRouteAsync(MapModel pin)
         {
-            await Map.OpenAsync(pin.Position.Latitude, pin.Position.Longitude, new MapLaunchOptions
+            await Xamarin.Essentials.Map.OpenAsync(pin.Position.Latitude, pin.Position.Longitude, new MapLaunchOptions
             {
                 Name = pin.Shop.Name,
                 NavigationMode = NavigationMode.Driving,

@@ -6,6 +6,7 @@ using Xamarin.Essentials;
 using FFImageLoading;
 using FFImageLoading.Forms;
 using FFImageLoading.Work;
+using ImageSource = FFImageLoading.Work.ImageSource;
 
 namespace TelnoZa.Views.Controls
 {

@@ -14,6 +14,7 @@ namespace TelnoZa.Views.Controls
         ColumnDefinition left, center, right;
         StackLayout st;
         BoxView line;
+        public event EventHandler IconClicked;
         public View LeftView
         {
             get => this._leftView;
@@ -115,6 +116,9 @@ namespace TelnoZa.Views.Controls
         {
             st = new StackLayout();
             st.PropertyChanged += this.OnTitlePositionCalculate;
+            var titleTap = new TapGestureRecognizer();
+            titleTap.Tapped += (s, e) => IconClicked?.Invoke(this, EventArgs.Empty);
+            st.GestureRecognizers.Add(titleTap);
 
             RowDefinitions = new RowDefinitionCollection
             {

@@ -8,15 +8,9 @@ using Xamarin.Forms.Xaml;
 
 namespace TelnoZa.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FiltersPageContent : Grid
     {
-        MarketPlaceViewModel viewModel;
-        public FiltersPageContent()
-        {
-            InitializeComponent();
-            viewModel = (MarketPlaceViewModel)BindingContext;
-        }
+        BaseFiltersPageViewModel viewModel;
 
         DataTemplate PriceFilterTemplate => new DataTemplate(CreatePriceFilterView);
 
@@ -127,7 +121,5 @@ namespace TelnoZa.Views
         }
 
         static T GetResource<T>(string key) => (T)Application.Current.Resources[key];
-
-        static string Translate(string key) => (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
     }
 }

@@ -5,7 +5,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 
 using TelnoZa.Models;
-using TelnoZa.CoreServices.Interfaces;
 using TelnoZa.Localization;
 
 namespace TelnoZa.Views.DataTemplateSelectors

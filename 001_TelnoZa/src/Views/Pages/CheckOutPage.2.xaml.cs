@@ -19,6 +19,7 @@ namespace TelnoZa.Views.Pages
 
             var shippingMethodsLayout = new StackLayout();
             shippingMethodsLayout.SetBinding(BindableLayout.ItemsSourceProperty, "ShippingMethods");
+            BindableLayout.SetItemTemplate(shippingMethodsLayout, CreateShippingMethodTemplate());
 
             var postalSection = new StackLayout
             {
@@ -114,9 +115,11 @@ namespace TelnoZa.Views.Pages
             };
         }
 
-        private static CustomEntry CreateUserEntry(string textPath, string focusPath)
+        private CustomEntry CreateUserEntry(string textPath, string focusPath)
         {
             var entry = new CustomEntry();
+            entry.Focused += Entry_Focused;
+            entry.Unfocused += Entry_Focused;
             entry.SetBinding(Entry.TextProperty, textPath);
             entry.SetBinding(CustomEntry.IsFocusProperty, focusPath);
             return entry;

@@ -10,6 +10,9 @@ namespace TelnoZa.Views.Pages
         {
             var cashbackEntry = new Entry { Keyboard = Keyboard.Numeric };
             cashbackEntry.SetBinding(Entry.TextProperty, "Checkout.Cashback.Used", BindingMode.TwoWay);
+            cashbackEntry.SizeChanged += CashbackEntry_SizeChanged;
+            cashbackEntry.TextChanged += CashbackEntry_TextChanged;
+            cashbackEntry.Unfocused += CashbackEntry_Unfocused;
 
             var cashbackUsedLabel = new Label();
             cashbackUsedLabel.SetBinding(Label.TextProperty, "Checkout.Cashback.Used");

@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace TelnoZa.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CheckOutPage : ContentPage
     {
-        public CheckOutPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateShippingMethodTemplate()
         {
             return new DataTemplate(() =>

@@ -3,10 +3,9 @@ using Xamarin.Forms.Xaml;
 
 namespace TelnoZa.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProcessedOrderPage : ContentPage
     {
-        public ProcessedOrderPage()
+        private void InitializeComponent()
         {
             var supportButton = new Button();
             supportButton.SetBinding(Button.CommandProperty, "GoSupportCommand");

@@ -18,7 +18,7 @@ namespace TelnoZa.Droid.Implementations
             {
                 var displayMetrics = context.Resources.DisplayMetrics;
                 float width = displayMetrics.WidthPixels;
-                float density = Resources.System.DisplayMetrics.Density;
+                float density = global::Android.Content.Res.Resources.System.DisplayMetrics.Density;
                 return MainActivity.SoftKeysHeight / density;
             }
             catch
@@ -33,7 +33,7 @@ namespace TelnoZa.Droid.Implementations
             {
                 var displayMetrics = context.Resources.DisplayMetrics;
                 float width = displayMetrics.WidthPixels;
-                float density = Resources.System.DisplayMetrics.Density;
+                float density = global::Android.Content.Res.Resources.System.DisplayMetrics.Density;
                 return MainActivity.StatusBarHeight / density;
             }
             catch

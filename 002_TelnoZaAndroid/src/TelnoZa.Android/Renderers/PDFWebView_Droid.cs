@@ -5,6 +5,8 @@ using TelnoZa.Views.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(PDFWebView), typeof(TelnoZa.Droid.Renderers.PDFWebView_Droid))]
+
 namespace TelnoZa.Droid.Renderers
 {
     public class PDFWebView_Droid : WebViewRenderer

@@ -15,6 +15,8 @@ using Xamarin.Forms.Platform.Android.AppCompat;
 using View = Android.Views.View;
 using RelativeLayout = Android.Widget.RelativeLayout;
 
+[assembly: ExportRenderer(typeof(ExtendedTabbedPage), typeof(TelnoZa.Droid.Renderers.TabbedPageRenderer_Droid))]
+
 namespace TelnoZa.Droid.Renderers
 {
     public class TabbedPageRenderer_Droid : TabbedPageRenderer

@@ -4,6 +4,8 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Editor), typeof(TelnoZa.Droid.Renderers.EditorRednerer_Droid))]
+
 namespace TelnoZa.Droid.Renderers
 {
     public class EditorRednerer_Droid : EditorRenderer

@@ -7,6 +7,8 @@ using TelnoZa.Views.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(VideoView), typeof(TelnoZa.Droid.Renderers.VideoView_Droid))]
+
 namespace TelnoZa.Droid.Renderers
 {
     public class VideoView_Droid : ViewRenderer<VideoView, Android.Widget.RelativeLayout>

@@ -1,5 +1,4 @@
 using Rg.Plugins.Popup.Pages;
-using TelnoZa.Helpers;
 
 namespace TelnoZa.Views.PopUps
 {

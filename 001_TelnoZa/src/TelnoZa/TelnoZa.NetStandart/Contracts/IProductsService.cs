@@ -18,7 +18,7 @@ namespace TelnoZa.Contracts
 
         Task<IEnumerable<Product>> GetProductsByLabelsAsync(string labelId, int pageSize, int page, SortingItem sorting, Category category, IEnumerable<BaseFilter> filters);
 
-        Task<IEnumerable<Product>> GetProductsGroupAsync(string productId, bool loadVariants);
+        Task<IEnumerable<Product>> GetProductsGroupAsync(string productId, bool loadVariants = false);
 
         Task<IEnumerable<Product>> GetProductsBySearchAsync(string search,
                                                             int pageSize, 

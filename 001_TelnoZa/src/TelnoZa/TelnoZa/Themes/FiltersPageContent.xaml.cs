@@ -8,16 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace TelnoZa.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FiltersPageContent : Grid
     {
-        public FiltersPageContent()
-        {
-            InitializeComponent();
-            BindingContext = this;
-        }
-
-
         #region -- Public properties --
 
         public static readonly BindableProperty FiltersSourceProperty = BindableProperty.Create(

@@ -14,7 +14,6 @@ using TelnoZa.Localization;
 using TelnoZa.Models;
 using TelnoZa.Utils;
 using TelnoZa.Extentions;
-using Xamarin.Forms;
 
 namespace TelnoZa.ViewModels
 {
@@ -102,7 +101,7 @@ namespace TelnoZa.ViewModels
             {
                 IsLoading = !IsRefreshing;
                 WishlistItems = (await WishlistService.GetWishlistItemsWithDetailsAsync()).ToObservableCollection();
-                Status = WishlistItems.Count > 0 ? ProductsLoadStatus.Success : ProductsLoadStatus.Empty;
+                Status = WishlistItems.Count > 0 ? ProductsLoadStatus.ProductsLoaded : ProductsLoadStatus.EmptyListLoaded;
                 IsInitialized = true;
             }
             catch (Exception e)
@@ -252,7 +251,7 @@ namespace TelnoZa.ViewModels
             {
                 await WishlistService.RemoveProductFromWishlistAsync(item.Id);
                 WishlistItems.Remove(item);
-                Status = WishlistItems.Count > 0 ? ProductsLoadStatus.Success : ProductsLoadStatus.Empty;
+                Status = WishlistItems.Count > 0 ? ProductsLoadStatus.ProductsLoaded : ProductsLoadStatus.EmptyListLoaded;
             }
             catch (Exception e)
             {

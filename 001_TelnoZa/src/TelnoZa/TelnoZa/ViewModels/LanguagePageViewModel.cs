@@ -7,7 +7,6 @@ using TelnoZa.Contracts;
 using TelnoZa.Extentions;
 using TelnoZa.Models;
 using TelnoZa.Utils;
-using TelnoZa.Utils.Helpers;
 using Xamarin.Forms;
 using Prism.Navigation;
 using Prism.Services;

@@ -50,7 +50,7 @@ namespace TelnoZa.ViewModels
                 Status = ProductsLoadStatus.Loading;
                 Orders = await OrderService.GetOrdersAsync();
                 Status = ProductsLoadStatus.EmptyListLoaded;
-                Status = Orders.Any() ? ProductsLoadStatus.Loaded : ProductsLoadStatus.EmptyResult;
+                Status = Orders.Any() ? ProductsLoadStatus.ProductsLoaded : ProductsLoadStatus.EmptyListLoaded;
 
                 IsInitialized = true;
             }

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Input;
 using TelnoZa.Annotations;
 using TelnoZa.Contracts;
+using TelnoZa.CoreResources;
 using TelnoZa.Localization;
 using TelnoZa.Models;
 using TelnoZa.Utils;

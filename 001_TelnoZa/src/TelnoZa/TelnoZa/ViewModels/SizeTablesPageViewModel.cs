@@ -3,6 +3,7 @@ using Prism.Services;
 using System;
 using TelnoZa.Annotations;
 using TelnoZa.Contracts;
+using TelnoZa.CoreResources;
 using TelnoZa.Extentions;
 using TelnoZa.Localization;
 using TelnoZa.Models;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using TelnoZa.Annotations;
 using TelnoZa.Contracts;
+using TelnoZa.CoreResources;
 using TelnoZa.Extentions;
 using TelnoZa.Localization;
 using TelnoZa.Models;

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using TelnoZa.Annotations;
 using TelnoZa.Contracts;
+using TelnoZa.CoreResources;
 using TelnoZa.Extentions;
 using TelnoZa.Localization;
 using TelnoZa.Models;

@@ -9,7 +9,7 @@ using TelnoZa.Contracts;
 using TelnoZa.Models;
 using TelnoZa.Utils;
 using TelnoZa.Views.Pages;
-using TelnoZa.Views.Popups;
+using TelnoZa.Views.PopUps;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

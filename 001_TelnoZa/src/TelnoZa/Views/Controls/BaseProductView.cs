@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Input;
 using FFImageLoading.Forms;
-using FFImageLoading.Forms.CachedImageEvents;
+using static FFImageLoading.Forms.CachedImageEvents;
 using TelnoZa.CoreResources;
 using TelnoZa.Localization;
 using TelnoZa.Models;

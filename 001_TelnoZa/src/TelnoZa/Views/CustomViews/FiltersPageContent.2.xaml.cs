@@ -7,11 +7,14 @@ using Xamarin.Forms.Xaml;
 
 namespace TelnoZa.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FiltersPageContent : Grid
     {
-        public bool IsCategorySelectionEnabled { get; set; } = false;
-        public static BindableProperty IsCategorySelectionEnabledProperty =
+        public bool IsCategorySelectionEnabled
+        {
+            get => (bool)GetValue(IsCategorySelectionEnabledProperty);
+            set => SetValue(IsCategorySelectionEnabledProperty, value);
+        }
+        public static readonly BindableProperty IsCategorySelectionEnabledProperty =
             BindableProperty.Create(nameof(IsCategorySelectionEnabled), typeof(bool),
                 typeof(FiltersPageContent), false, BindingMode.OneWay);
     }

@@ -174,13 +174,6 @@ namespace TelnoZa.Views
             Children.Add(busy_container);
         }
 
-        object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
-
         static string Translate(string key)
         {
             return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);

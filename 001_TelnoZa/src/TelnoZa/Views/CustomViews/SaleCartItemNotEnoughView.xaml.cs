@@ -6,7 +6,7 @@ using TelnoZa.Views.Controls;
 namespace TelnoZa.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SaleCartItemNotEnoughView : CartItemView
+    public partial class SaleCartItemNotEnoughView : Controls.CartItemView
     {
         public SaleCartItemNotEnoughView()
         {

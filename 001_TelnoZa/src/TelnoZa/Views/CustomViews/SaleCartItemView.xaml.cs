@@ -6,7 +6,7 @@ using TelnoZa.Views.Controls;
 namespace TelnoZa.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SaleCartItemView : CartItemView
+    public partial class SaleCartItemView : Controls.CartItemView
     {
         public SaleCartItemView()
         {

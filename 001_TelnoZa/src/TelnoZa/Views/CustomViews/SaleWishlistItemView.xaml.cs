@@ -6,7 +6,7 @@ using TelnoZa.Views.Controls;
 namespace TelnoZa.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SaleWishlistItemView : WishlistItemView
+    public partial class SaleWishlistItemView : Controls.WishlistItemView
     {
         public SaleWishlistItemView()
         {

@@ -217,7 +217,7 @@ namespace TelnoZa.Views.Pages
 
 		private double GetTopOffset()
 		{
-			return Device.RuntimePlatform == Device.Android
+			return Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android
 				? Padding.Top
 				: 0;
 		}

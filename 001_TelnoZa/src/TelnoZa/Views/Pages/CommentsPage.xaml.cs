@@ -9,6 +9,9 @@ namespace TelnoZa.Views.Pages
     {
         private sealed partial class cu
         {
+            internal object[] parentValues;
+            internal CommentsPage root;
+
             internal object LoadDataTemplate()
             {
                 var itemLayout = new StackLayout
@@ -63,7 +66,7 @@ namespace TelnoZa.Views.Pages
                 imagesView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("Images"));
                 imagesView.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal) { ItemSpacing = 20 };
                 var imageTemplate = new DataTemplate();
-                var imageTemplateLoader = new cv
+                var imageTemplateLoader = new CommentTemplates.CommentImageTemplate
                 {
                     parentValues = WithParents(imageTemplate, imagesView, commentLayout, itemLayout),
                     root = root
@@ -245,7 +248,7 @@ namespace TelnoZa.Views.Pages
                 var repliesLayout = new StackLayout { Padding = new Thickness(0, 5) };
                 repliesLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Items"));
                 var replyTemplate = new DataTemplate();
-                var replyTemplateLoader = new cw
+                var replyTemplateLoader = new CommentTemplates.ReplyTemplate
                 {
                     parentValues = WithParents(replyTemplate, repliesLayout, repliesContent, repliesExpander, repliesContainer, itemLayout),
                     root = root

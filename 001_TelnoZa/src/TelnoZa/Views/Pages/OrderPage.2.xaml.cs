@@ -1,6 +1,9 @@
 namespace TelnoZa.Views.Pages {
     public partial class OrderPage : global::Xamarin.Forms.ContentPage {
         private sealed partial class OrderItemTemplate {
+            internal object[] parentValues;
+            internal OrderPage root;
+
             internal object LoadDataTemplate() {
                 var grid = new global::Xamarin.Forms.Grid();
                 global::Xamarin.Forms.Internals.NameScope.SetNameScope(grid, new global::Xamarin.Forms.Internals.NameScope());

@@ -4,7 +4,6 @@ using System; using System.Collections.Generic; using System.Linq; using System.
 
 namespace TelnoZa.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductPage : ContentPage
     {
         private ControlTemplate CreatePriceTemplate()
@@ -43,15 +42,6 @@ namespace TelnoZa.Views.Pages
 
                 return layout;
             });
-        }
-
-        private object FindStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-            return null;
         }
     }
 }

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TelnoZa.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductPage : ContentPage
     {
         private DataTemplate CreateMediaItemTemplate()

@@ -8,9 +8,6 @@ namespace TelnoZa.Views.Pages
 {
   public partial class ProductPage : ContentPage
   {
-    public ProductPage() => InitializeComponent();
-
-
     protected override void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
     {
       base.OnPropertyChanged(propertyName);

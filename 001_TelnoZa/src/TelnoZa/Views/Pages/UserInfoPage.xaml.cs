@@ -23,7 +23,7 @@ namespace TelnoZa.Views.Pages
             Resources.Add("UserInfoEntryStyle", entryStyle);
 
             var entryContainerStyle = new Style(typeof(StackLayout));
-            entryContainerStyle.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(20, 0) });
+            entryContainerStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(20, 0) });
             entryContainerStyle.Setters.Add(new Setter { Property = VisualElement.BackgroundColorProperty, Value = GetResource("PrimaryColor") });
             entryContainerStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
             entryContainerStyle.Setters.Add(new Setter { Property = VisualElement.HeightRequestProperty, Value = 44d });

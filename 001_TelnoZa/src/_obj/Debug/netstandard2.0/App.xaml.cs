@@ -24,7 +24,7 @@ namespace TelnoZa
 {
     public partial class App : PrismApplication
     {
-        private async Task ProcessOpenNotificationAsync()
+        private async Task ProcessOpenNotificationAsync(System.Collections.Generic.IDictionary<string, object> data)
         {
             LogService?.Trace(this);
 

@@ -4,6 +4,9 @@ using Android.Graphics;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ResolutionGroupName("TelnoZa")]
+[assembly: ExportEffect(typeof(TelnoZa.Droid.Renderers.Effects.BorderEntryEffect_Droid), "BorderEntryEffect")]
+
 namespace TelnoZa.Droid.Renderers.Effects
 {
     public class BorderEntryEffect_Droid : PlatformEffect

@@ -1,7 +1,5 @@
 using FlexiMvvm;
-using TelnoZa.Application;
 using TelnoZa.Models;
-using TelnoZa.Services.Pagination;
 using TelnoZa.ViewModels;
 using TelnoZa.Views;
 using System.Linq.Expressions;

@@ -4,9 +4,15 @@ using TelnoZa.ViewModels;
 
 namespace TelnoZa.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderPage : ContentPage
     {
+        private void InitializeComponent()
+        {
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, new Xamarin.Forms.Internals.NameScope());
+            Xamarin.Forms.Internals.NameScope.GetNameScope(this).RegisterName("this", this);
+            BuildLayout();
+        }
+
         private void BuildLayout()
         {
             var backButton = new Button();
@@ -44,6 +50,7 @@ namespace TelnoZa.Views.Pages
 
             var itemsView = new CollectionView();
             itemsView.SetBinding(ItemsView.ItemsSourceProperty, "Order.Items");
+            itemsView.ItemTemplate = new DataTemplate(new OrderItemTemplate { root = this, parentValues = new object[] { itemsView, this } }.LoadDataTemplate);
 
             Content = new StackLayout
             {

@@ -3,7 +3,6 @@ using TelnoZa.ViewModels;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using TelnoZa.Constants;
 using TelnoZa.Extentions;
 using Prism.Navigation;
 using TelnoZa.Models;

@@ -5,7 +5,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Input;
-using TelnoZa.Cache;
 using Xamarin.Forms;
 
 namespace TelnoZa.Views.Controls

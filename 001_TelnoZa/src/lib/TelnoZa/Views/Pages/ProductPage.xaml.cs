@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace TelnoZa.Views.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductPage : ContentPage
     {
-        private DataTemplate CreatePriceTemplate()
-        {
-            return new DataTemplate(CreatePriceLabel);
-        }
-
         private Label CreatePriceLabel()
         {
             var label = new Label();

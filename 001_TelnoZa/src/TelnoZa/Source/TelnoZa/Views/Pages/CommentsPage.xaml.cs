@@ -60,7 +60,7 @@ namespace TelnoZa.Views.Pages
             };
             CartCollection.SetBinding(ItemsView.ItemsSourceProperty, "Comments");
             CartCollection.SetBinding(ItemsView.RemainingItemsThresholdReachedCommandProperty, "LoadMoreCommand");
-            CartCollection.ItemTemplate = new DataTemplate(CreateCommentItem);
+            CartCollection.ItemTemplate = new DataTemplate(new cu { root = this, parentValues = new object[] { CartCollection, CartRefreshView, grid, this } }.LoadDataTemplate);
 
             var emptyImage = new Image { Aspect = Aspect.AspectFit };
             emptyImage.SetBinding(Image.SourceProperty, "NoRepliesImage");

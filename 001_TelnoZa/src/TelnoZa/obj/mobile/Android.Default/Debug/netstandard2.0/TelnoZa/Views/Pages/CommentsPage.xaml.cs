@@ -2,7 +2,6 @@ using FFImageLoading;
 using System;
 using System.Collections.Concurrent;
 using System.Runtime.CompilerServices;
-using TelnoZa.Apps.TypeConverters;
 using TelnoZa.ViewModels;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Essentials;
@@ -12,6 +11,9 @@ namespace TelnoZa.Views.Pages {
     public partial class CommentsPage : ContentPage {
         sealed partial class CommentTemplates {
             internal sealed class CommentImageTemplate {
+                internal object[] parentValues;
+                internal CommentsPage root;
+
                 public CommentImageTemplate() { }
 
                 internal object LoadDataTemplate()
@@ -32,6 +34,9 @@ namespace TelnoZa.Views.Pages {
                 }
             }
             internal sealed class ReplyTemplate {
+                internal object[] parentValues;
+                internal CommentsPage root;
+
                 public ReplyTemplate() { }
 
                 internal object LoadDataTemplate()

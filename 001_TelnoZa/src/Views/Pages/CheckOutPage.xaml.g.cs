@@ -1,0 +1,49 @@
+using System;
+using Xamarin.Forms;
+using TelnoZa.Views.Controls;
+
+namespace TelnoZa.Views.Pages
+{
+    public partial class CheckOutPage : ContentPage
+    {
+        private CustomEntry StreetEntry;
+        private CustomEntry HouseEntry;
+        private CustomEntry ApartmentEntry;
+        private Grid StreetGrid;
+        private SkiaSlider cashbackSlider;
+
+        private void InitializeComponent()
+        {
+            var form = CreateCheckOutForm();
+
+            foreach (var entry in new[] { StreetEntry, HouseEntry, ApartmentEntry })
+            {
+                entry.Focused += Entry_Focused;
+                entry.Unfocused += Entry_Focused;
+            }
+
+            AddTap(StreetGrid, StreetGreed_Tapped);
+            AddTap(HouseEntry, HouseGreed_Tapped);
+            AddTap(ApartmentEntry, ApartmentGreed_Tapped);
+
+            Content = new ScrollView
+            {
+                Content = new StackLayout
+                {
+                    Children =
+                    {
+                        form,
+                        CreateCheckoutDetails()
+                    }
+                }
+            };
+        }
+
+        private static void AddTap(View view, EventHandler handler)
+        {
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += handler;
+            view.GestureRecognizers.Add(tap);
+        }
+    }
+}

@@ -1,0 +1,179 @@
+// Part of the device stand-in (stubs/Device): the phone that runs TelnoZa's Android head. It launches the MainLauncher
+// activity on its main thread, shows the screen as text and acts on the screen as a user would. Tests use it directly.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace TelnoZa.Device
+{
+    public sealed partial class Phone : IDisposable
+    {
+        public const string Help =
+            "show | tap <text or name> | type <name or placeholder> <text> | select [<name>] <n> | tab <title> | back | " +
+            "answer <button> | url <address> | push <json data> | link <url> | network off|on | quit";
+
+        private readonly List<string> _events = new List<string>();
+        private readonly List<object> _dialogs = new List<object>();
+        private Android.App.Activity _activity;
+
+        public MainThread Main { get; }
+
+        public NetworkActivity Network { get; }
+
+        private Phone()
+        {
+            Main = new MainThread(e => Report("crash: " + e.GetBaseException().Message));
+            Network = new NetworkActivity(() => !_networkOn);
+            Android.App.Application.SynchronizationContext = Main;
+            Xamarin.Essentials.Platform.MainThreadContext = Main;
+            Android.App.Application.ActivityStarted += OnActivityStarted;
+            Xamarin.Essentials.DeviceHooks.Opened += Report;
+            Prism.Navigation.PageNavigationService.NavigationCompleted += OnNavigationCompleted;
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (_, args) => Open(args));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (_, args) => Open(args));
+        }
+
+        /// <summary>Creates the main activity of TelnoZa.Android and runs its start, then waits for the app to settle.</summary>
+        public static Phone Start(string pushToken = "device-push-token")
+        {
+            // A phone starts with no app on it: nothing left open by an app that ran before in this process.
+            Plugin.FirebasePushNotification.CrossFirebasePushNotification.Device.Reset();
+            Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync();
+            Application.ClearModalStack();
+            Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.Internet);
+            var phone = new Phone();
+            var head = Assembly.Load("TelnoZa.Android");
+            var launcher = head.GetTypes().Single(t => t.GetCustomAttribute<Android.App.ActivityAttribute>()?.MainLauncher == true);
+            phone.Main.Invoke(() =>
+            {
+                phone._activity = (Android.App.Activity)Activator.CreateInstance(launcher);
+                phone._activity.PerformCreate(null);
+            });
+            phone.WaitIdle();
+            if (pushToken != null)
+            {
+                phone.Main.Invoke(() => Plugin.FirebasePushNotification.CrossFirebasePushNotification.Device.SendTokenRefresh(pushToken));
+                phone.WaitIdle();
+            }
+            return phone;
+        }
+
+        public Android.App.Activity Activity => _activity;
+
+        /// <summary>Waits until the main thread has nothing to do and no call to the back end is under way.</summary>
+        public void WaitIdle(int quietMilliseconds = 300, int timeoutMilliseconds = 30000)
+        {
+            var watch = Stopwatch.StartNew();
+            var quietSince = watch.ElapsedMilliseconds;
+            while (watch.ElapsedMilliseconds < timeoutMilliseconds)
+            {
+                Thread.Sleep(20);
+                if (!Main.IsIdle || Network.InFlight > 0) quietSince = watch.ElapsedMilliseconds;
+                else if (watch.ElapsedMilliseconds - quietSince >= quietMilliseconds) return;
+            }
+        }
+
+        /// <summary>Runs one device command and returns what the screen shows afterwards.</summary>
+        public string Do(string command)
+        {
+            var space = command.IndexOf(' ');
+            var verb = space < 0 ? command : command.Substring(0, space);
+            var rest = space < 0 ? string.Empty : command.Substring(space + 1).Trim();
+            try
+            {
+                switch (verb)
+                {
+                    case "show":
+                        break;
+                    case "tap":
+                        Main.Invoke(() => Tap(rest));
+                        break;
+                    case "type":
+                        Main.Invoke(() => Type(rest));
+                        break;
+                    case "select":
+                        Main.Invoke(() => Select(rest));
+                        break;
+                    case "tab":
+                        Main.Invoke(() => SelectTab(rest));
+                        break;
+                    case "back":
+                        Main.Invoke(Back);
+                        break;
+                    case "answer":
+                        Main.Invoke(() => Answer(rest));
+                        break;
+                    case "url":
+                        Main.Invoke(() => Url(rest));
+                        break;
+                    case "push":
+                        Push(rest);
+                        break;
+                    case "link":
+                        Main.Invoke(() => Application.Current.SendOnAppLinkRequestReceived(new Uri(rest)));
+                        break;
+                    case "network":
+                        SetNetwork(rest);
+                        break;
+                    default:
+                        return "unknown command; " + Help;
+                }
+            }
+            catch (Exception e)
+            {
+                Report(e.GetBaseException().Message);
+            }
+            WaitIdle();
+            return Show();
+        }
+
+        public void Dispose()
+        {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
+            Xamarin.Essentials.DeviceHooks.Opened -= Report;
+            Android.App.Application.ActivityStarted -= OnActivityStarted;
+            Prism.Navigation.PageNavigationService.NavigationCompleted -= OnNavigationCompleted;
+        }
+
+        private void OnActivityStarted(Android.Content.Intent intent) => Report("activity started: " + intent);
+
+        private void OnNavigationCompleted(string path, Prism.Navigation.INavigationResult result)
+        {
+            if (!result.Success) Report($"navigation to {path} failed: {result.Exception?.GetBaseException().Message}");
+        }
+
+        private void Report(string text)
+        {
+            lock (_events) _events.Add(text);
+        }
+
+        private void Open(object dialog)
+        {
+            lock (_dialogs) _dialogs.Add(dialog);
+        }
+
+        private void Push(string json)
+        {
+            var data = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
+            var push = Plugin.FirebasePushNotification.CrossFirebasePushNotification.Device;
+            Main.Invoke(() => push.SendNotificationReceived(data));
+            WaitIdle();
+            Main.Invoke(() => push.SendNotificationOpened(data));
+        }
+
+        private bool _networkOn = true;
+
+        private void SetNetwork(string state)
+        {
+            _networkOn = state != "off";
+            Xamarin.Essentials.Connectivity.SetNetworkAccess(_networkOn ? Xamarin.Essentials.NetworkAccess.Internet : Xamarin.Essentials.NetworkAccess.None);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+// Part of the device stand-in (stubs/Device): the console phone. It starts TelnoZa's main activity, then reads one
+// command a line from standard input and prints the screen once the app is idle (see Phone.Help).
+using System;
+
+namespace TelnoZa.Device
+{
+    public static class Program
+    {
+        public static int Main()
+        {
+            Console.OutputEncoding = System.Text.Encoding.UTF8;
+            using var phone = Phone.Start();
+            Console.WriteLine(phone.Show());
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0) continue;
+                if (line == "quit") break;
+                Console.WriteLine(phone.Do(line));
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,377 @@
+// Part of the device stand-in (stubs/Device): the screen. It reads the Forms pages, popups and alerts that are showing
+// and prints them as text; it finds what a command names on the screen and acts on it as a touch would.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace TelnoZa.Device
+{
+    public sealed partial class Phone
+    {
+        /// <summary>The page the user sees: the top modal page, else the main page, through tabs and navigation stacks.</summary>
+        public Page TopPage
+        {
+            get
+            {
+                var app = Application.Current;
+                var modals = app?.MainPage?.Navigation.ModalStack;
+                Page page = modals?.Count > 0 ? modals[modals.Count - 1] : app?.MainPage;
+                while (true)
+                {
+                    if (page is NavigationPage navigation && navigation.CurrentPage != null) page = navigation.CurrentPage;
+                    else if (page is TabbedPage tabs && tabs.CurrentPage != null) page = tabs.CurrentPage;
+                    else return page;
+                }
+            }
+        }
+
+        public PopupPage TopPopup => PopupNavigation.Instance.PopupStack.LastOrDefault();
+
+        private TabbedPage Tabs
+        {
+            get
+            {
+                var modals = Application.Current?.MainPage?.Navigation.ModalStack;
+                Page page = modals?.Count > 0 ? modals[modals.Count - 1] : Application.Current?.MainPage;
+                while (page is NavigationPage navigation) page = navigation.CurrentPage;
+                return page as TabbedPage;
+            }
+        }
+
+        /// <summary>The root the user acts on: the top popup, else the top page.</summary>
+        private Element ActiveRoot => (Element)TopPopup ?? TopPage;
+
+        public string Show() => Main.Invoke(Render);
+
+        private string Render()
+        {
+            var text = new StringBuilder();
+            lock (_events)
+            {
+                foreach (var e in _events) text.AppendLine("> " + e);
+                _events.Clear();
+            }
+            var tabs = Tabs;
+            if (tabs != null)
+            {
+                text.AppendLine("Tabs: " + string.Join(" | ", tabs.Children.Select(c => c == tabs.CurrentPage ? $"[{c.Title}]" : c.Title)));
+            }
+            var page = TopPage;
+            if (page != null)
+            {
+                text.AppendLine($"== {page.Title ?? page.GetType().Name} ==");
+                Write(page, text, "", new ListCounter());
+            }
+            foreach (var popup in PopupNavigation.Instance.PopupStack)
+            {
+                text.AppendLine($"-- popup {popup.GetType().Name} --");
+                Write(popup, text, "", new ListCounter());
+            }
+            var dialog = OpenDialog;
+            if (dialog is AlertArguments alert)
+            {
+                text.AppendLine($"!! {alert.Title}: {alert.Message} " + string.Join(" ", new[] { alert.Accept, alert.Cancel }.Where(b => b != null).Select(b => $"<{b}>")));
+            }
+            else if (dialog is ActionSheetArguments sheet)
+            {
+                text.AppendLine($"!! {sheet.Title} " + string.Join(" ", sheet.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel }).Where(b => b != null).Select(b => $"<{b}>")));
+            }
+            return text.ToString().TrimEnd();
+        }
+
+        private sealed class ListCounter
+        {
+            public int Lists;
+        }
+
+        private object OpenDialog
+        {
+            get
+            {
+                lock (_dialogs)
+                {
+                    _dialogs.RemoveAll(d => d is AlertArguments a && a.Result.Task.IsCompleted || d is ActionSheetArguments s && s.Result.Task.IsCompleted);
+                    return _dialogs.LastOrDefault();
+                }
+            }
+        }
+
+        private static IEnumerable<Element> Children(Element element) => ((IElementController)element).LogicalChildren;
+
+        private static bool Visible(Element element) => !(element is VisualElement v) || v.IsVisible;
+
+        private static string Name(Element element) => element.StyleId;
+
+        /// <summary>The text a view shows, as the screen prints it; null for views that show no text.</summary>
+        private static string Text(Element element)
+        {
+            switch (element)
+            {
+                case Label label:
+                    var text = label.FormattedText?.ToString() ?? label.Text;
+                    return string.IsNullOrWhiteSpace(text) ? null : text.Trim();
+                case Button button:
+                    return $"[{(string.IsNullOrWhiteSpace(button.Text) ? Name(button) ?? "button" : button.Text.Trim())}]";
+                case ImageButton imageButton:
+                    return $"[{Name(imageButton) ?? "image button"}]";
+                case SearchBar search:
+                    return $"{{{search.Placeholder}: {search.Text}}}";
+                case InputView input:
+                    return $"{{{input.Placeholder ?? Name(input)}: {(input is Entry entry && entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "****" : input.Text)}}}";
+                case Switch toggle:
+                    return $"({(toggle.IsToggled ? "on" : "off")}) {Name(toggle)}".TrimEnd();
+                case CheckBox check:
+                    return $"[{(check.IsChecked ? "x" : " ")}] {Name(check)}".TrimEnd();
+                case ActivityIndicator busy:
+                    return busy.IsRunning ? "(loading…)" : null;
+                case WebView web:
+                    return $"<web {web.CurrentUrl ?? (web.Source as UrlWebViewSource)?.Url}>";
+                default:
+                    return null;
+            }
+        }
+
+        private static IList ItemViews(Element element)
+        {
+            switch (element)
+            {
+                case ItemsView items:
+                    return items.ItemViews.ToList();
+                case ListView list:
+                    return Children(list).ToList();
+                case Layout<View> layout when BindableLayout.GetItemsSource(layout) != null:
+                    return layout.Children.ToList();
+                default:
+                    return null;
+            }
+        }
+
+        private void Write(Element element, StringBuilder text, string indent, ListCounter lists)
+        {
+            if (!Visible(element)) return;
+            if (element is ActivityIndicator busyIndicator && !busyIndicator.IsRunning) return;
+            var own = Text(element);
+            if (own != null) text.AppendLine(indent + own);
+            var items = ItemViews(element);
+            if (items != null)
+            {
+                lists.Lists++;
+                var header = Name(element);
+                if (header != null && lists.Lists > 1) text.AppendLine($"{indent}<{header}>");
+                var itemSet = new HashSet<object>(items.Cast<object>());
+                var n = 0;
+                foreach (var child in Children(element))
+                {
+                    if (itemSet.Contains(child))
+                    {
+                        if (!Visible(child)) continue;
+                        n++;
+                        var item = new StringBuilder();
+                        Write(child, item, "", lists);
+                        var lines = item.ToString().TrimEnd().Split('\n');
+                        text.AppendLine($"{indent}{n}. {lines[0].TrimEnd()}");
+                        foreach (var line in lines.Skip(1)) text.AppendLine($"{indent}   {line.TrimEnd()}");
+                    }
+                    else
+                    {
+                        Write(child, text, indent, lists);
+                    }
+                }
+                return;
+            }
+            foreach (var child in Children(element)) Write(child, text, indent, lists);
+        }
+
+        private static IEnumerable<Element> Walk(Element root)
+        {
+            if (!Visible(root)) yield break;
+            yield return root;
+            foreach (var child in Children(root))
+            {
+                foreach (var e in Walk(child)) yield return e;
+            }
+        }
+
+        private Element Find(string what, Func<Element, bool> filter = null)
+        {
+            var candidates = Walk(ActiveRoot).Where(e => filter == null || filter(e)).ToList();
+            bool Matches(Element e, Func<string, bool> test) =>
+                (Name(e) != null && test(Name(e))) || (Text(e) is string t && (test(t) || test(t.Trim('[', ']')))) ||
+                (e is InputView input && input.Placeholder != null && test(input.Placeholder));
+            return candidates.FirstOrDefault(e => Matches(e, s => string.Equals(s, what, StringComparison.OrdinalIgnoreCase)))
+                ?? candidates.FirstOrDefault(e => Matches(e, s => s.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0))
+                ?? throw new InvalidOperationException($"nothing called \"{what}\" on the screen");
+        }
+
+        private void Tap(string what)
+        {
+            var element = Find(what);
+            for (var e = element; e != null && !(e is Page); e = e.Parent)
+            {
+                if (TryTap(e)) return;
+                if (IsItem(e, out var owner))
+                {
+                    SelectItem(owner, e);
+                    return;
+                }
+            }
+            throw new InvalidOperationException($"\"{what}\" does not react to a tap");
+        }
+
+        private static bool TryTap(Element e)
+        {
+            switch (e)
+            {
+                case Button button when button.IsEnabled:
+                    ((IButtonController)button).SendClicked();
+                    return true;
+                case ImageButton imageButton when imageButton.IsEnabled:
+                    ((IButtonController)imageButton).SendClicked();
+                    return true;
+                case CheckBox check when check.IsEnabled:
+                    check.IsChecked = !check.IsChecked;
+                    return true;
+                case Switch toggle when toggle.IsEnabled:
+                    toggle.IsToggled = !toggle.IsToggled;
+                    return true;
+            }
+            if (e is View view)
+            {
+                var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                if (tap != null)
+                {
+                    tap.SendTapped(view);
+                    return true;
+                }
+                if (Xamarin.CommunityToolkit.Effects.TouchEffect.IsTouchable(view))
+                {
+                    return Xamarin.CommunityToolkit.Effects.TouchEffect.SendTapped(view);
+                }
+            }
+            return false;
+        }
+
+        private static bool IsItem(Element e, out Element owner)
+        {
+            owner = e.Parent;
+            var items = owner == null ? null : ItemViews(owner);
+            return items != null && (items.Contains(e) || owner is ListView);
+        }
+
+        private static void SelectItem(Element owner, Element item)
+        {
+            var data = item.BindingContext;
+            switch (owner)
+            {
+                case ListView list:
+                    list.SendItemTapped(data);
+                    return;
+                case SelectableItemsView selectable when selectable.SelectionMode != SelectionMode.None:
+                    selectable.SelectedItem = data;
+                    return;
+                case CarouselView carousel:
+                    carousel.CurrentItem = data;
+                    return;
+            }
+            var tappable = Walk(item).FirstOrDefault(TryTap);
+            if (tappable == null) throw new InvalidOperationException("the item does not react to a tap");
+        }
+
+        private void Select(string args)
+        {
+            var parts = args.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var number = int.Parse(parts[parts.Length - 1]);
+            var lists = Walk(ActiveRoot).Where(e => ItemViews(e) != null).ToList();
+            var owner = parts.Length > 1
+                ? lists.FirstOrDefault(e => string.Equals(Name(e), parts[0], StringComparison.OrdinalIgnoreCase))
+                : lists.FirstOrDefault(e => ItemViews(e).Cast<Element>().Any(Visible));
+            if (owner == null) throw new InvalidOperationException("no list on the screen" + (parts.Length > 1 ? $" called \"{parts[0]}\"" : ""));
+            var items = ItemViews(owner).Cast<Element>().Where(Visible).ToList();
+            if (number < 1 || number > items.Count) throw new InvalidOperationException($"the list has {items.Count} items");
+            SelectItem(owner, items[number - 1]);
+        }
+
+        private void Type(string args)
+        {
+            var inputs = Walk(ActiveRoot).OfType<InputView>().ToList();
+            // The longest name or placeholder that starts the arguments names the field; the rest is the text.
+            var match = inputs
+                .SelectMany(i => new[] { Name(i), i.Placeholder }.Where(n => !string.IsNullOrEmpty(n)).Select(n => (Input: i, Key: n)))
+                .Where(x => args.StartsWith(x.Key + " ", StringComparison.OrdinalIgnoreCase) || string.Equals(args, x.Key, StringComparison.OrdinalIgnoreCase))
+                .OrderByDescending(x => x.Key.Length)
+                .FirstOrDefault();
+            if (match.Input == null) throw new InvalidOperationException("no field with that name or placeholder on the screen");
+            var input = match.Input;
+            input.Focus();
+            input.Text = args.Length > match.Key.Length ? args.Substring(match.Key.Length + 1) : string.Empty;
+            input.Unfocus();
+            switch (input)
+            {
+                case SearchBar search:
+                    search.OnSearchButtonPressed();
+                    break;
+                case Entry entry:
+                    entry.SendCompleted();
+                    break;
+            }
+        }
+
+        private void SelectTab(string title)
+        {
+            var tabs = Tabs ?? throw new InvalidOperationException("no tabs on the screen");
+            tabs.CurrentPage = tabs.Children.FirstOrDefault(c => string.Equals(c.Title, title, StringComparison.OrdinalIgnoreCase))
+                ?? tabs.Children.FirstOrDefault(c => string.Equals(c.GetType().Name, title, StringComparison.OrdinalIgnoreCase))
+                ?? throw new InvalidOperationException($"no tab \"{title}\"");
+        }
+
+        private void Back()
+        {
+            if (OpenDialog is object dialog)
+            {
+                if (dialog is AlertArguments alert) alert.SetResult(false);
+                else ((ActionSheetArguments)dialog).SetResult(((ActionSheetArguments)dialog).Cancel);
+                return;
+            }
+            _activity.OnBackPressed();
+        }
+
+        private void Answer(string button)
+        {
+            switch (OpenDialog)
+            {
+                case AlertArguments alert when string.Equals(button, alert.Accept, StringComparison.OrdinalIgnoreCase):
+                    alert.SetResult(true);
+                    break;
+                case AlertArguments alert when string.Equals(button, alert.Cancel, StringComparison.OrdinalIgnoreCase):
+                    alert.SetResult(false);
+                    break;
+                case ActionSheetArguments sheet:
+                    var choice = sheet.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel })
+                        .FirstOrDefault(b => string.Equals(b, button, StringComparison.OrdinalIgnoreCase))
+                        ?? throw new InvalidOperationException($"no button \"{button}\"");
+                    sheet.SetResult(choice);
+                    break;
+                case null:
+                    throw new InvalidOperationException("no alert is open");
+                default:
+                    throw new InvalidOperationException($"no button \"{button}\"");
+            }
+        }
+
+        private void Url(string address)
+        {
+            var web = Walk(ActiveRoot).OfType<WebView>().FirstOrDefault() ?? throw new InvalidOperationException("no web page on the screen");
+            var source = new UrlWebViewSource { Url = address };
+            if (web.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, address)))
+            {
+                web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, address, WebNavigationResult.Success));
+            }
+        }
+    }
+}
