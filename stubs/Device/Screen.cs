@@ -60,7 +60,7 @@ namespace TelnoZa.Device
             var tabs = Tabs;
             if (tabs != null)
             {
-                text.AppendLine("Tabs: " + string.Join(" | ", tabs.Children.Select(c => c == tabs.CurrentPage ? $"[{c.Title}]" : c.Title)));
+                text.AppendLine("Tabs: " + string.Join(" | ", tabs.Children.Select(c => c == tabs.CurrentPage ? $"[{TabName(c)}]" : TabName(c))));
             }
             var page = TopPage;
             if (page != null)
@@ -100,6 +100,13 @@ namespace TelnoZa.Device
                     return _dialogs.LastOrDefault();
                 }
             }
+        }
+
+        /// <summary>A tab's name: its title, else its first page's title, else that page's type.</summary>
+        private static string TabName(Page tab)
+        {
+            var root = (tab as NavigationPage)?.RootPage ?? tab;
+            return !string.IsNullOrWhiteSpace(tab.Title) ? tab.Title : !string.IsNullOrWhiteSpace(root.Title) ? root.Title : root.GetType().Name;
         }
 
         private static IEnumerable<Element> Children(Element element) => ((IElementController)element).LogicalChildren;
@@ -152,6 +159,14 @@ namespace TelnoZa.Device
             }
         }
 
+        /// <summary>The name of the first picture an item shows, for items that show no text.</summary>
+        private static string ImageName(Element item)
+        {
+            var source = Walk(item).Select(e => e.GetType().GetProperty("Source")?.GetValue(e)).FirstOrDefault(x => x is ImageSource);
+            var name = source?.ToString();
+            return string.IsNullOrWhiteSpace(name) ? null : $"<image {name.Split('/').Last()}>";
+        }
+
         private void Write(Element element, StringBuilder text, string indent, ListCounter lists)
         {
             if (!Visible(element)) return;
@@ -174,6 +189,7 @@ namespace TelnoZa.Device
                         n++;
                         var item = new StringBuilder();
                         Write(child, item, "", lists);
+                        if (item.Length == 0) item.Append(ImageName(child) ?? "(no text)");
                         var lines = item.ToString().TrimEnd().Split('\n');
                         text.AppendLine($"{indent}{n}. {lines[0].TrimEnd()}");
                         foreach (var line in lines.Skip(1)) text.AppendLine($"{indent}   {line.TrimEnd()}");
@@ -325,8 +341,8 @@ namespace TelnoZa.Device
         private void SelectTab(string title)
         {
             var tabs = Tabs ?? throw new InvalidOperationException("no tabs on the screen");
-            tabs.CurrentPage = tabs.Children.FirstOrDefault(c => string.Equals(c.Title, title, StringComparison.OrdinalIgnoreCase))
-                ?? tabs.Children.FirstOrDefault(c => string.Equals(c.GetType().Name, title, StringComparison.OrdinalIgnoreCase))
+            tabs.CurrentPage = tabs.Children.FirstOrDefault(c => string.Equals(TabName(c), title, StringComparison.OrdinalIgnoreCase))
+                ?? tabs.Children.FirstOrDefault(c => string.Equals(((c as NavigationPage)?.RootPage ?? c).GetType().Name, title, StringComparison.OrdinalIgnoreCase))
                 ?? throw new InvalidOperationException($"no tab \"{title}\"");
         }
 
