@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -34,6 +35,7 @@ namespace TelnoZa.Device
             Xamarin.Essentials.Platform.MainThreadContext = Main;
             Android.App.Application.ActivityStarted += OnActivityStarted;
             Xamarin.Essentials.DeviceHooks.Opened += Report;
+            Xamarin.Essentials.DeviceHooks.PickPhoto = PickPhoto;
             Prism.Navigation.PageNavigationService.NavigationCompleted += OnNavigationCompleted;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (_, args) => Open(args));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (_, args) => Open(args));
@@ -138,6 +140,7 @@ namespace TelnoZa.Device
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             Xamarin.Essentials.DeviceHooks.Opened -= Report;
+            Xamarin.Essentials.DeviceHooks.PickPhoto = null;
             Android.App.Application.ActivityStarted -= OnActivityStarted;
             Prism.Navigation.PageNavigationService.NavigationCompleted -= OnNavigationCompleted;
         }
@@ -157,6 +160,20 @@ namespace TelnoZa.Device
         private void Open(object dialog)
         {
             lock (_dialogs) _dialogs.Add(dialog);
+        }
+
+        /// <summary>The photo picker (gallery or camera) the app opened: the user names a file with "answer", "back" cancels.</summary>
+        private sealed class PhotoPick
+        {
+            public string Title;
+            public readonly TaskCompletionSource<string> Result = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+        }
+
+        private Task<string> PickPhoto(string title)
+        {
+            var pick = new PhotoPick { Title = title };
+            Open(pick);
+            return pick.Result.Task;
         }
 
         private void Push(string json)

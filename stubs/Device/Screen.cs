@@ -82,6 +82,10 @@ namespace TelnoZa.Device
             {
                 text.AppendLine($"!! {sheet.Title} " + string.Join(" ", sheet.Buttons.Concat(new[] { sheet.Destruction, sheet.Cancel }).Where(b => b != null).Select(b => $"<{b}>")));
             }
+            else if (dialog is PhotoPick pick)
+            {
+                text.AppendLine($"!! {pick.Title}: a photo file? (answer <file>, back cancels)");
+            }
             return text.ToString().TrimEnd();
         }
 
@@ -96,7 +100,7 @@ namespace TelnoZa.Device
             {
                 lock (_dialogs)
                 {
-                    _dialogs.RemoveAll(d => d is AlertArguments a && a.Result.Task.IsCompleted || d is ActionSheetArguments s && s.Result.Task.IsCompleted);
+                    _dialogs.RemoveAll(d => d is AlertArguments a && a.Result.Task.IsCompleted || d is ActionSheetArguments s && s.Result.Task.IsCompleted || d is PhotoPick p && p.Result.Task.IsCompleted);
                     return _dialogs.LastOrDefault();
                 }
             }
@@ -219,7 +223,8 @@ namespace TelnoZa.Device
             var candidates = Walk(ActiveRoot).Where(e => filter == null || filter(e)).ToList();
             bool Matches(Element e, Func<string, bool> test) =>
                 (Name(e) != null && test(Name(e))) || (Text(e) is string t && (test(t) || test(t.Trim('[', ']')))) ||
-                (e is InputView input && input.Placeholder != null && test(input.Placeholder));
+                (e is InputView input && input.Placeholder != null && test(input.Placeholder)) ||
+                (e is Image image && image.Source?.ToString() is string source && test(source.Split('/').Last())); // a picture by its file name
             return candidates.FirstOrDefault(e => Matches(e, s => string.Equals(s, what, StringComparison.OrdinalIgnoreCase)))
                 ?? candidates.FirstOrDefault(e => Matches(e, s => s.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0))
                 ?? throw new InvalidOperationException($"nothing called \"{what}\" on the screen");
@@ -351,6 +356,7 @@ namespace TelnoZa.Device
             if (OpenDialog is object dialog)
             {
                 if (dialog is AlertArguments alert) alert.SetResult(false);
+                else if (dialog is PhotoPick pick) pick.Result.SetResult(null);
                 else ((ActionSheetArguments)dialog).SetResult(((ActionSheetArguments)dialog).Cancel);
                 return;
             }
@@ -372,6 +378,10 @@ namespace TelnoZa.Device
                         .FirstOrDefault(b => string.Equals(b, button, StringComparison.OrdinalIgnoreCase))
                         ?? throw new InvalidOperationException($"no button \"{button}\"");
                     sheet.SetResult(choice);
+                    break;
+                case PhotoPick pick:
+                    if (!System.IO.File.Exists(button)) throw new InvalidOperationException($"no file \"{button}\"");
+                    pick.Result.SetResult(button);
                     break;
                 case null:
                     throw new InvalidOperationException("no alert is open");

@@ -29,7 +29,7 @@ public static class ProductEndpoints
             return new JObject { ["@id"] = "/_product/products/" + p.Id + "/group", ["products"] = iris, ["hydra:member"] = iris.DeepClone(), ["hydra:totalItems"] = iris.Count };
         }));
         app.MapGet("/_product/products/{id}/variants", ShopApiServer.Handle(s, r =>
-            Views.Hydra("/_product/products/" + r.Route("id") + "/variants", Find(r).Variants.Select(v => Views.Variant(r, v, false)))));
+            Views.Hydra("/_product/products/" + r.Route("id") + "/variants", Find(r).Variants.Select(v => Views.Variant(r, v, true)))));
         app.MapGet("/_product/products/{id}/chart_sizes", ShopApiServer.Handle(s, r =>
         {
             var table = s.SizeTables.FirstOrDefault(t => t.Id == Find(r).SizeTable);

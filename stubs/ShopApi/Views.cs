@@ -84,7 +84,8 @@ public static class Views
         };
     }
 
-    // "product" is the embedded Product for the cart and order pages, else the product's IRI.
+    // "product" is the embedded Product for the cart and order pages and a product's variants (the product page reads
+    // Variant.Product for the description and the added-to-cart hint), else the product's IRI.
     public static JObject Variant(Req r, VariantData v, bool embedProduct)
     {
         var p = v.Product;

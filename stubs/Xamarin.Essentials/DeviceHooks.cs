@@ -17,9 +17,10 @@ namespace Xamarin.Essentials
         // Which addresses an installed app can open (Launcher.CanOpenAsync / TryOpenAsync); default: web, tel, mailto, sms, geo.
         public static Func<Uri, bool> CanOpen { get; set; }
 
-        // The file the user picks / photographs; null or a null answer: the pick is cancelled.
-        public static Func<string> PickPhoto { get; set; }
-        public static Func<string> CapturePhoto { get; set; }
+        // The file the user picks / photographs, asked with the picker's title and answered when the user names it;
+        // null or a null answer: the pick is cancelled.
+        public static Func<string, Task<string>> PickPhoto { get; set; }
+        public static Func<string, Task<string>> CapturePhoto { get; set; }
         public static bool CaptureSupported { get; set; } = true;
 
         // Where the phone is (null: no fix) and how the user answers a permission request.

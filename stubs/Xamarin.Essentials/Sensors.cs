@@ -68,11 +68,11 @@ namespace Xamarin.Essentials
             return Pick(options, DeviceHooks.CapturePhoto ?? DeviceHooks.PickPhoto);
         }
 
-        static Task<FileResult> Pick(MediaPickerOptions options, Func<string> answer)
+        static async Task<FileResult> Pick(MediaPickerOptions options, Func<string, Task<string>> answer)
         {
-            var path = answer?.Invoke();
+            var path = answer == null ? null : await answer(options?.Title);
             DeviceHooks.Report($"MediaPicker: {options?.Title} -> {path ?? "cancelled"}");
-            return Task.FromResult(path == null ? null : new FileResult(Path.GetFullPath(path)));
+            return path == null ? null : new FileResult(Path.GetFullPath(path));
         }
     }
 

@@ -284,9 +284,15 @@ namespace Prism.Navigation
             return (page, segmentParameters);
         }
 
-        // "?selectedTab=A" selects the tab showing page A (directly or as a NavigationPage's root).
+        // "?selectedTab=A" selects the tab showing page A (directly or as a NavigationPage's root). As in Prism, the tabs
+        // (and a NavigationPage tab's root) that only inherit the TabbedPage's view model get their own autowired.
         private static void ConfigureTabs(MultiPage<Page> tabs, INavigationParameters parameters)
         {
+            foreach (var tabPage in tabs.Children.SelectMany(x => new[] { x, (x as NavigationPage)?.RootPage }).Where(x => x != null))
+            {
+                if (!ViewModelLocator.GetAutowireViewModel(tabPage) && ReferenceEquals(tabPage.BindingContext, tabs.BindingContext))
+                    ViewModelLocator.SetAutowireViewModel(tabPage, true);
+            }
             if (parameters.TryGetValue<string>("selectedTab", out var selected) && FindTab(tabs, selected) is Page tab) tabs.CurrentPage = tab;
         }
 
@@ -408,6 +414,9 @@ namespace Prism.Navigation
                 {
                     navigationPage.Pushed += (s, e) => Attach(e.Page);
                     navigationPage.Popped += (s, e) => OnDeviceRemoved(e.Page);
+                    // As in Prism, the page that leaves the top of a NavigationPage becomes inactive, the new top active.
+                    navigationPage.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(NavigationPage.CurrentPage)) SetActive(navigationPage.CurrentPage, false); };
+                    navigationPage.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(NavigationPage.CurrentPage)) SetActive(navigationPage.CurrentPage, true); };
                 }
                 if (page is MultiPage<Page> tabs)
                 {

@@ -382,6 +382,7 @@ namespace Xamarin.Forms
                 if (part[0] != '[')
                 {
                     var p = FindProperty(obj.GetType(), part);
+                    if (p == null) Log.Warning("Binding", $"'{part}' property not found on '{obj}'");
                     if (p == null || !p.CanRead || p.GetIndexParameters().Length > 0) return false;
                     value = p.GetValue(obj);
                     return true;
@@ -453,6 +454,27 @@ namespace Xamarin.Forms
             {
                 _pushing = false;
             }
+        }
+    }
+}
+
+namespace Xamarin.Forms.Internals
+{
+    public abstract class LogListener
+    {
+        public abstract void Warning(string category, string message);
+    }
+
+    // Warnings of the framework, such as a binding path that names no property, handed to the listeners.
+    public static class Log
+    {
+        public static IList<LogListener> Listeners { get; } = new System.Collections.Generic.List<LogListener>();
+
+        public static void Warning(string category, string message)
+        {
+            LogListener[] listeners;
+            lock (Listeners) listeners = Listeners.ToArray();
+            foreach (var listener in listeners) listener.Warning(category, message);
         }
     }
 }

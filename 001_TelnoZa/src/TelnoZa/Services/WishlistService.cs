@@ -41,7 +41,7 @@ namespace TelnoZa.Services
 
         private async void AuthService_TokenChanged(object sender, TokenChangedEventArgs e)
         {
-            string path = $"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create)}{Path.PathSeparator}{WishlistPath}";
+            string path = $"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create)}{Path.DirectorySeparatorChar}{WishlistPath}";
             try
             {
                 if (e.Token.NotNullOrWhiteSpace())
@@ -139,7 +139,7 @@ namespace TelnoZa.Services
                     if (CachedWishlistItems != null) return CachedWishlistItems;
 
                     CachedWishlistItems = new List<WishlistItem>();
-                    var path = $"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create)}{Path.PathSeparator}{WishlistPath}";
+                    var path = $"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create)}{Path.DirectorySeparatorChar}{WishlistPath}";
                     if (!File.Exists(path))
                     {
                         return CachedWishlistItems;
@@ -260,7 +260,7 @@ namespace TelnoZa.Services
             {
                 try
                 {
-                    var path = $"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create)}{Path.PathSeparator}{WishlistPath}";
+                    var path = $"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create)}{Path.DirectorySeparatorChar}{WishlistPath}";
                     lock (WishlistPath)
                     {
                         var str = JsonConvert.SerializeObject(CachedWishlistItems.Select(x => new WishlistItem() 

@@ -180,7 +180,7 @@ namespace TelnoZa.ViewModels
                     base.Initialize(parameters);
                     var variantsTask = ProductsService.GetProductVariantsAsync(Product.Id, Product.AvailabilityOptions.Keys.ToList());
                     var recommendationsTask = ProductsService.GetRecommendedProductsAsync(Product.Id);
-                    var groupTask = ProductsService.GetProductsGroupAsync(Product.Id);
+                    var groupTask = ProductsService.GetProductsGroupAsync(Product.Id, true);
                     var wishlistTask = WishlistService.GetWishlistItemsAsync();
                     var categoryTask = Task.FromResult(new Category());
 
@@ -384,7 +384,7 @@ namespace TelnoZa.ViewModels
 
         private async void BuyOneClick()
         {
-            IsBusy = false;
+            IsBusy = true;
 
             try
             {
