@@ -16,8 +16,8 @@ namespace TelnoZa.Device
     public sealed partial class Phone : IDisposable
     {
         public const string Help =
-            "show | tap <text or name> | type <name or placeholder> <text> | select [<name>] <n> | tab <title> | back | " +
-            "answer <button> | url <address> | push <json data> | link <url> | network off|on | quit";
+            "show | tap <text or name> | type <name or placeholder> <text> | select [<name>] <n> | scroll [<name>] | tab <title> | back | " +
+            "answer <button> | url <address> | push <json data> | link <url> | network off|on | pause | resume | quit";
 
         private readonly List<string> _events = new List<string>();
         private readonly List<object> _dialogs = new List<object>();
@@ -105,6 +105,9 @@ namespace TelnoZa.Device
                     case "tab":
                         Main.Invoke(() => SelectTab(rest));
                         break;
+                    case "scroll":
+                        Main.Invoke(() => Scroll(rest));
+                        break;
                     case "back":
                         Main.Invoke(Back);
                         break;
@@ -122,6 +125,12 @@ namespace TelnoZa.Device
                         break;
                     case "network":
                         SetNetwork(rest);
+                        break;
+                    case "pause":
+                        Main.Invoke(((Xamarin.Forms.Platform.Android.FormsAppCompatActivity)_activity).PerformPause);
+                        break;
+                    case "resume":
+                        Main.Invoke(((Xamarin.Forms.Platform.Android.FormsAppCompatActivity)_activity).PerformResume);
                         break;
                     default:
                         return "unknown command; " + Help;

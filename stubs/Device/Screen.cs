@@ -33,14 +33,20 @@ namespace TelnoZa.Device
 
         public PopupPage TopPopup => PopupNavigation.Instance.PopupStack.LastOrDefault();
 
-        private TabbedPage Tabs
+        /// <summary>The tabs on the way to the page on top, outer first (a tab may hold tabs of its own).</summary>
+        private IEnumerable<TabbedPage> Tabs
         {
             get
             {
                 var modals = Application.Current?.MainPage?.Navigation.ModalStack;
                 Page page = modals?.Count > 0 ? modals[modals.Count - 1] : Application.Current?.MainPage;
-                while (page is NavigationPage navigation) page = navigation.CurrentPage;
-                return page as TabbedPage;
+                while (page != null)
+                {
+                    while (page is NavigationPage navigation) page = navigation.CurrentPage;
+                    if (!(page is TabbedPage tabs)) yield break;
+                    yield return tabs;
+                    page = tabs.CurrentPage;
+                }
             }
         }
 
@@ -57,8 +63,7 @@ namespace TelnoZa.Device
                 foreach (var e in _events) text.AppendLine("> " + e);
                 _events.Clear();
             }
-            var tabs = Tabs;
-            if (tabs != null)
+            foreach (var tabs in Tabs)
             {
                 text.AppendLine("Tabs: " + string.Join(" | ", tabs.Children.Select(c => c == tabs.CurrentPage ? $"[{TabName(c)}]" : TabName(c))));
             }
@@ -92,6 +97,7 @@ namespace TelnoZa.Device
         private sealed class ListCounter
         {
             public int Lists;
+            public int InItem; // > 0 while an item of a list is written
         }
 
         private object OpenDialog
@@ -126,7 +132,8 @@ namespace TelnoZa.Device
             {
                 case Label label:
                     var text = label.FormattedText?.ToString() ?? label.Text;
-                    return string.IsNullOrWhiteSpace(text) ? null : text.Trim();
+                    if (string.IsNullOrWhiteSpace(text)) return null;
+                    return label.TextDecorations.HasFlag(TextDecorations.Strikethrough) ? $"~~{text.Trim()}~~" : text.Trim(); // struck through
                 case Button button:
                     return $"[{(string.IsNullOrWhiteSpace(button.Text) ? Name(button) ?? "button" : button.Text.Trim())}]";
                 case ImageButton imageButton:
@@ -141,11 +148,42 @@ namespace TelnoZa.Device
                     return $"[{(check.IsChecked ? "x" : " ")}] {Name(check)}".TrimEnd();
                 case ActivityIndicator busy:
                     return busy.IsRunning ? "(loading…)" : null;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView code: // the barcode made from its value, or why it could not be made
+                    return code.BarcodeMatrix != null ? $"<barcode {code.BarcodeFormat} {code.BarcodeValue}: {code.BarcodeMatrix.Width}x{code.BarcodeMatrix.Height}>"
+                        : code.EncodingError != null ? $"<barcode {code.BarcodeFormat} not made: {code.EncodingError.Message}>" : null;
+                case WebView svg when svg.GetType().GetProperty("ImageName")?.GetValue(svg) is string picture && picture.Length > 0:
+                    return $"<image {picture}>"; // a web view that shows a named picture (the app's SvgImage)
+                case Xamarin.Forms.Maps.Pin pin: // a map's pin, as its marker's info window shows it
+                    return $"<pin {pin.Label}: {pin.Address}>";
                 case WebView web:
-                    return $"<web {web.CurrentUrl ?? (web.Source as UrlWebViewSource)?.Url}>";
+                    return $"<web {web.CurrentUrl ?? (web.Source as UrlWebViewSource)?.Url ?? NativeUrl(web)}>";
+                case IndicatorView dots: // the carousel's dots, the current one filled
+                    return dots.Count > (dots.HideSingle ? 1 : 0) ? string.Join(" ", Enumerable.Range(0, dots.Count).Select(i => i == dots.Position ? "●" : "○")) : null;
                 default:
                     return null;
             }
+        }
+
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object> _webRenderers =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object>();
+
+        /// <summary>
+        /// For a web view whose renderer, exported by the Android head, loads the page itself (PDFWebView_Droid): the address
+        /// its native WebView loaded. The renderer is made once for the view, as the phone's platform makes it.
+        /// </summary>
+        private static string NativeUrl(WebView web)
+        {
+            var renderer = _webRenderers.GetValue(web, view =>
+            {
+                var export = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "TelnoZa.Android")
+                    .SelectMany(a => a.GetCustomAttributes(typeof(ExportRendererAttribute), false).Cast<ExportRendererAttribute>())
+                    .FirstOrDefault(x => x.HandlerType == view.GetType());
+                if (export == null) return null;
+                var made = Activator.CreateInstance(export.TargetType, Android.App.Application.Context);
+                made.GetType().GetMethod("SetElement").Invoke(made, new object[] { view });
+                return made;
+            });
+            return (renderer?.GetType().GetProperty("Control")?.GetValue(renderer) as Android.Webkit.WebView)?.Url;
         }
 
         private static IList ItemViews(Element element)
@@ -171,11 +209,16 @@ namespace TelnoZa.Device
             return string.IsNullOrWhiteSpace(name) ? null : $"<image {name.Split('/').Last()}>";
         }
 
+        /// <summary>A picture from an address (a photo, a size table; not an app icon) shown outside lists, by its name.</summary>
+        private static string Picture(Element element) =>
+            element is View && !(element is Layout) && element.GetType().GetProperty("Source")?.GetValue(element) is UriImageSource source && source.Uri != null
+                ? $"<image {source.Uri.ToString().Split('/').Last()}>" : null;
+
         private void Write(Element element, StringBuilder text, string indent, ListCounter lists)
         {
             if (!Visible(element)) return;
             if (element is ActivityIndicator busyIndicator && !busyIndicator.IsRunning) return;
-            var own = Text(element);
+            var own = Text(element) ?? (lists.InItem == 0 ? Picture(element) : null);
             if (own != null) text.AppendLine(indent + own);
             var items = ItemViews(element);
             if (items != null)
@@ -192,7 +235,9 @@ namespace TelnoZa.Device
                         if (!Visible(child)) continue;
                         n++;
                         var item = new StringBuilder();
+                        lists.InItem++;
                         Write(child, item, "", lists);
+                        lists.InItem--;
                         if (item.Length == 0) item.Append(ImageName(child) ?? "(no text)");
                         var lines = item.ToString().TrimEnd().Split('\n');
                         text.AppendLine($"{indent}{n}. {lines[0].TrimEnd()}");
@@ -224,7 +269,7 @@ namespace TelnoZa.Device
             bool Matches(Element e, Func<string, bool> test) =>
                 (Name(e) != null && test(Name(e))) || (Text(e) is string t && (test(t) || test(t.Trim('[', ']')))) ||
                 (e is InputView input && input.Placeholder != null && test(input.Placeholder)) ||
-                (e is Image image && image.Source?.ToString() is string source && test(source.Split('/').Last())); // a picture by its file name
+                (e.GetType().GetProperty("Source")?.GetValue(e) is ImageSource picture && picture.ToString() is string source && test(source.Split('/').Last())); // a picture (Image, CachedImage) by its file name
             return candidates.FirstOrDefault(e => Matches(e, s => string.Equals(s, what, StringComparison.OrdinalIgnoreCase)))
                 ?? candidates.FirstOrDefault(e => Matches(e, s => s.IndexOf(what, StringComparison.OrdinalIgnoreCase) >= 0))
                 ?? throw new InvalidOperationException($"nothing called \"{what}\" on the screen");
@@ -233,6 +278,14 @@ namespace TelnoZa.Device
         private void Tap(string what)
         {
             var element = Find(what);
+            // What a finger touches has been laid out: it has a size, if only 0 (nothing is measured here).
+            if (element is VisualElement shown && (shown.Width < 0 || shown.Height < 0))
+                shown.Layout(new Rectangle(shown.X, shown.Y, Math.Max(shown.Width, 0), Math.Max(shown.Height, 0)));
+            if (element is RefreshView pulled && pulled.IsEnabled)
+            {
+                pulled.IsRefreshing = true; // a pull to refresh
+                return;
+            }
             for (var e = element; e != null && !(e is Page); e = e.Parent)
             {
                 if (TryTap(e)) return;
@@ -318,6 +371,17 @@ namespace TelnoZa.Device
             SelectItem(owner, items[number - 1]);
         }
 
+        /// <summary>Scrolls the list on the screen (the named one where there are several) to its end.</summary>
+        private void Scroll(string name)
+        {
+            var lists = Walk(ActiveRoot).Where(e => ItemViews(e) != null).ToList();
+            var owner = name.Length > 0
+                ? lists.FirstOrDefault(e => string.Equals(Name(e), name, StringComparison.OrdinalIgnoreCase))
+                : lists.FirstOrDefault(e => ItemViews(e).Cast<Element>().Any(Visible));
+            if (!(owner is ItemsView items)) throw new InvalidOperationException("no list to scroll on the screen" + (name.Length > 0 ? $" called \"{name}\"" : ""));
+            items.SendRemainingItemsThresholdReached();
+        }
+
         private void Type(string args)
         {
             var inputs = Walk(ActiveRoot).OfType<InputView>().ToList();
@@ -327,9 +391,12 @@ namespace TelnoZa.Device
                 .Where(x => args.StartsWith(x.Key + " ", StringComparison.OrdinalIgnoreCase) || string.Equals(args, x.Key, StringComparison.OrdinalIgnoreCase))
                 .OrderByDescending(x => x.Key.Length)
                 .FirstOrDefault();
+            if (match.Input == null && TypeIntoSlider(args)) return;
             if (match.Input == null) throw new InvalidOperationException("no field with that name or placeholder on the screen");
             var input = match.Input;
             input.Focus();
+            // As a user does, what the field holds is deleted first, then the new text goes in.
+            if (!string.IsNullOrEmpty(input.Text)) input.Text = string.Empty;
             input.Text = args.Length > match.Key.Length ? args.Substring(match.Key.Length + 1) : string.Empty;
             input.Unfocus();
             switch (input)
@@ -343,12 +410,38 @@ namespace TelnoZa.Device
             }
         }
 
+        /// <summary>
+        /// "type &lt;slider&gt; &lt;n&gt; [&lt;n&gt;]": a drawn slider (a touchable SKCanvasView named by x:Name or its type) is dragged to
+        /// the values: its two-way number properties (the thumbs) take them in order, then the finger is lifted.
+        /// </summary>
+        private bool TypeIntoSlider(string args)
+        {
+            var slider = Walk(ActiveRoot).OfType<SkiaSharp.Views.Forms.SKCanvasView>().Where(v => v.EnableTouchEvents)
+                .FirstOrDefault(v => new[] { Name(v), v.GetType().Name }.Any(n => n != null && args.StartsWith(n + " ", StringComparison.OrdinalIgnoreCase)));
+            if (slider == null) return false;
+            var values = args.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(x => double.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToList();
+            var thumbs = slider.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                .Select(f => f.GetValue(null)).OfType<BindableProperty>()
+                .Where(p => p.ReturnType == typeof(double) && p.DefaultBindingMode == BindingMode.TwoWay).ToList();
+            if (values.Count == 0 || values.Count > thumbs.Count) throw new InvalidOperationException($"the slider takes {thumbs.Count} number(s)");
+            for (var i = 0; i < values.Count; i++) slider.SetValue(thumbs[i], values[i]);
+            slider.SendTouch(SkiaSharp.Views.Forms.SKTouchAction.Released, SkiaSharp.SKPoint.Empty);
+            return true;
+        }
+
         private void SelectTab(string title)
         {
-            var tabs = Tabs ?? throw new InvalidOperationException("no tabs on the screen");
-            tabs.CurrentPage = tabs.Children.FirstOrDefault(c => string.Equals(TabName(c), title, StringComparison.OrdinalIgnoreCase))
-                ?? tabs.Children.FirstOrDefault(c => string.Equals(((c as NavigationPage)?.RootPage ?? c).GetType().Name, title, StringComparison.OrdinalIgnoreCase))
-                ?? throw new InvalidOperationException($"no tab \"{title}\"");
+            var all = Tabs.ToList();
+            if (all.Count == 0) throw new InvalidOperationException("no tabs on the screen");
+            foreach (var tabs in all)
+            {
+                var tab = tabs.Children.FirstOrDefault(c => string.Equals(TabName(c), title, StringComparison.OrdinalIgnoreCase))
+                    ?? tabs.Children.FirstOrDefault(c => string.Equals(((c as NavigationPage)?.RootPage ?? c).GetType().Name, title, StringComparison.OrdinalIgnoreCase));
+                if (tab == null) continue;
+                tabs.CurrentPage = tab;
+                return;
+            }
+            throw new InvalidOperationException($"no tab \"{title}\"");
         }
 
         private void Back()

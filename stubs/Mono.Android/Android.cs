@@ -47,8 +47,9 @@ namespace Java.Util
 
         private Locale(string name) => _name = name;
 
-        // The device's language, as Android names it (uk_UA, en_US).
-        public static Locale Default => new Locale((Environment.GetEnvironmentVariable("LANG") ?? "uk_UA").Split('.')[0]);
+        // The device's language, as Android names it (uk_UA, en_US); a console's C or POSIX (no language) counts as none set.
+        public static Locale Default =>
+            new Locale(Environment.GetEnvironmentVariable("LANG")?.Split('.')[0] is string lang && lang.Length > 0 && lang != "C" && lang != "POSIX" ? lang : "uk_UA");
 
         public override string ToString() => _name;
     }

@@ -32,7 +32,7 @@ namespace TelnoZa.Tests
             var root = Path.Combine(Path.GetTempPath(), "telnoza-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("TELNOZA_DATA_DIR", Path.Combine(root, "data"));
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "share"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(root, "share")).FullName);
             return root;
         }
 

@@ -16,7 +16,7 @@ namespace TelnoZa.Extentions
             stream.CopyTo(data);
             data.Position = 0;
 
-            using var bitmap = SKBitmap.Decode(data);
+            using var bitmap = SKBitmap.Decode(data.ToArray());
             data.Position = 0;
             if (bitmap == null || Math.Max(bitmap.Width, bitmap.Height) <= maxSize)
             {

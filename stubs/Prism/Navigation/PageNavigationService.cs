@@ -259,7 +259,9 @@ namespace Prism.Navigation
             }
             if (useModalNavigation != true && !(page is NavigationPage))
             {
-                var navigationPage = current as NavigationPage ?? current.Parent as NavigationPage;
+                // As Prism's HasNavigationPageParent: a tab of a TabbedPage that is a NavigationPage's page pushes onto that NavigationPage.
+                var navigationPage = current as NavigationPage ?? current.Parent as NavigationPage
+                    ?? (current.Parent is MultiPage<Page> ? current.Parent.Parent as NavigationPage : null);
                 if (navigationPage != null)
                 {
                     await navigationPage.PushAsync(page, animated);

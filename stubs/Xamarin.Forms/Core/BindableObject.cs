@@ -304,7 +304,8 @@ namespace Xamarin.Forms
             slot.Value = value;
             property.PropertyChanged?.Invoke(this, old, value);
             OnPropertyChanged(property.PropertyName);
-            if (top?.Binding != null && top.Binding != source) top.Binding.PushToSource(value);
+            // The target's value now, as Xamarin.Forms reads it: a handler of the change may have set it again (MaskedBehavior).
+            if (top?.Binding != null && top.Binding != source) top.Binding.PushToSource(slot.Value);
         }
     }
 

@@ -30,8 +30,8 @@ namespace Xamarin.Forms
     {
         static readonly BindablePropertyKey XPropertyKey = BindableProperty.CreateReadOnly(nameof(X), typeof(double), typeof(VisualElement), 0d);
         static readonly BindablePropertyKey YPropertyKey = BindableProperty.CreateReadOnly(nameof(Y), typeof(double), typeof(VisualElement), 0d);
-        static readonly BindablePropertyKey WidthPropertyKey = BindableProperty.CreateReadOnly(nameof(Width), typeof(double), typeof(VisualElement), -1d);
-        static readonly BindablePropertyKey HeightPropertyKey = BindableProperty.CreateReadOnly(nameof(Height), typeof(double), typeof(VisualElement), -1d);
+        static readonly BindablePropertyKey WidthPropertyKey = BindableProperty.CreateReadOnly(nameof(Width), typeof(double), typeof(VisualElement), 0d);
+        static readonly BindablePropertyKey HeightPropertyKey = BindableProperty.CreateReadOnly(nameof(Height), typeof(double), typeof(VisualElement), 0d);
         static readonly BindablePropertyKey IsFocusedPropertyKey = BindableProperty.CreateReadOnly(nameof(IsFocused), typeof(bool), typeof(VisualElement), false,
             propertyChanged: (b, o, n) => ((VisualElement)b).ChangeVisualState());
         public static readonly BindableProperty XProperty = XPropertyKey.BindableProperty;
@@ -136,7 +136,8 @@ namespace Xamarin.Forms
             SetSize(bounds.Width, bounds.Height);
         }
 
-        void RequestChanged() => SetSize(WidthRequest, HeightRequest);
+        // No layout pass: a view is the size it requested, and nothing where it requested none.
+        void RequestChanged() => SetSize(Math.Max(WidthRequest, 0), Math.Max(HeightRequest, 0));
 
         void SetSize(double width, double height)
         {

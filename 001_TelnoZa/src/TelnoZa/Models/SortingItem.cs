@@ -48,11 +48,16 @@ namespace TelnoZa.Models
         }
     }
 
-    public class TopCategory
+    // A group of SelectCategoryPage's grouped list: the list shows its categories as the group's items.
+    public class TopCategory : IEnumerable<Category>
     {
         public string Name { get; set; }
 
         public List<Category> Categories { get; set; }
+
+        public IEnumerator<Category> GetEnumerator() => (Categories ?? new List<Category>()).GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class LanguageValue

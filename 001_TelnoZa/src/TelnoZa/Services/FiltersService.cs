@@ -105,7 +105,7 @@ namespace TelnoZa.Services
             string filtersQuery;
             if (filters.FirstOrDefault(x => x is PriceFilter) is PriceFilter priceFilter)
             {
-                filtersQuery = $"filter[price][0]={priceFilter.Min}&filter[price][1]={priceFilter.Max}";
+                filtersQuery = $"filter[price][0]={priceFilter.LowerValue}&filter[price][1]={priceFilter.UpperValue}";
             }
             else
             {

@@ -651,7 +651,7 @@ namespace TelnoZa.ViewModels
 
         private async Task<bool> RegisterNewUser()
         {
-            var tcs = new TaskCompletionSource<bool>();
+            var tcs = new TaskCompletionSource<string>();
 
             var parameters = new NavigationParameters
             {
@@ -661,7 +661,7 @@ namespace TelnoZa.ViewModels
 
             await Navigation.NavigateAsync("RegisterNewUserPopup", parameters);
 
-            if (await tcs.Task)
+            if ((Password = await tcs.Task) != null)
             {
                 if (string.IsNullOrWhiteSpace(User.Email) || !Regex.IsMatch(User.Email, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$"))
                 {

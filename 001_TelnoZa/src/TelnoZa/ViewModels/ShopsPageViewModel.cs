@@ -123,7 +123,7 @@ namespace TelnoZa.ViewModels
         async void ExecutePhoneNumberCommand(string phone)
         {
             
-                var call = await PageDialogService.DisplayAlertAsync(LocalizationResource.Support_ConfirmCall, LocalizationResource.Support_Confirmation, LocalizationResource.Support_No, LocalizationResource.Support_Yes);
+                var call = await PageDialogService.DisplayAlertAsync(LocalizationResource.Support_ConfirmCall, LocalizationResource.Support_Confirmation, LocalizationResource.Support_Yes, LocalizationResource.Support_No);
                 if (call)
                 {
                  await Launcher.OpenAsync(new Uri ($"tel://{phone.Replace("(", "").Replace(")", "").Replace(" ","").Replace("-","")}"));

@@ -3,6 +3,7 @@ using FFImageLoading.Forms;
 using Xamarin.Forms;
 using TelnoZa.Models;
 using TelnoZa.Views.Controls;
+using TelnoZa.Localization;
 
 namespace TelnoZa.Views.Pages
 {
@@ -10,12 +11,12 @@ namespace TelnoZa.Views.Pages
     {
         private View CreateCheckOutForm()
         {
-            var backButton = new Button();
+            var backButton = new Button { StyleId = "BackButton" };
             backButton.SetBinding(Button.CommandProperty, "BackCommand");
 
-            var firstNameEntry = CreateUserEntry("User.FirstName", "IsFirstNameFocus");
-            var lastNameEntry = CreateUserEntry("User.LastName", "IsLastNameFocus");
-            var phoneNumberEntry = CreateUserEntry("User.PhoneNumber", "IsPhoneNumberFocus");
+            var firstNameEntry = CreateUserEntry("User.FirstName", "IsFirstNameFocus", LocalizationResource.CheckOut_FirstName);
+            var lastNameEntry = CreateUserEntry("User.LastName", "IsLastNameFocus", LocalizationResource.SignUp_LastName);
+            var phoneNumberEntry = CreateUserEntry("User.PhoneNumber", "IsPhoneNumberFocus", LocalizationResource.CheckOut_PhoneNumber);
 
             var shippingMethodsLayout = new StackLayout();
             shippingMethodsLayout.SetBinding(BindableLayout.ItemsSourceProperty, "ShippingMethods");
@@ -25,8 +26,8 @@ namespace TelnoZa.Views.Pages
             {
                 Children =
                 {
-                    CreateSelectionRow("ChangeNPCityCommand", "City.Name"),
-                    CreateSelectionRow("ChangeNPWarehouseCommand", "Warehouse.Name")
+                    CreateSelectionRow("ChangeNPCityCommand", "City.Name", LocalizationResource.CheckOut_City),
+                    CreateSelectionRow("ChangeNPWarehouseCommand", "Warehouse.Name", LocalizationResource.CheckOut_NPWarehouse)
                 }
             };
             postalSection.SetBinding(IsVisibleProperty, "IsShipNP");
@@ -35,17 +36,17 @@ namespace TelnoZa.Views.Pages
             {
                 Children =
                 {
-                    CreateSelectionRow("ChangeShopCityCommand", "City.Name"),
-                    CreateSelectionRow("ChangeShopWarehouseCommand", "Warehouse.Name")
+                    CreateSelectionRow("ChangeShopCityCommand", "City.Name", LocalizationResource.CheckOut_City),
+                    CreateSelectionRow("ChangeShopWarehouseCommand", "Warehouse.Name", LocalizationResource.CheckOut_ShopWarehouse)
                 }
             };
             shopSection.SetBinding(IsVisibleProperty, "IsShipShop");
 
-            StreetEntry = new CustomEntry();
+            StreetEntry = new CustomEntry { StyleId = nameof(StreetEntry), Placeholder = LocalizationResource.CheckOut_Street };
             StreetEntry.SetBinding(Entry.TextProperty, "Street");
-            HouseEntry = new CustomEntry();
+            HouseEntry = new CustomEntry { StyleId = nameof(HouseEntry), Placeholder = LocalizationResource.CheckOut_House };
             HouseEntry.SetBinding(Entry.TextProperty, "House");
-            ApartmentEntry = new CustomEntry();
+            ApartmentEntry = new CustomEntry { StyleId = nameof(ApartmentEntry), Placeholder = LocalizationResource.CheckOut_Apartment };
             ApartmentEntry.SetBinding(Entry.TextProperty, "Apartment");
 
             StreetGrid = new Grid();
@@ -57,24 +58,24 @@ namespace TelnoZa.Views.Pages
             {
                 Children =
                 {
-                    CreateSelectionRow("ChangeCourierCityCommand", "City.Name"),
+                    CreateSelectionRow("ChangeCourierCityCommand", "City.Name", LocalizationResource.CheckOut_City),
                     StreetGrid
                 }
             };
             courierSection.SetBinding(IsVisibleProperty, "IsShipCourier");
 
             var registerCheckBox = new CheckBox();
-            registerCheckBox.SetBinding(CheckBox.IsCheckedProperty, "IsNewUser");
+            registerCheckBox.SetBinding(CheckBox.IsCheckedProperty, "IsRegisterMe");
             var registerTap = new TapGestureRecognizer();
             registerTap.SetBinding(TapGestureRecognizer.CommandProperty, "RegisterMeCommand");
             var registerRow = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
-                Children = { registerCheckBox }
+                Children = { registerCheckBox, new Label { Text = LocalizationResource.CheckOut_RegisterMe } }
             };
             registerRow.GestureRecognizers.Add(registerTap);
             var registerHint = new Label();
-            registerHint.SetBinding(IsVisibleProperty, "IsNewUser");
+            registerHint.SetBinding(IsVisibleProperty, "IsRegisterMe");
 
             var cashbackTap = new TapGestureRecognizer();
             cashbackTap.SetBinding(TapGestureRecognizer.CommandProperty, "UseCashbackCommand");
@@ -83,12 +84,14 @@ namespace TelnoZa.Views.Pages
             var cashbackRow = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
-                Children = { cashbackCheckBox }
+                Children = { cashbackCheckBox, new Label { Text = LocalizationResource.CheckOut_UseCashback } }
             };
             cashbackRow.GestureRecognizers.Add(cashbackTap);
             cashbackRow.SetBinding(IsEnabledProperty, "UseCashbackEnabled");
 
-            cashbackSlider = new SkiaSlider();
+            cashbackSlider = new SkiaSlider { Minimum = 0 };
+            cashbackSlider.SetBinding(SkiaSlider.MaximumProperty, "Checkout.Cashback.Limit");
+            cashbackSlider.SetBinding(SkiaSlider.ReleaseCommandProperty, "OnCashbackValueSelectedCommand");
             cashbackSlider.SetBinding(IsVisibleProperty, "UseCashback");
             cashbackSlider.SetBinding(IsEnabledProperty, "UseCashbackEnabled");
 
@@ -115,9 +118,9 @@ namespace TelnoZa.Views.Pages
             };
         }
 
-        private CustomEntry CreateUserEntry(string textPath, string focusPath)
+        private CustomEntry CreateUserEntry(string textPath, string focusPath, string placeholder)
         {
-            var entry = new CustomEntry();
+            var entry = new CustomEntry { Placeholder = placeholder };
             entry.Focused += Entry_Focused;
             entry.Unfocused += Entry_Focused;
             entry.SetBinding(Entry.TextProperty, textPath);
@@ -125,10 +128,10 @@ namespace TelnoZa.Views.Pages
             return entry;
         }
 
-        private static View CreateSelectionRow(string commandPath, string textPath)
+        private static View CreateSelectionRow(string commandPath, string textPath, string caption)
         {
             var label = new Label();
-            label.SetBinding(Label.TextProperty, textPath);
+            label.SetBinding(Label.TextProperty, new Binding(textPath) { TargetNullValue = caption, FallbackValue = caption });
             var tap = new TapGestureRecognizer();
             tap.SetBinding(TapGestureRecognizer.CommandProperty, commandPath);
             label.GestureRecognizers.Add(tap);

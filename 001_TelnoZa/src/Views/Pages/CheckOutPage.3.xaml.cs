@@ -1,6 +1,7 @@
 using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
 using TelnoZa.ViewModels;
+using TelnoZa.Localization;
 
 namespace TelnoZa.Views.Pages
 {
@@ -8,7 +9,7 @@ namespace TelnoZa.Views.Pages
     {
         private View CreateCheckoutDetails()
         {
-            var cashbackEntry = new Entry { Keyboard = Keyboard.Numeric };
+            var cashbackEntry = new Entry { Keyboard = Keyboard.Numeric, StyleId = "CashbackEntry" };
             cashbackEntry.SetBinding(Entry.TextProperty, "Checkout.Cashback.Used", BindingMode.TwoWay);
             cashbackEntry.SizeChanged += CashbackEntry_SizeChanged;
             cashbackEntry.TextChanged += CashbackEntry_TextChanged;
@@ -20,17 +21,17 @@ namespace TelnoZa.Views.Pages
             var cashbackLimitLabel = new Label();
             cashbackLimitLabel.SetBinding(Label.TextProperty, "Checkout.Cashback.Limit");
 
-            var cashbackButton = new Button();
+            var cashbackButton = new Button { StyleId = "CashbackButton" };
             cashbackButton.SetBinding(Button.CommandProperty, nameof(CheckOutPageViewModel.OnCashbackValueSelectedCommand));
             cashbackButton.SetBinding(VisualElement.IsEnabledProperty, "Checkout.Cashback.IsValid");
 
-            var promoEntry = new Entry();
+            var promoEntry = new Entry { Placeholder = LocalizationResource.CheckOut_PromoCode };
             promoEntry.SetBinding(Entry.TextProperty, nameof(CheckOutPageViewModel.PromoCode), BindingMode.TwoWay);
 
             var appliedPromoLabel = new Label();
             appliedPromoLabel.SetBinding(Label.TextProperty, nameof(CheckOutPageViewModel.AppliedPromo));
 
-            var applyPromoButton = new Button();
+            var applyPromoButton = new Button { Text = LocalizationResource.CheckOut_Apply };
             applyPromoButton.SetBinding(Button.CommandProperty, nameof(CheckOutPageViewModel.ApplyPromoCommand));
 
             var paymentNameLabel = new Label();
@@ -45,10 +46,10 @@ namespace TelnoZa.Views.Pages
             };
             selectedPaymentLayout.SetBinding(VisualElement.IsVisibleProperty, nameof(CheckOutPageViewModel.IsSelectedPaymentMethod));
 
-            var noPaymentLabel = new Label();
+            var noPaymentLabel = new Label { Text = LocalizationResource.CheckOut_ChoosePaymentMethod };
             noPaymentLabel.SetBinding(VisualElement.IsVisibleProperty, nameof(CheckOutPageViewModel.IsSelectedPaymentMethod), converter: new InvertedBoolConverter());
 
-            var commentEditor = new Editor { AutoSize = EditorAutoSizeOption.TextChanges };
+            var commentEditor = new Editor { AutoSize = EditorAutoSizeOption.TextChanges, Placeholder = LocalizationResource.CheckOut_Comment };
             commentEditor.SetBinding(Editor.TextProperty, nameof(CheckOutPageViewModel.Comment), BindingMode.TwoWay);
             commentEditor.SetBinding(VisualElement.IsFocusedProperty, nameof(CheckOutPageViewModel.IsCommentFocus), BindingMode.OneWayToSource);
 

@@ -79,7 +79,7 @@ namespace TelnoZa.ViewModels
             
             IsBusy = true;
             _timer.Change(Timeout.Infinite, Timeout.Infinite);
-            await NavigateAsync(_navigateUri, _parameters);
+            await NavigateAsync("/" + _navigateUri, _parameters);
             IsBusy = false;
         }
     }

@@ -17,7 +17,7 @@ namespace TelnoZa.ViewModels
         private ICommand _confirmCommand;
 
         [AutoInitialize("tcs", true)]
-        public TaskCompletionSource<bool> TCS { get; private set; }
+        public TaskCompletionSource<string> TCS { get; private set; }
 
         [AutoInitialize("user", true)]
         public User User
@@ -26,6 +26,8 @@ namespace TelnoZa.ViewModels
             private set => SetProperty(ref _user, value);
         }
         
+        public string Password { get; set; }
+
         public ICommand ConfirmCommand => _confirmCommand ?? (_confirmCommand = new Command(Confirm));
 
         public RegisterNewUserPageViewModel(ILogService logService, INavigationService navigationService, IProfileService profileService, IPageDialogService pageDialogService)
@@ -57,7 +59,7 @@ namespace TelnoZa.ViewModels
 
         private async void Confirm()
         {
-            TCS?.TrySetResult(true);
+            TCS?.TrySetResult(Password ?? string.Empty);
             
             await BackAsync();
         }

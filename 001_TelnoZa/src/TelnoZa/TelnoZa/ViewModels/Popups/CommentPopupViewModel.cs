@@ -63,6 +63,7 @@ namespace TelnoZa.ViewModels
         {
 			_productId = parameters.GetParam("product_id", "");
             _parentId = parameters.GetParam("_paretn_id_", "");
+            RaisePropertyChanged(nameof(CanAddImage));
             base.Initialize(parameters);
         }
 
