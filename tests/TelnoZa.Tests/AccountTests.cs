@@ -2,9 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
-using Prism;
-using Prism.Navigation;
 using TelnoZa.Device;
 using TelnoZa.Models;
 using TelnoZa.Views.Behaviors;
@@ -103,23 +100,37 @@ namespace TelnoZa.Tests
             Assert.Equal(masked, entry.Text);
         }
 
-        [Fact]
-        public void The_checkout_registration_popup_hands_its_e_mail_and_password_back()
+        [Theory]
+        [InlineData("ivan@mail", "!! Помилка: Введіть коректну адресу електронної пошти", false)]
+        [InlineData("new", "-- popup PaymentMethodsPopUp --", true)]
+        public void At_checkout_a_guest_registers_with_the_e_mail_and_password_typed_in_the_popup(string email, string expected, bool registered)
         {
+            email = email == "new" ? BackEnd.NewEmail() : email;
             using var phone = StartTests.StartPhone();
             phone.Do("back");
-            var user = new User();
-            var tcs = new TaskCompletionSource<string>();
-            phone.Main.Invoke(() => ((INavigationService)PrismApplicationBase.Current.Container.Resolve(typeof(INavigationService)))
-                .NavigateAsync("RegisterNewUserPopup", new NavigationParameters { { "user", user }, { "tcs", tcs } }));
+            phone.Do("link https://store.example/p1021-leather-tote-bag");
+            phone.Do("tap Купити");
+            phone.Do("answer Додати до кошика");
+            phone.Do("tap Перейти до кошика");
+            phone.Do("tap Оформити замовлення");
+            phone.Do("tap Продовжити як гість");
+            phone.Do("type Ім'я Іван");
+            phone.Do("type Прізвище Франко");
+            phone.Do("type Номер телефону 380671112233");
+            phone.Do("tap Місто");
+            phone.Do("select 3");
+            phone.Do("tap Відділення Нової Пошти");
+            phone.Do("select 1");
+            phone.Do("tap Зареєструвати мене");
 
-            phone.Do("type Електронна пошта ivan@example.com");
+            var popup = phone.Do("tap Оплатити");
+            phone.Do("type Електронна пошта " + email);
             phone.Do("type Пароль " + Password);
             var screen = phone.Do("tap Надіслати");
 
-            Assert.DoesNotContain("RegisterNewUserPopup", screen);
-            Assert.Equal(Password, tcs.Task.Result);
-            Assert.Equal("ivan@example.com", user.Email);
+            Assert.Contains("-- popup RegisterNewUserPopup --", popup);
+            Assert.Contains(expected, screen);
+            Assert.Equal(registered, new AppServices().Auth.SignIn(email, Password).GetAwaiter().GetResult().Succeed);
         }
 
         [Fact]
@@ -216,7 +227,7 @@ namespace TelnoZa.Tests
             phone.Do("type +380 (XX) XXX-XX-XX " + number);
             var screen = phone.Do("tap Надіслати");
 
-            Assert.Contains("1. +380441234567", support);
+            Assert.Contains("1. 380441234567", support);
             Assert.Contains("Пн–Нд з 9:00 до 21:00", support);
             Assert.Contains("> Launcher: https://www.t.me/sampleshop", telegram);
             Assert.Contains(expected, screen);
@@ -240,7 +251,7 @@ namespace TelnoZa.Tests
             phone.Do(("type Пошук за містом " + search).TrimEnd());
             var list = WaitFor(phone, found);
             var details = phone.Do("select 1");
-            var asked = phone.Do($"tap {details.Split('\n').First(x => x.StartsWith("1. +380"))[3..]}");
+            var asked = phone.Do($"tap {details.Split('\n').First(x => x.StartsWith("1. 380"))[3..]}");
             var declined = phone.Do("answer Ні");
 
             Assert.Contains("<pin ТЦ «Ринок»: Львів, пл. Ринок, 8>", pins);

@@ -29,7 +29,7 @@ namespace TelnoZa.Views.Pages
             promoEntry.SetBinding(Entry.TextProperty, nameof(CheckOutPageViewModel.PromoCode), BindingMode.TwoWay);
 
             var appliedPromoLabel = new Label();
-            appliedPromoLabel.SetBinding(Label.TextProperty, nameof(CheckOutPageViewModel.AppliedPromo));
+            appliedPromoLabel.SetBinding(Label.TextProperty, "AppliedPromo.PromoCode");
 
             var applyPromoButton = new Button { Text = LocalizationResource.CheckOut_Apply };
             applyPromoButton.SetBinding(Button.CommandProperty, nameof(CheckOutPageViewModel.ApplyPromoCommand));

@@ -7,7 +7,7 @@ namespace TelnoZa.Views.Pages
     {
         private void InitializeComponent()
         {
-            var supportButton = new Button();
+            var supportButton = new Button { StyleId = "SupportButton" };
             supportButton.SetBinding(Button.CommandProperty, "GoSupportCommand");
 
             var numberLabel = new Label();
@@ -35,7 +35,7 @@ namespace TelnoZa.Views.Pages
             var registeredLayout = new StackLayout();
             registeredLayout.SetBinding(VisualElement.IsVisibleProperty, "IsRegisteredUser");
 
-            var ordersButton = new Button();
+            var ordersButton = new Button { StyleId = "OrdersButton" };
             ordersButton.SetBinding(Button.CommandProperty, "GoToOrdersCommand");
             ordersButton.SetBinding(VisualElement.IsVisibleProperty, "IsRegisteredUser");
             registeredLayout.Children.Add(ordersButton);
