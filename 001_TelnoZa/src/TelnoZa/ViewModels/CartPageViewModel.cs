@@ -36,8 +36,10 @@ namespace TelnoZa.ViewModels
         public List<CartItem> CartItems
         {
             get => _cartItems;
-            private set => SetProperty(ref _cartItems, value);
+            private set => SetProperty(ref _cartItems, value, () => RaisePropertyChanged(nameof(IsEnough)));
         }
+
+        public bool IsEnough => CartItems?.All(x => x.IsEnough) != false;
 
         public bool IsRefreshing
         {
