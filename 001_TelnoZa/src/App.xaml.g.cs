@@ -4,75 +4,55 @@ namespace TelnoZa
 {
     public partial class App
     {
-        private sealed class bf
+        /// <summary>What each template loader is handed: the app and the template's parents.</summary>
+        private abstract class TemplateLoader
         {
             internal App root;
             internal object[] parentValues;
+        }
 
+        private sealed class bf : TemplateLoader
+        {
             internal object LoadDataTemplate() => CreateProductTemplate().CreateContent();
         }
 
-        private sealed class bg
+        private sealed class bg : TemplateLoader
         {
-            internal App root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => CreateDiscountedProductTemplate().CreateContent();
         }
 
-        private sealed class bh
+        private sealed class bh : TemplateLoader
         {
-            internal App root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => CreateRecommendationTemplate().CreateContent();
         }
 
-        private sealed class bi
+        private sealed class bi : TemplateLoader
         {
-            internal App root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => CreateRecommendationProductTemplate().CreateContent();
         }
 
-        private sealed class bj
+        private sealed class bj : TemplateLoader
         {
-            internal App root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => CreateWishlistItemTemplate().CreateContent();
         }
 
-        private sealed class bk
+        private sealed class bk : TemplateLoader
         {
-            internal App root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => CreateSaleWishlistItemTemplate().CreateContent();
         }
 
-        private sealed class bl
+        private sealed class bl : TemplateLoader
         {
-            internal App root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => SaleCartItemTemplate.BindCartItemCommands(new Views.CartItemView());
         }
 
-        private sealed class bm
+        private sealed class bm : TemplateLoader
         {
-            internal App root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => SaleCartItemTemplate.BindCartItemCommands(new CartItemNotEnoughView());
         }
 
-        private sealed class bo
+        private sealed class bo : TemplateLoader
         {
-            internal App root;
-            internal object[] parentValues;
-
             internal object LoadDataTemplate() => SaleCartItemTemplate.BindCartItemCommands(new SaleCartItemNotEnoughView());
         }
     }
