@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -55,6 +56,7 @@ namespace TelnoZa.Device
             phone.Main.Invoke(() =>
             {
                 phone._activity = (Android.App.Activity)Activator.CreateInstance(launcher);
+                phone._activity.Intent = new Android.Content.Intent(Android.Content.Intent.ActionMain).AddCategory(Android.Content.Intent.CategoryLauncher);
                 phone._activity.PerformCreate(null);
             });
             phone.WaitIdle();
@@ -121,7 +123,7 @@ namespace TelnoZa.Device
                         Push(rest);
                         break;
                     case "link":
-                        Main.Invoke(() => Application.Current.SendOnAppLinkRequestReceived(new Uri(rest)));
+                        Link(rest);
                         break;
                     case "network":
                         SetNetwork(rest);
@@ -185,13 +187,67 @@ namespace TelnoZa.Device
             return pick.Result.Task;
         }
 
+        // The message arrives while the app runs; then it is tapped, and its notification brings the activity back with an
+        // intent that carries the message's data.
         private void Push(string json)
         {
             var data = JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
-            var push = Plugin.FirebasePushNotification.CrossFirebasePushNotification.Device;
-            Main.Invoke(() => push.SendNotificationReceived(data));
+            Main.Invoke(() => Plugin.FirebasePushNotification.CrossFirebasePushNotification.Device.SendNotificationReceived(data));
             WaitIdle();
-            Main.Invoke(() => push.SendNotificationOpened(data));
+            var intent = new Android.Content.Intent(Android.App.Application.Context, _activity.GetType());
+            foreach (var pair in data) intent.Extras[pair.Key] = pair.Value;
+            Main.Invoke(() => _activity.PerformNewIntent(intent));
+        }
+
+        // A link opened in another app (a browser, a message): it is a view intent, which the app's activity gets only when
+        // one of its intent filters takes the address; otherwise the browser keeps it.
+        private void Link(string url)
+        {
+            var intent = new Android.Content.Intent(Android.Content.Intent.ActionView).SetData(Android.Net.Uri.Parse(url))
+                .AddCategory(Android.Content.Intent.CategoryDefault).AddCategory(Android.Content.Intent.CategoryBrowsable);
+            if (IntentFilters().Any(f => f.Takes(intent))) Main.Invoke(() => _activity.PerformNewIntent(intent));
+            else Report("no app opens " + url);
+        }
+
+        // The app's AndroidManifest.xml, which the Android head carries.
+        private static XDocument Manifest(Assembly head)
+        {
+            using var stream = head.GetManifestResourceStream("AndroidManifest.xml");
+            return stream == null ? null : XDocument.Load(stream);
+        }
+
+        private sealed class IntentFilter
+        {
+            public IEnumerable<string> Actions, Categories, Schemes, Hosts;
+
+            public bool Takes(Android.Content.Intent intent) =>
+                Actions.Contains(intent.Action) && intent.Categories.All(Categories.Contains) &&
+                (!Schemes.Any() || Schemes.Contains(intent.Data?.Scheme)) && (!Hosts.Any() || Hosts.Contains(intent.Data?.Host, StringComparer.OrdinalIgnoreCase));
+        }
+
+        // The main activity's intent filters: those of its attributes and those the app's AndroidManifest.xml gives it.
+        private IEnumerable<IntentFilter> IntentFilters()
+        {
+            var type = _activity.GetType();
+            foreach (var filter in type.GetCustomAttributes<Android.App.IntentFilterAttribute>())
+            {
+                yield return new IntentFilter
+                {
+                    Actions = filter.Actions, Categories = filter.Categories ?? new string[0],
+                    Schemes = new[] { filter.DataScheme }.Where(x => x != null), Hosts = new[] { filter.DataHost }.Where(x => x != null)
+                };
+            }
+            XNamespace android = "http://schemas.android.com/apk/res/android";
+            var activities = Manifest(type.Assembly)?.Descendants("activity").Where(a => ((string)a.Attribute(android + "name"))?.Split('.').Last() == type.Name);
+            foreach (var filter in activities?.Elements("intent-filter") ?? Enumerable.Empty<XElement>())
+            {
+                IEnumerable<string> Names(string element, string attribute) =>
+                    filter.Elements(element).Select(e => (string)e.Attribute(android + attribute)).Where(x => x != null).ToList();
+                yield return new IntentFilter
+                {
+                    Actions = Names("action", "name"), Categories = Names("category", "name"), Schemes = Names("data", "scheme"), Hosts = Names("data", "host")
+                };
+            }
         }
 
         private bool _networkOn = true;

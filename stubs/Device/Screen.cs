@@ -412,7 +412,9 @@ namespace TelnoZa.Device
 
         /// <summary>
         /// "type &lt;slider&gt; &lt;n&gt; [&lt;n&gt;]": a drawn slider (a touchable SKCanvasView named by x:Name or its type) is dragged to
-        /// the values: its two-way number properties (the thumbs) take them in order, then the finger is lifted.
+        /// the values, its thumbs (its two-way number properties) in order: the finger presses on the thumb, moves to the place
+        /// of the value and is lifted. The track runs between the slider's limits (its other number properties, the least
+        /// first), from half the slider's height to half of it before its end; what the values become is the slider's doing.
         /// </summary>
         private bool TypeIntoSlider(string args)
         {
@@ -420,12 +422,24 @@ namespace TelnoZa.Device
                 .FirstOrDefault(v => new[] { Name(v), v.GetType().Name }.Any(n => n != null && args.StartsWith(n + " ", StringComparison.OrdinalIgnoreCase)));
             if (slider == null) return false;
             var values = args.Split(' ', StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(x => double.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToList();
-            var thumbs = slider.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
-                .Select(f => f.GetValue(null)).OfType<BindableProperty>()
-                .Where(p => p.ReturnType == typeof(double) && p.DefaultBindingMode == BindingMode.TwoWay).ToList();
+            var numbers = slider.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                .Select(f => f.GetValue(null)).OfType<BindableProperty>().Where(p => p.ReturnType == typeof(double)).ToList();
+            var thumbs = numbers.Where(p => p.DefaultBindingMode == BindingMode.TwoWay).ToList();
+            var limits = numbers.Except(thumbs).Select(p => (double)slider.GetValue(p)).ToList();
             if (values.Count == 0 || values.Count > thumbs.Count) throw new InvalidOperationException($"the slider takes {thumbs.Count} number(s)");
-            for (var i = 0; i < values.Count; i++) slider.SetValue(thumbs[i], values[i]);
-            slider.SendTouch(SkiaSharp.Views.Forms.SKTouchAction.Released, SkiaSharp.SKPoint.Empty);
+            var size = slider.CanvasSize;
+            if (size.IsEmpty) throw new InvalidOperationException("the slider is not drawn yet");
+            float Place(double value) =>
+                size.Height / 2 + (float)(limits[1] > limits[0] ? (value - limits[0]) / (limits[1] - limits[0]) : 0) * (size.Width - size.Height);
+            var renderer = CanvasRenderer.For(slider);
+            for (var i = 0; i < values.Count; i++)
+            {
+                var from = Place((double)slider.GetValue(thumbs[i]));
+                var to = Place(values[i]);
+                renderer.Touch(Android.Views.MotionEventActions.Down, from, size.Height / 2);
+                renderer.Touch(Android.Views.MotionEventActions.Move, to, size.Height / 2);
+                renderer.Touch(Android.Views.MotionEventActions.Up, to, size.Height / 2);
+            }
             return true;
         }
 

@@ -106,6 +106,10 @@ namespace Android.Net
 
         private Uri(string text) => _text = text;
 
+        public string Scheme => System.Uri.TryCreate(_text, UriKind.Absolute, out var uri) ? uri.Scheme : null;
+
+        public string Host => System.Uri.TryCreate(_text, UriKind.Absolute, out var uri) ? uri.Host : null;
+
         public static Uri Parse(string uriString) => new Uri(uriString);
 
         public static Uri FromParts(string scheme, string ssp, string fragment) =>
@@ -120,6 +124,12 @@ namespace Android.Content.PM
     public class ApplicationInfo : Java.Lang.Object
     {
         public int Uid { get; set; } = 10001;
+    }
+
+    public enum LaunchMode
+    {
+        Multiple = 0,
+        SingleTop = 1
     }
 }
 
@@ -150,11 +160,24 @@ namespace Android.Content
 
     public class Intent : Java.Lang.Object
     {
+        public const string ActionMain = "android.intent.action.MAIN";
+        public const string ActionView = "android.intent.action.VIEW";
+        public const string CategoryDefault = "android.intent.category.DEFAULT";
+        public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
+        public const string CategoryLauncher = "android.intent.category.LAUNCHER";
+
         public Intent(string action) => Action = action;
+
+        // An intent for one activity of the app (as a notification's is).
+        public Intent(Context packageContext, Type type) => Component = type.FullName;
 
         public string Action { get; private set; }
 
+        public string Component { get; }
+
         public Android.Net.Uri Data { get; private set; }
+
+        public string DataString => Data?.ToString();
 
         public ActivityFlags Flags { get; private set; }
 
@@ -234,7 +257,15 @@ namespace Android.App
 
     public class Activity : Android.Content.Context
     {
+        // The intent that started the activity.
+        public Android.Content.Intent Intent { get; set; }
+
         protected virtual void OnCreate(Android.OS.Bundle savedInstanceState)
+        {
+        }
+
+        // A new intent for the running activity (a single-top one is not started again).
+        protected virtual void OnNewIntent(Android.Content.Intent intent)
         {
         }
 
@@ -242,8 +273,10 @@ namespace Android.App
         {
         }
 
-        // How the device runs the activity's start.
+        // How the device runs the activity's start, and hands it a new intent.
         public void PerformCreate(Android.OS.Bundle savedInstanceState) => OnCreate(savedInstanceState);
+
+        public void PerformNewIntent(Android.Content.Intent intent) => OnNewIntent(intent);
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -253,5 +286,18 @@ namespace Android.App
         public string Icon { get; set; }
         public string Theme { get; set; }
         public bool MainLauncher { get; set; }
+        public Android.Content.PM.LaunchMode LaunchMode { get; set; }
+    }
+
+    // The intents an activity takes: it is started for one whose action, categories and data the filter names.
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions) => Actions = actions;
+
+        public string[] Actions { get; }
+        public string[] Categories { get; set; }
+        public string DataScheme { get; set; }
+        public string DataHost { get; set; }
     }
 }

@@ -51,11 +51,26 @@ namespace Xamarin.Forms.Platform.Android
     {
         public Application Application { get; private set; }
 
-        // Keeps the app and sends it OnStart once the activity's start has run, on the main thread.
+        // Keeps the app and sends it OnStart once the activity's start has run, on the main thread; a link the activity
+        // was started for goes to the app.
         protected void LoadApplication(Application application)
         {
             Application = application ?? throw new ArgumentNullException(nameof(application));
             new global::Android.OS.Handler(global::Android.OS.Looper.MainLooper).Post(application.SendStart);
+            SendAppLink(Intent);
+        }
+
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            SendAppLink(intent);
+        }
+
+        // A view intent's address is a link the app is opened by.
+        private void SendAppLink(Intent intent)
+        {
+            if (intent?.Action == Intent.ActionView && intent.Data != null)
+                Application?.SendOnAppLinkRequestReceived(new Uri(intent.DataString));
         }
 
         // The top page (a modal one first) gets the back button; unhandled, the app would go to the background.
@@ -89,7 +104,7 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public abstract class ViewRenderer<TView, TNativeView> : global::Android.Views.ViewGroup
+    public abstract class ViewRenderer<TView, TNativeView> : global::Android.Views.ViewGroup, IEffectControlProvider
         where TView : View where TNativeView : global::Android.Views.View
     {
         protected ViewRenderer(Context context) : base(context)
@@ -107,6 +122,17 @@ namespace Xamarin.Forms.Platform.Android
             Element = element;
             if (element != null) element.PropertyChanged += OnElementPropertyChanged;
             OnElementChanged(new ElementChangedEventArgs<TView>(old, element));
+            if (element != null) element.EffectControlProvider = this;
+        }
+
+        // The element's platform effects act on this renderer and its native control.
+        void IEffectControlProvider.RegisterEffect(Effect effect)
+        {
+            if (effect is PlatformEffect platformEffect)
+            {
+                platformEffect.Container = this;
+                platformEffect.Control = Control;
+            }
         }
 
         protected void SetNativeControl(TNativeView control)

@@ -81,6 +81,9 @@ namespace Android.Views
 
         public float GetY() => _pointers.Count > 0 ? _pointers[0].Y : 0;
 
+        // The pointers are numbered in the order they touched.
+        public int GetPointerId(int pointerIndex) => pointerIndex;
+
         public void GetPointerCoords(int pointerIndex, PointerCoords outPointerCoords)
         {
             outPointerCoords.X = _pointers[pointerIndex].X;
@@ -108,11 +111,36 @@ namespace Android.Views
 
         public Android.Graphics.Drawables.Drawable Background { get; set; }
 
+        public ViewGroup Parent { get; internal set; }
+
         public void SetBackgroundColor(Android.Graphics.Color color) => Background = new Android.Graphics.Drawables.GradientDrawable();
+
+        public event EventHandler<TouchEventArgs> Touch;
+
+        // A touch on the view (the device's finger): its listeners get it; returns whether one handled it.
+        public bool DispatchTouchEvent(MotionEvent e)
+        {
+            var args = new TouchEventArgs(false, e);
+            Touch?.Invoke(this, args);
+            return args.Handled;
+        }
 
         public interface IOnTouchListener
         {
             bool OnTouch(View v, MotionEvent e);
+        }
+
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e)
+            {
+                Handled = handled;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+
+            public MotionEvent Event { get; }
         }
     }
 
@@ -128,12 +156,22 @@ namespace Android.Views
 
         public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
 
-        public void AddView(View child) => _children.Add(child);
+        public void AddView(View child)
+        {
+            child.Parent = this;
+            _children.Add(child);
+        }
 
         public void AddView(View child, int index, LayoutParams layoutParams)
         {
             child.LayoutParameters = layoutParams;
+            child.Parent = this;
             _children.Insert(Math.Min(Math.Max(index, 0), _children.Count), child);
+        }
+
+        // Nothing here takes a touch away from the view that was pressed (no scrolling is drawn), so there is nothing to stop.
+        public void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
+        {
         }
 
         public class LayoutParams : Java.Lang.Object

@@ -1,4 +1,5 @@
-// Stand-in for Plugin.FirebasePushNotification: the push service, whose token and messages the device supplies (Send* methods).
+// Stand-in for Plugin.FirebasePushNotification: the push service, whose token and messages the device supplies (Send* methods)
+// once the app's start has initialized it; a tapped message reaches the app as the intent its activity hands to ProcessIntent.
 using System;
 using System.Collections.Generic;
 
@@ -71,28 +72,44 @@ namespace Plugin.FirebasePushNotification
         public void RegisterForPushNotifications() => IsRegistered = true;
         public void UnregisterForPushNotifications() { IsRegistered = false; Token = null; }
 
+        public bool IsInitialized { get; private set; }
+
+        // Android: the app's start initializes the plugin, before which no token or message reaches the app.
+        public static void Initialize(Android.Content.Context context, bool resetToken) => CrossFirebasePushNotification.Device.IsInitialized = true;
+
+        // Android: the activity hands over the intent it was started or brought back with; a tapped message's intent
+        // carries the message's data as extras, and opens it.
+        public static void ProcessIntent(Android.App.Activity activity, Android.Content.Intent intent)
+        {
+            var manager = CrossFirebasePushNotification.Device;
+            if (intent is null || intent.Extras.Count == 0 || !manager.IsInitialized) return;
+            var data = new Dictionary<string, object>(intent.Extras);
+            manager.OnNotificationOpened?.Invoke(manager, new FirebasePushNotificationResponseEventArgs(data));
+        }
+
         // Device hooks.
-        // A new phone: no handler, token or topic yet.
+        // A new phone: no handler, token or topic yet, and the plugin not initialized.
         public void Reset()
         {
             OnTokenRefresh = null;
             OnNotificationReceived = null;
             OnNotificationOpened = null;
             Token = null;
+            IsInitialized = false;
             lock (_topics) _topics.Clear();
         }
 
         public void SendTokenRefresh(string token)
         {
+            if (!IsInitialized) return;
             Token = token;
             OnTokenRefresh?.Invoke(this, new FirebasePushNotificationTokenEventArgs(token));
         }
 
-        public void SendNotificationReceived(IDictionary<string, object> data) =>
-            OnNotificationReceived?.Invoke(this, new FirebasePushNotificationDataEventArgs(data));
-
-        public void SendNotificationOpened(IDictionary<string, object> data, string identifier = "", NotificationCategoryType type = NotificationCategoryType.Default) =>
-            OnNotificationOpened?.Invoke(this, new FirebasePushNotificationResponseEventArgs(data, identifier, type));
+        public void SendNotificationReceived(IDictionary<string, object> data)
+        {
+            if (IsInitialized) OnNotificationReceived?.Invoke(this, new FirebasePushNotificationDataEventArgs(data));
+        }
     }
 
     public static class CrossFirebasePushNotification

@@ -99,7 +99,8 @@ public static class ProductEndpoints
                 case "price":
                     var lo = ShopState.ParseDecimal(f.Value[0]) ?? 0;
                     var hi = f.Value.Count > 1 ? ShopState.ParseDecimal(f.Value[1]) ?? decimal.MaxValue : decimal.MaxValue;
-                    items = items.Where(p => p.Price >= Math.Floor(lo) && p.Price <= Math.Ceiling(hi));
+                    // Whole hryvnias, as the app shows the range its slider gives.
+                    items = items.Where(p => p.Price >= Math.Round(lo) && p.Price <= Math.Round(hi));
                     break;
                 case "color":
                     items = items.Where(p => values.Contains(p.Color ?? string.Empty));

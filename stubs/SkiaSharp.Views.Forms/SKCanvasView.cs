@@ -1,4 +1,4 @@
-// Stand-in for SkiaSharp.Views.Forms: SKCanvasView paints into a real SkiaSharp surface; the device touches it through SendTouch.
+// Stand-in for SkiaSharp.Views.Forms: SKCanvasView paints into a real SkiaSharp surface; the device's renderer touches it through SendTouch.
 using System;
 using System.Runtime.CompilerServices;
 using Xamarin.Essentials;
@@ -87,7 +87,8 @@ namespace SkiaSharp.Views.Forms
 
         protected virtual void OnTouch(SKTouchEventArgs e) => Touch?.Invoke(this, e);
 
-        // The device's touch, at a point of the canvas in pixels (see CanvasSize); returns Handled. Ignored unless EnableTouchEvents.
+        // A touch from the view's native renderer (the device's), at a point of the canvas in pixels (see CanvasSize); returns
+        // Handled. Ignored unless EnableTouchEvents.
         public bool SendTouch(SKTouchAction action, SKPoint location, long id = 1)
         {
             if (!EnableTouchEvents || !IsEnabled) return false;

@@ -74,6 +74,25 @@ namespace TelnoZa.Tests
         }
 
         [Fact]
+        public void Dragging_the_price_slider_lists_the_products_of_that_range_held_at_the_slider_end()
+        {
+            using var phone = StartTests.StartPhone();
+            WaitFor(phone, "-- popup MainPopup --");
+            phone.Do("back");
+            phone.Do("tab SearchPage");
+            phone.Do("select 1");
+            phone.Do("select 1");
+            phone.Do("tap Фільтр");
+
+            var screen = phone.Do("type RangeSlider 1300 99999");
+            Assert.Matches(@"Від\s+1300\s+До\s+1899", screen);
+            screen = phone.Do("tap Показати товари");
+            Assert.Contains("Лляна сукня-сорочка", screen);
+            Assert.Contains("Сукня міді з поясом", screen);
+            Assert.DoesNotContain("Сукня максі в квітковий принт", screen);
+        }
+
+        [Fact]
         public void The_home_tabs_page_their_lists_share_their_links_and_the_banner_opens_its_label()
         {
             using var phone = StartTests.StartPhone();

@@ -58,8 +58,23 @@ namespace TelnoZa.Tests
             Assert.Contains(expected, screen);
         }
 
+        [Fact]
+        public void The_activity_gets_the_links_its_intent_filter_takes_and_no_other()
+        {
+            using var phone = StartTests.StartPhone();
+            phone.Do("back");
+
+            var opened = phone.Do("link https://store.example/p1001-belted-midi-dress");
+            phone.Do("back");
+            var other = phone.Do("link https://other.example/x");
+
+            Assert.Contains("== ProductPage ==", opened);
+            Assert.Contains("Сукня міді з поясом", opened);
+            Assert.Contains("> no app opens https://other.example/x", other);
+            Assert.DoesNotContain("ProductPage", other);
+        }
+
         [Theory]
-        [InlineData("https://shop.other.example/p1001")]
         [InlineData("https://store.example/p1001/")]
         [InlineData("https://store.example/about")]
         public void A_link_the_app_does_not_accept_does_nothing(string link)

@@ -1,5 +1,8 @@
 using Android.App;
+using Android.Content;
+using Android.Content.PM;
 using Android.OS;
+using Plugin.FirebasePushNotification;
 using Prism;
 using Prism.Ioc;
 using TelnoZa.Contracts;
@@ -7,7 +10,8 @@ using TelnoZa.Droid.Implementations;
 
 namespace TelnoZa.Droid
 {
-    [Activity(Label = "TelnoZa", Icon = "@mipmap/icon", Theme = "@style/MainTheme", MainLauncher = true)]
+    [Activity(Label = "TelnoZa", Icon = "@mipmap/icon", Theme = "@style/MainTheme", MainLauncher = true, LaunchMode = LaunchMode.SingleTop)]
+    [IntentFilter(new[] { Intent.ActionView }, Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable }, DataScheme = "https", DataHost = "store.example")]
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {
         /// <summary>
@@ -24,9 +28,17 @@ namespace TelnoZa.Droid
             StatusBarHeight = (int)(24 * density);
             SoftKeysHeight = (int)(48 * density);
 
+            FirebasePushNotificationManager.Initialize(this, false);
             Rg.Plugins.Popup.Popup.Init(this);
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
             LoadApplication(new App(new AndroidInitializer()));
+            FirebasePushNotificationManager.ProcessIntent(this, Intent);
+        }
+
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            FirebasePushNotificationManager.ProcessIntent(this, intent);
         }
 
         public override void OnBackPressed()

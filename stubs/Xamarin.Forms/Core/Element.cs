@@ -18,6 +18,12 @@ namespace Xamarin.Forms
         Element Parent { get; set; }
     }
 
+    // The platform's renderer of an element: it hands its native views to the element's platform effects.
+    public interface IEffectControlProvider
+    {
+        void RegisterEffect(Effect effect);
+    }
+
     public interface IResourcesProvider
     {
         bool IsResourcesCreated { get; }
@@ -85,6 +91,25 @@ namespace Xamarin.Forms
                     foreach (Effect x in e.NewItems ?? new Effect[0]) x.Attach(this);
                 };
                 return _effects;
+            }
+        }
+
+        IEffectControlProvider _effectControlProvider;
+
+        // Set by the renderer the platform makes for the element: each routing effect's platform effect (exported by the
+        // platform's assembly under its resolve id) gets the renderer's native views, then is attached.
+        public IEffectControlProvider EffectControlProvider
+        {
+            get => _effectControlProvider;
+            set
+            {
+                _effectControlProvider = value;
+                foreach (var effect in Effects.OfType<RoutingEffect>().ToList())
+                {
+                    var platformEffect = Effect.Resolve(effect.ResolveId);
+                    value?.RegisterEffect(platformEffect);
+                    platformEffect.Attach(this);
+                }
             }
         }
 

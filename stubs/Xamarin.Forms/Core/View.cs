@@ -243,7 +243,18 @@ namespace Xamarin.Forms
         public bool IsAttached { get; private set; }
         public string ResolveId { get; internal set; }
 
-        public static Effect Resolve(string name) => new NullEffect { ResolveId = name };
+        // The effect a loaded assembly exports under the name ("group.id"), else one that does nothing.
+        public static Effect Resolve(string name)
+        {
+            var type = AppDomain.CurrentDomain.GetAssemblies()
+                .Select(a => (Group: a.GetCustomAttributes(typeof(ResolutionGroupNameAttribute), false).Cast<ResolutionGroupNameAttribute>().FirstOrDefault()?.ShortName,
+                    Exports: a.GetCustomAttributes(typeof(ExportEffectAttribute), false).Cast<ExportEffectAttribute>()))
+                .SelectMany(a => a.Exports.Where(x => $"{a.Group}.{x.Id}" == name))
+                .FirstOrDefault()?.EffectType;
+            var effect = type == null ? new NullEffect() : (Effect)Activator.CreateInstance(type);
+            effect.ResolveId = name;
+            return effect;
+        }
 
         protected abstract void OnAttached();
         protected abstract void OnDetached();
