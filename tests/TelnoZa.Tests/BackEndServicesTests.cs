@@ -1,6 +1,8 @@
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using TelnoZa.Models;
 using TelnoZa.Services;
 using Xunit;
@@ -37,6 +39,20 @@ namespace TelnoZa.Tests
 
             Assert.Equal(email, user.Email);
             Assert.NotNull(api.Client.DefaultRequestHeaders.Authorization);
+        }
+
+        [Fact]
+        public async Task A_token_no_longer_valid_signs_in_again_and_the_call_is_repeated_with_the_new_token()
+        {
+            var email = BackEnd.NewEmail();
+            var app = await SignedUpAsync(email);
+
+            // The back end restarted with a new signing key: the token the app holds is refused.
+            var stale = new ShopApi.Jwt(new byte[32]).Create(new JObject { ["type"] = "user", ["id"] = app.Profile.UserId });
+            app.Api.Client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", stale);
+            var user = await app.Profile.GetCurrentUserAsync();
+
+            Assert.Equal(email, user.Email);
         }
 
         [Fact]

@@ -138,6 +138,7 @@ namespace TelnoZa.Services
                     var succeedRefresh = await RefreshTokenAsync(cancellationToken);
                     if (succeedRefresh)
                     {
+                        headers["Authorization"] = GetHydraHeaders()["Authorization"];
                         return await SendAsync(url, type, keys, headers, refreshIfBadGatewayTries, afterRefresh: true, cancellationToken);
                     }
                 }
@@ -196,6 +197,7 @@ namespace TelnoZa.Services
                     var succeedRefresh = await RefreshTokenAsync();
                     if (succeedRefresh)
                     {
+                        headers["Authorization"] = GetHydraHeaders()["Authorization"];
                         return await SendAsync(url, type, keys, deserializer, headers, refreshIfBadGatewayTries, afterRefresh: true, cancellationToken);
                     }
                 }
@@ -310,6 +312,7 @@ namespace TelnoZa.Services
                         var succeedRefresh = await RefreshTokenAsync();
                         if (succeedRefresh)
                         {
+                            headers["Authorization"] = GetHydraHeaders()["Authorization"];
                             return await SendMultipartAsync(url, files, body, type, deserializer, headers, refreshIfBadGatewayTries, afterRefresh: true, cancellationToken);
                         }
                     }
