@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using TelnoZa.Device;
 using TelnoZa.Models;
 using Xunit;
 
@@ -71,6 +73,35 @@ namespace TelnoZa.Tests
 
             Assert.Contains("<image EmptyCart.svg>", phone.Do("tap Видалити з обраного"));
             Assert.DoesNotContain(BackEnd.State.Wishlist, w => w.User == user);
+        }
+
+        [Fact]
+        public void A_guests_saved_items_go_to_the_back_end_on_a_sign_in_right_after_a_restart()
+        {
+            var email = BackEnd.NewEmail();
+            Assert.True(new AppServices().Auth.RegisterNew(new User { FirstName = "Ірина", LastName = "Test", Email = email, PhoneNumber = "380501234567" }, "secret123").Result.Succeed);
+            using (var phone = StartTests.StartPhone())
+            {
+                phone.Do("back");
+                phone.Do("tab CommentsPage");
+                phone.Do("tap Сукня міді з поясом");
+                phone.Do("tap ic_heart_empty");
+                phone.Do("back");
+                phone.Do("tap Джинси слім");
+                Assert.Contains("Додано до обраного", phone.Do("tap ic_heart_empty"));
+            }
+            using (var phone = Phone.Start())
+            {
+                SpinWait.SpinUntil(() => phone.Show().Contains("-- popup MainPopup --"), 10000);
+                phone.Do("back");
+                phone.Do("tab AccountPage");
+                phone.Do("tap Увійти");
+                phone.Do("type Електронна пошта " + email);
+                phone.Do("type Пароль secret123");
+            }
+            var user = BackEnd.State.Users.Single(u => u.Email == email).Id;
+
+            Assert.Equal(2, BackEnd.State.Wishlist.Count(w => w.User == user));
         }
 
         [Theory]

@@ -47,7 +47,7 @@ namespace TelnoZa.Services
                 if (e.Token.NotNullOrWhiteSpace())
                 {
                     var tasks = new List<Task>();
-                    foreach (var item in CachedWishlistItems)
+                    foreach (var item in await GetCachedWishlistItemsAsync())
                     {
                         tasks.Add(AddProductToWishlistAsync(item.ProductId));
                     }
