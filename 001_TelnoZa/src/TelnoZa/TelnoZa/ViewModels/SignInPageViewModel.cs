@@ -184,6 +184,10 @@ namespace TelnoZa.ViewModels
                 Logger.Debug(this, null, e);
                 await ShowDefaultErrorAsync();
             }
+            finally
+            {
+                IsBusy = false;
+            }
         }
     }
 }
