@@ -223,6 +223,10 @@ namespace TelnoZa.ViewModels
       {
         await SignUpAsync(isAuthBeforeCheckout);
       }
+      else if (parameters.TryGetValue("show_popup", out bool showPopup))
+      {
+        Xamarin.Essentials.Preferences.Set("IsNeedToShowPopup", showPopup);
+      }
     }
 
     /// <summary>
