@@ -70,6 +70,28 @@ namespace TelnoZa.Tests
             Assert.Equal(0m, order.Paid); // LiqPay's stand-in reports the payment unpaid
         }
 
+        [Fact]
+        public void A_guests_cash_on_delivery_order_shows_its_totals_after_the_checkout()
+        {
+            using var phone = StartTests.StartPhone();
+            OpenGuestCheckout(phone);
+            phone.Do("type Ім'я Олена");
+            phone.Do("type Прізвище Коваль");
+            phone.Do("type Номер телефону +380501234567");
+            phone.Do("tap Місто");
+            Until(phone, "Київ");
+            phone.Do("tap Київ");
+            phone.Do("tap Відділення Нової Пошти");
+            Until(phone, "Відділення №1");
+            phone.Do("tap Відділення №1");
+            Until(phone, "Оплата при отриманні", "tap Оплатити");
+
+            phone.Do("tap Оплата при отриманні");
+            var screen = Until(phone, BackEnd.State.Orders.Last().Number);
+
+            Assert.Contains("5697", screen);
+        }
+
         [Theory]
         [InlineData("Ол", "Коваль", "+380501234567", true, nameof(LocalizationResource.FirstName_TooShort))]
         [InlineData("Олена", "Ко", "+380501234567", true, nameof(LocalizationResource.LastName_TooShort))]

@@ -62,7 +62,7 @@ namespace TelnoZa.ViewModels
                 IsRegisteredUser = ProfileService.IsAuthorized;
 
                 var order = await OrderService.GetOrderAsync(OrderId);
-                IsCard = order.ShowCardInfo;
+                IsCard = (parameters.GetValue<Order>("order") ?? order).ShowCardInfo;
                 
                 Order = await GetOrderWithCashbackAsync(order);
 
