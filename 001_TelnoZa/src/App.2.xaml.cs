@@ -68,7 +68,7 @@ namespace TelnoZa
             container.RegisterForNavigation<SettingsPage, SettingsPageViewModel>();
             container.RegisterForNavigation<LanguagePopup, LanguagePageViewModel>();
             container.RegisterForNavigation<UserInfoPage, UserInfoPageViewModel>();
-            container.RegisterForNavigation<OrderPopup>();
+            container.RegisterForNavigation<OrderPopup, BaseViewModel>();
             container.RegisterForNavigation<MainPopup, MainPopupViewModel>();
             container.RegisterForNavigation<VerificationPopup, VerificationPageViewModel>();
             container.RegisterForNavigation<ConnectionErrorPopUp, ConnectionErrorPageViewModel>();

@@ -33,7 +33,7 @@ namespace TelnoZa.Tests
                     {
                         var page = (Page)PrismApplicationBase.Current.Container.Resolve(typeof(object), name);
                         if (page.BindingContext == null) ViewModelLocator.SetAutowireViewModel(page, true);
-                        if (page.BindingContext == null && name != nameof(NavigationPage) && name != "OrderPopup")
+                        if (page.BindingContext == null && name != nameof(NavigationPage))
                             problems.Add($"{name}: no view model");
                     }
                     catch (Exception e)
