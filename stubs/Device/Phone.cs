@@ -17,7 +17,7 @@ namespace TelnoZa.Device
     public sealed partial class Phone : IDisposable
     {
         public const string Help =
-            "show | tap <text or name> | type <name or placeholder> <text> | select [<name>] <n> | scroll [<name>] | tab <title> | back | " +
+            "show | tap <text or name> | type <name or placeholder> <text> | select [<name>] <n> | scroll [<name>] | refresh [<name>] | tab <title> | back | " +
             "answer <button> | url <address> | push <json data> | link <url> | network off|on | pause | resume | quit";
 
         private readonly List<string> _events = new List<string>();
@@ -47,7 +47,7 @@ namespace TelnoZa.Device
         {
             // A phone starts with no app on it: nothing left open by an app that ran before in this process.
             Plugin.FirebasePushNotification.CrossFirebasePushNotification.Device.Reset();
-            Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync();
+            if (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0) Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync();
             Application.ClearModalStack();
             Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.Internet);
             var phone = new Phone();
@@ -91,6 +91,8 @@ namespace TelnoZa.Device
             var rest = space < 0 ? string.Empty : command.Substring(space + 1).Trim();
             try
             {
+                // An open alert (or action sheet, or photo picker) takes every touch: it can only be answered or closed.
+                if (TouchVerbs.Contains(verb) && OpenDialog != null) throw new InvalidOperationException("an alert is open: answer it or go back");
                 switch (verb)
                 {
                     case "show":
@@ -109,6 +111,9 @@ namespace TelnoZa.Device
                         break;
                     case "scroll":
                         Main.Invoke(() => Scroll(rest));
+                        break;
+                    case "refresh":
+                        Main.Invoke(() => Refresh(rest));
                         break;
                     case "back":
                         Main.Invoke(Back);
@@ -145,6 +150,8 @@ namespace TelnoZa.Device
             WaitIdle();
             return Show();
         }
+
+        private static readonly string[] TouchVerbs = { "tap", "type", "select", "tab", "scroll", "refresh", "url" };
 
         public void Dispose()
         {

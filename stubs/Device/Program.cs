@@ -9,9 +9,12 @@ namespace TelnoZa.Device
         public static int Main()
         {
             Console.OutputEncoding = System.Text.Encoding.UTF8;
-            // The app's ApplicationData folder (a guest's wishlist, icons) lies in the device's data folder, as an Android app's files do.
+            // The app's ApplicationData folder (a guest's wishlist, icons) and its LocalApplicationData folder (its log) lie in the
+            // device's data folder, as an Android app's files do.
             if (Environment.GetEnvironmentVariable("XDG_CONFIG_HOME") == null)
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "config"));
+            if (Environment.GetEnvironmentVariable("XDG_DATA_HOME") == null)
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "share")).FullName);
             using var phone = Phone.Start();
             Console.WriteLine(phone.Show());
             string line;

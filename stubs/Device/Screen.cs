@@ -156,7 +156,9 @@ namespace TelnoZa.Device
                 case Xamarin.Forms.Maps.Pin pin: // a map's pin, as its marker's info window shows it
                     return $"<pin {pin.Label}: {pin.Address}>";
                 case WebView web:
-                    return $"<web {web.CurrentUrl ?? (web.Source as UrlWebViewSource)?.Url ?? NativeUrl(web)}>";
+                    return $"<web {web.CurrentUrl ?? (web.Source as UrlWebViewSource)?.Url ?? (NativeControl(web) as Android.Webkit.WebView)?.Url}>";
+                case ContentView video when NativeControl(video) is Android.Views.ViewGroup native && native.GetChildAt(0) is Android.Widget.VideoView player:
+                    return $"<video {player.VideoUri}>"; // what the video view's native player was given (VideoView_Droid)
                 case IndicatorView dots: // the carousel's dots, the current one filled
                     return dots.Count > (dots.HideSingle ? 1 : 0) ? string.Join(" ", Enumerable.Range(0, dots.Count).Select(i => i == dots.Position ? "●" : "○")) : null;
                 default:
@@ -164,16 +166,16 @@ namespace TelnoZa.Device
             }
         }
 
-        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object> _webRenderers =
-            new System.Runtime.CompilerServices.ConditionalWeakTable<WebView, object>();
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<View, object> _renderers =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<View, object>();
 
         /// <summary>
-        /// For a web view whose renderer, exported by the Android head, loads the page itself (PDFWebView_Droid): the address
-        /// its native WebView loaded. The renderer is made once for the view, as the phone's platform makes it.
+        /// For a view whose renderer the Android head exports (PDFWebView_Droid loads its page itself, VideoView_Droid plays its
+        /// video): the renderer's native control. The renderer is made once for the view, as the phone's platform makes it.
         /// </summary>
-        private static string NativeUrl(WebView web)
+        private static object NativeControl(View shown)
         {
-            var renderer = _webRenderers.GetValue(web, view =>
+            var renderer = _renderers.GetValue(shown, view =>
             {
                 var export = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "TelnoZa.Android")
                     .SelectMany(a => a.GetCustomAttributes(typeof(ExportRendererAttribute), false).Cast<ExportRendererAttribute>())
@@ -183,7 +185,7 @@ namespace TelnoZa.Device
                 made.GetType().GetMethod("SetElement").Invoke(made, new object[] { view });
                 return made;
             });
-            return (renderer?.GetType().GetProperty("Control")?.GetValue(renderer) as Android.Webkit.WebView)?.Url;
+            return renderer?.GetType().GetProperty("Control")?.GetValue(renderer);
         }
 
         private static IList ItemViews(Element element)
@@ -281,11 +283,8 @@ namespace TelnoZa.Device
             // What a finger touches has been laid out: it has a size, if only 0 (nothing is measured here).
             if (element is VisualElement shown && (shown.Width < 0 || shown.Height < 0))
                 shown.Layout(new Rectangle(shown.X, shown.Y, Math.Max(shown.Width, 0), Math.Max(shown.Height, 0)));
-            if (element is RefreshView pulled && pulled.IsEnabled)
-            {
-                pulled.IsRefreshing = true; // a pull to refresh
-                return;
-            }
+            if ((element is Button || element is ImageButton) && !((VisualElement)element).IsEnabled)
+                throw new InvalidOperationException($"\"{what}\" is disabled");
             for (var e = element; e != null && !(e is Page); e = e.Parent)
             {
                 if (TryTap(e)) return;
@@ -380,6 +379,15 @@ namespace TelnoZa.Device
                 : lists.FirstOrDefault(e => ItemViews(e).Cast<Element>().Any(Visible));
             if (!(owner is ItemsView items)) throw new InvalidOperationException("no list to scroll on the screen" + (name.Length > 0 ? $" called \"{name}\"" : ""));
             items.SendRemainingItemsThresholdReached();
+        }
+
+        /// <summary>Pulls the refresh view on the screen (the named one where there are several) down, as a pull to refresh.</summary>
+        private void Refresh(string name)
+        {
+            var views = Walk(ActiveRoot).OfType<RefreshView>().ToList();
+            var pulled = name.Length > 0 ? views.FirstOrDefault(v => string.Equals(Name(v), name, StringComparison.OrdinalIgnoreCase)) : views.FirstOrDefault();
+            if (pulled == null) throw new InvalidOperationException("no refresh view on the screen" + (name.Length > 0 ? $" called \"{name}\"" : ""));
+            if (pulled.IsEnabled) pulled.IsRefreshing = true;
         }
 
         private void Type(string args)

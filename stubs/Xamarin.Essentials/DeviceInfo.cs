@@ -1,5 +1,7 @@
 // Stand-in for Xamarin.Essentials: what the app asks of the device, which here is the console device posing as an Android phone.
 using System;
+using System.Linq;
+using System.Xml.Linq;
 
 namespace Xamarin.Essentials
 {
@@ -47,8 +49,16 @@ namespace Xamarin.Essentials
 
     public static class VersionTracking
     {
-        public static string CurrentVersion => typeof(VersionTracking).Assembly.GetName().Version?.ToString(3) ?? "1.0.0";
-        public static string CurrentBuild => typeof(VersionTracking).Assembly.GetName().Version?.Revision.ToString() ?? "0";
+        // The version and build the app declares in its AndroidManifest.xml (versionName, versionCode), which its Android head carries.
+        public static string CurrentVersion => Declared("versionName") ?? "1.0.0";
+        public static string CurrentBuild => Declared("versionCode") ?? "0";
+
+        static string Declared(string attribute)
+        {
+            using var manifest = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+                .Select(a => a.GetManifestResourceStream("AndroidManifest.xml")).FirstOrDefault(s => s != null);
+            return manifest == null ? null : (string)XDocument.Load(manifest).Root.Attribute(XName.Get(attribute, "http://schemas.android.com/apk/res/android"));
+        }
     }
 
     public enum NetworkAccess

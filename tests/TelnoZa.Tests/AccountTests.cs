@@ -173,6 +173,18 @@ namespace TelnoZa.Tests
         }
 
         [Fact]
+        public void Clearing_the_first_name_lets_the_profile_be_saved_which_asks_for_the_name()
+        {
+            using var phone = StartSignedUp(BackEnd.NewEmail());
+            phone.Do("tap Мої дані");
+
+            phone.Do("type Ім'я");
+            var screen = phone.Do("tap Зберегти");
+
+            Assert.Contains("!! Помилка: Вкажіть ім'я", screen);
+        }
+
+        [Fact]
         public void The_profile_is_edited_saved_to_the_back_end_and_the_user_logs_out()
         {
             var email = BackEnd.NewEmail();

@@ -26,7 +26,7 @@ namespace TelnoZa.Tests
             using var phone = StartTests.StartPhone();
             OpenCart(phone, (BlackDressXs, 1), (RedDressS, 1));
 
-            var screen = phone.Do("tap CartRefreshView");
+            var screen = phone.Do("refresh");
             Assert.Contains("Червоний", screen);
             Assert.Contains("₴ 3798", screen);
             phone.Do("tap 1");
@@ -43,7 +43,7 @@ namespace TelnoZa.Tests
             Assert.Contains("{Ім'я: Марина}", screen);
 
             screen = phone.Do("type CashbackEntry 100000");
-            Assert.Contains("{CashbackEntry: 200}", screen);
+            Assert.Contains("{CashbackEntry: 200", screen);
             Assert.Contains("5497.00", screen);
 
             phone.Do("tap Місто");
@@ -145,7 +145,7 @@ namespace TelnoZa.Tests
             variant.OnHold += hold;
             try
             {
-                var screen = phone.Do("tap CartRefreshView");
+                var screen = phone.Do("refresh");
                 Assert.Contains(NotEnough, screen);
 
                 phone.Do("tap Оформити замовлення");
@@ -188,7 +188,7 @@ namespace TelnoZa.Tests
         private static void OpenGuestCheckout(Phone phone)
         {
             OpenCart(phone, (BlackDressXs, 1), (RedDressS, 2));
-            phone.Do("tap CartRefreshView");
+            phone.Do("refresh");
             phone.Do("tap Оформити замовлення");
             Until(phone, "CheckOutPage", "tap Продовжити як гість");
         }

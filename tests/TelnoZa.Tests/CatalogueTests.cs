@@ -93,6 +93,25 @@ namespace TelnoZa.Tests
         }
 
         [Fact]
+        public void A_guests_filtered_novelties_show_the_chosen_category_under_the_sign_in_popup()
+        {
+            using var phone = StartTests.StartPhone();
+            WaitFor(phone, "-- popup MainPopup --");
+            phone.Do("back");
+            phone.Do("tab Новинки");
+            phone.Do("back");
+            phone.Do("tap Фільтр");
+            phone.Do("tap Категорія");
+            phone.Do("select 1");
+
+            var screen = phone.Do("tap Показати товари");
+
+            Assert.Contains("-- popup VerificationPopup --", screen);
+            Assert.Contains("Сукня міді з поясом", screen);
+            Assert.DoesNotContain("Джинси мом", screen);
+        }
+
+        [Fact]
         public void The_home_tabs_page_their_lists_share_their_links_and_the_banner_opens_its_label()
         {
             using var phone = StartTests.StartPhone();

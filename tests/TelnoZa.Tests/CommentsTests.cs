@@ -109,7 +109,7 @@ namespace TelnoZa.Tests
             var user = SignIn(phone);
             phone.Do("tap Залишити відгук");
 
-            Assert.Contains("does not react to a tap", phone.Do("tap Надіслати"));
+            Assert.Contains("\"Надіслати\" is disabled", phone.Do("tap Надіслати"));
             phone.Do("tap Вибрати з галереї");
             var screen = phone.Do("back");
             Assert.Contains("-- popup CommentPopup --", screen);

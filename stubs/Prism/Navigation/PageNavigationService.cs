@@ -330,12 +330,14 @@ namespace Prism.Navigation
                 parameters = Merge(null, parameters);
                 var page = GetCurrentPage() ?? throw new NavigationException("There is no page to go back from.");
                 if (!await PageUtilities.CanNavigateAsync(page, parameters)) throw new NavigationException("IConfirmNavigation returned false", page);
-                Page removed;
+                // The page below the closed one gets the navigated-to call, not a popup its appearing opens.
+                Page removed, below = null;
                 _moving++;
                 try
                 {
                     if (page is PopupPage popup && PopupNavigation.Instance.PopupStack.Contains(popup))
                     {
+                        below = PopupNavigation.Instance.PopupStack.TakeWhile(x => x != popup).LastOrDefault();
                         await PopupNavigation.Instance.RemovePageAsync(popup, animated);
                         removed = popup;
                     }
@@ -359,7 +361,7 @@ namespace Prism.Navigation
                     _moving--;
                 }
                 PageUtilities.OnNavigatedFrom(page, parameters);
-                PageUtilities.OnNavigatedTo(GetTopPage(), parameters);
+                PageUtilities.OnNavigatedTo(below ?? PageUtilities.GetCurrentPage(App?.MainPage), parameters);
                 PageUtilities.DestroyPage(removed);
                 return new NavigationResult { Success = true };
             }

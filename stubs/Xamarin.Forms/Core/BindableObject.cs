@@ -302,10 +302,11 @@ namespace Xamarin.Forms
             property.PropertyChanging?.Invoke(this, old, value);
             OnPropertyChanging(property.PropertyName);
             slot.Value = value;
+            // The source gets the new value before the change is raised, so its handlers read it there; a handler that sets
+            // the value again (MaskedBehavior) pushes that value in turn.
+            if (top?.Binding != null && top.Binding != source) top.Binding.PushToSource(value);
             property.PropertyChanged?.Invoke(this, old, value);
             OnPropertyChanged(property.PropertyName);
-            // The target's value now, as Xamarin.Forms reads it: a handler of the change may have set it again (MaskedBehavior).
-            if (top?.Binding != null && top.Binding != source) top.Binding.PushToSource(slot.Value);
         }
     }
 
