@@ -42,6 +42,9 @@ namespace TelnoZa.Tests
             screen = Until(phone, "CheckOutPage", "answer OK");
             Assert.Contains("{Ім'я: Марина}", screen);
 
+            phone.Do("tap Використати кешбек");
+            Assert.Contains("{CashbackEntry: 200", phone.Do("type SkiaSlider 900"));
+            Assert.Matches(@"\{CashbackEntry: (99\.9|100)", phone.Do("type SkiaSlider 100"));
             screen = phone.Do("type CashbackEntry 100000");
             Assert.Contains("{CashbackEntry: 200", screen);
             Assert.Contains("5497.00", screen);

@@ -91,6 +91,7 @@ namespace TelnoZa.Views.Pages
 
             cashbackSlider = new SkiaSlider { Minimum = 0 };
             cashbackSlider.SetBinding(SkiaSlider.MaximumProperty, "Checkout.Cashback.Limit");
+            cashbackSlider.SetBinding(SkiaSlider.ValueProperty, "Checkout.Cashback.Used");
             cashbackSlider.SetBinding(SkiaSlider.ReleaseCommandProperty, "OnCashbackValueSelectedCommand");
             cashbackSlider.SetBinding(IsVisibleProperty, "UseCashback");
             cashbackSlider.SetBinding(IsEnabledProperty, "UseCashbackEnabled");
