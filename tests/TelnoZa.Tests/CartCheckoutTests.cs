@@ -49,12 +49,7 @@ namespace TelnoZa.Tests
             Assert.Contains("{CashbackEntry: 200", screen);
             Assert.Contains("5497.00", screen);
 
-            phone.Do("tap Місто");
-            Until(phone, "Київ");
-            phone.Do("tap Київ");
-            phone.Do("tap Відділення Нової Пошти");
-            Until(phone, "Відділення №1");
-            phone.Do("tap Відділення №1");
+            ChooseKyivWarehouse(phone);
             phone.Do("tap Оплатити");
             Until(phone, "Оплата карткою онлайн");
             screen = phone.Do("tap Оплата карткою онлайн");
@@ -81,12 +76,7 @@ namespace TelnoZa.Tests
             phone.Do("type Ім'я Олена");
             phone.Do("type Прізвище Коваль");
             phone.Do("type Номер телефону +380501234567");
-            phone.Do("tap Місто");
-            Until(phone, "Київ");
-            phone.Do("tap Київ");
-            phone.Do("tap Відділення Нової Пошти");
-            Until(phone, "Відділення №1");
-            phone.Do("tap Відділення №1");
+            ChooseKyivWarehouse(phone);
             Until(phone, "Оплата при отриманні", "tap Оплатити");
 
             phone.Do("tap Оплата при отриманні");
@@ -194,6 +184,17 @@ namespace TelnoZa.Tests
             phone.Do("refresh");
             phone.Do("tap Оформити замовлення");
             Until(phone, "CheckOutPage", "tap Продовжити як гість");
+        }
+
+        // Nova Poshta's warehouse №1 in Kyiv, chosen on the checkout page.
+        private static void ChooseKyivWarehouse(Phone phone)
+        {
+            phone.Do("tap Місто");
+            Until(phone, "Київ");
+            phone.Do("tap Київ");
+            phone.Do("tap Відділення Нової Пошти");
+            Until(phone, "Відділення №1");
+            phone.Do("tap Відділення №1");
         }
 
         private static (string Email, string Password) NewUser(string name, decimal cashback)
