@@ -35,6 +35,23 @@ namespace TelnoZa.Tests
             Assert.Throws<FormatException>(() => "not-a-token".GetIdFromToken());
         }
 
+        private class Probe
+        {
+            public int Shown { get; set; }
+            private int Hidden { get; set; }
+            public static int Shared { get; set; }
+        }
+
+        [Fact]
+        public void Properties_are_looked_up_as_asked_and_all_of_them_when_nothing_is_asked()
+        {
+            var reflection = new TelnoZa.Droid.Implementations.NativeReflection_Android();
+
+            Assert.Equal(3, reflection.GetProperties(typeof(Probe)).Length);
+            Assert.Equal("Hidden", Assert.Single(reflection.GetProperties(typeof(Probe), isStatic: false, isPublic: false)).Name);
+            Assert.Equal("Shared", Assert.Single(reflection.GetProperties(typeof(Probe), isStatic: true, isPublic: true)).Name);
+        }
+
         [Fact]
         public void Hydra_ids_and_queries()
         {

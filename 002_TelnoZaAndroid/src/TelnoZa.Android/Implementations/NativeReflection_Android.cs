@@ -14,10 +14,14 @@ namespace TelnoZa.Droid.Implementations
         public PropertyInfo[] GetProperties(Type type, bool? isStatic = null, bool? isPublic = null, bool? setProperty = null, bool? getProperty = null)
         {
             BindingFlags bindingFlags = new BindingFlags();
-            if (isStatic == true)
+            if (isStatic != false)
                 bindingFlags = bindingFlags | BindingFlags.Static;
-            if (isPublic == true)
+            if (isStatic != true)
+                bindingFlags = bindingFlags | BindingFlags.Instance;
+            if (isPublic != false)
                 bindingFlags = bindingFlags | BindingFlags.Public;
+            if (isPublic != true)
+                bindingFlags = bindingFlags | BindingFlags.NonPublic;
             if (setProperty == true)
                 bindingFlags = bindingFlags | BindingFlags.SetProperty;
             if (getProperty == true)
