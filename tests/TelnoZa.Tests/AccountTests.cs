@@ -103,6 +103,7 @@ namespace TelnoZa.Tests
         [Theory]
         [InlineData("ivan@mail", "!! Помилка: Введіть коректну адресу електронної пошти", false)]
         [InlineData("new", "-- popup PaymentMethodsPopUp --", true)]
+        [InlineData("ivan.franko@lviv.store", "-- popup PaymentMethodsPopUp --", true)]
         public void At_checkout_a_guest_registers_with_the_e_mail_and_password_typed_in_the_popup(string email, string expected, bool registered)
         {
             email = email == "new" ? BackEnd.NewEmail() : email;
@@ -131,6 +132,21 @@ namespace TelnoZa.Tests
             Assert.Contains("-- popup RegisterNewUserPopup --", popup);
             Assert.Contains(expected, screen);
             Assert.Equal(registered, new AppServices().Auth.SignIn(email, Password).GetAwaiter().GetResult().Succeed);
+        }
+
+        [Fact]
+        public void A_user_whose_account_is_gone_starts_on_the_home_page()
+        {
+            var email = BackEnd.NewEmail();
+            BackEnd.FreshDevice();
+            SignUp(email);
+            BackEnd.State.Users.RemoveAll(u => u.Email == email);
+
+            using var phone = Phone.Start();
+            var screen = phone.Show();
+
+            Assert.DoesNotContain("> crash", screen);
+            Assert.Contains("[MainCarouselPage]", screen);
         }
 
         [Fact]

@@ -38,6 +38,20 @@ namespace TelnoZa.Tests
         }
 
         [Fact]
+        public async Task A_success_whose_body_cannot_be_read_is_a_failure()
+        {
+            var (api, handler) = Create(HttpStatusCode.OK, "[1,2]");
+            handler.Answer(HttpStatusCode.OK, "[1,2]");
+
+            var response = await api.SendAsync<User>("https://shop.example/_user/users/1");
+            var upload = await api.SendMultipartAsync<User>("https://shop.example/_user/users/1", body: new { Email = "a@b.c" });
+
+            Assert.False(response.Succeed);
+            Assert.Equal(LocalizationResource.ErrorTryLater, response.Errors);
+            Assert.False(upload.Succeed);
+        }
+
+        [Fact]
         public async Task A_hydra_collection_gives_its_members_and_total()
         {
             var (api, handler) = Create(HttpStatusCode.OK,

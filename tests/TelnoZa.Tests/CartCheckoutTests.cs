@@ -159,6 +159,25 @@ namespace TelnoZa.Tests
             }
         }
 
+        [Fact]
+        public void Choosing_the_size_an_item_has_or_a_delete_that_fails_leaves_the_cart_usable()
+        {
+            using var phone = StartTests.StartPhone();
+            OpenCart(phone, (BlackDressXs, 1));
+            phone.Do("refresh");
+
+            Until(phone, "-- popup SizeVariantsPopup --", "tap XS");
+            phone.Do("tap XS");
+            Assert.Contains("-- popup SetQuantityPopUp --", phone.Do("tap 1"));
+            phone.Do("back");
+
+            BackEnd.State.Carts.Last(c => c.Items.Any(i => i.VariantId == BlackDressXs)).Items.Clear(); // deleted on another phone
+            var screen = phone.Do("tap Видалити");
+
+            Assert.Contains("!! " + LocalizationResource.Error + ": " + LocalizationResource.ErrorTryLater, screen);
+            Assert.DoesNotContain("(loading…)", screen);
+        }
+
         // The cart page through the basket icon of the search tab, with these items put into the device's cart.
         private static void OpenCart(Phone phone, params (string Variant, int Count)[] items)
         {

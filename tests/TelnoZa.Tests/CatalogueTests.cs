@@ -1,9 +1,15 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Threading;
+using Prism.Navigation;
 using TelnoZa.Device;
 using TelnoZa.Models;
+using TelnoZa.Services;
+using TelnoZa.ViewModels;
 using Xunit;
 
 namespace TelnoZa.Tests
@@ -195,6 +201,27 @@ namespace TelnoZa.Tests
             var products = app.Products.GetProductsByCategoryAsync(DressesIri, 20, 1, new SortingItem { Id = "novelty" }, new[] { price }).Result.ToList();
 
             Assert.Equal(products.Count, counted.Values.Sum(v => v.Quantity));
+        }
+
+        [Fact]
+        public void Clearing_filters_that_failed_to_load_asks_for_them_again_and_frees_the_page()
+        {
+            Exception crash = null;
+            var main = new MainThread(e => crash = e);
+            var handler = new FakeHandler().Answer(HttpStatusCode.InternalServerError, "{}").Answer(HttpStatusCode.InternalServerError, "{}");
+            var services = new AppServices();
+            var filters = new FiltersService(services.Log, new BaseAPI(new HttpClient(handler), services.Log));
+            var vm = main.Invoke(() => new CategoryFiltersPageViewModel(services.Log, null, services.Profile, null, filters));
+            void Wait() { for (var i = 0; i < 50 && (vm.IsBusy || !main.IsIdle); i++) Thread.Sleep(100); }
+
+            main.Invoke(() => vm.Initialize(new NavigationParameters { { "category", new Category { HydraId = DressesIri } } }));
+            Wait();
+            main.Invoke(() => vm.ClearCommand.Execute(null));
+            Wait();
+
+            Assert.Null(crash);
+            Assert.False(vm.IsBusy);
+            Assert.Equal(2, handler.Requests.Count);
         }
 
         [Fact]

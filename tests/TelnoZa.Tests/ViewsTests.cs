@@ -1,15 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using Prism;
 using Prism.Ioc;
 using Prism.Mvvm;
 using Prism.Navigation;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using TelnoZa.Converters;
 using TelnoZa.Models;
 using TelnoZa.Utils;
 using TelnoZa.ViewModels;
+using TelnoZa.Views.Controls;
 using Xamarin.Forms;
 using Xunit;
 
@@ -66,6 +73,39 @@ namespace TelnoZa.Tests
             Assert.Equal(true, new AnyTrueConverter().Convert(new object[] { false, true }, typeof(bool), null, CultureInfo.InvariantCulture));
             Assert.Equal(false, new AllTrueConverter().Convert(new object[] { true, false }, typeof(bool), null, CultureInfo.InvariantCulture));
             Assert.Equal(false, new InvertBoolConverter().Convert(true, typeof(bool), null, CultureInfo.InvariantCulture));
+        }
+
+        // What the image's paint left on the canvas when the paint returned.
+        sealed class PaintedSvgImage : SkiaSvgImage
+        {
+            public SKBitmap Painted { get; private set; }
+
+            protected override void OnPaintSurface(SKPaintSurfaceEventArgs e)
+            {
+                base.OnPaintSurface(e);
+                Painted = SKBitmap.FromImage(e.Surface.Snapshot());
+            }
+        }
+
+        [Fact]
+        public void An_svg_from_an_address_or_a_stream_is_drawn_within_its_paint()
+        {
+            using var phone = StartTests.StartPhone();
+            var address = new Uri(Environment.GetEnvironmentVariable("TELNOZA_API_URL") + "/media/cashback/coins.svg");
+            var svg = new HttpClient().GetByteArrayAsync(address).Result;
+            var sources = new ImageSource[]
+            {
+                new UriImageSource { Uri = address },
+                new StreamImageSource { Stream = async _ => { await Task.Delay(100); return new MemoryStream(svg); } }
+            };
+
+            foreach (var source in sources)
+            {
+                var image = phone.Main.Invoke(() => new PaintedSvgImage { WidthRequest = 48, HeightRequest = 48, Source = source });
+                for (var i = 0; i < 50 && image.Painted == null; i++) Thread.Sleep(100);
+
+                Assert.Equal(new SKColor(0xE3, 0x06, 0x13), image.Painted.GetPixel(image.Painted.Width / 2, image.Painted.Height / 2));
+            }
         }
 
         sealed class ProbeViewModel : BaseViewModel

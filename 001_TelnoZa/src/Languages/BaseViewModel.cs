@@ -345,9 +345,14 @@ namespace TelnoZa.ViewModels
     {
       IsBusy = true;
 
-      action?.Invoke();
-
-      IsBusy = false;
+      try
+      {
+        action?.Invoke();
+      }
+      finally
+      {
+        IsBusy = false;
+      }
     }
 
     /// <summary>
@@ -368,9 +373,14 @@ namespace TelnoZa.ViewModels
 
       IsBusy = true;
 
-      await (task?.Invoke());
-
-      IsBusy = false;
+      try
+      {
+        await (task?.Invoke());
+      }
+      finally
+      {
+        IsBusy = false;
+      }
     }
 
     /// <summary>
@@ -436,6 +446,8 @@ namespace TelnoZa.ViewModels
     public virtual void Dispose()
     {
       Logger.Trace(this, $"Dispose()");
+
+      ProfileService.PropertyChanged -= OnProfileServicePropertyChanged;
     }
 
     public async Task<bool> ShowAlert(string title, string message, string cancelButton = null, string okButton = null)

@@ -35,6 +35,7 @@ namespace TelnoZa.Services
         {
             this._logService = logService;
             this.BaseAPI = baseAPI;
+            tokenTCS = new TaskCompletionSource<bool>();
             Task.Run(async () => await InitTokenAsync());
         }
 
@@ -174,9 +175,10 @@ namespace TelnoZa.Services
 
         public async Task<string> GetTokenAsync()
         {
-            if(tokenTCS != null)
+            var tcs = tokenTCS;
+            if(tcs != null)
             {
-                await tokenTCS.Task;
+                await tcs.Task;
             }
             return Token;
         }
@@ -185,7 +187,7 @@ namespace TelnoZa.Services
         {
             try
             {
-                tokenTCS = new TaskCompletionSource<bool>();
+                tokenTCS ??= new TaskCompletionSource<bool>();
                 Token = await SecureStorage.GetAsync("token");
                 tokenTCS.TrySetResult(true);
             }

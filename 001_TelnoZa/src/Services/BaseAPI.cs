@@ -215,7 +215,7 @@ namespace TelnoZa.Services
                 {
                     var final = (deserializer ?? Deserialize<T>).Invoke(response.ResponseObject);
                     final.StatusCode = response.StatusCode;
-                    final.Succeed = String.IsNullOrEmpty(response.Errors);
+                    final.Succeed = String.IsNullOrEmpty(final.Errors);
                     return final;
                 }
             }
@@ -329,7 +329,7 @@ namespace TelnoZa.Services
 
                     var final = (deserializer ?? Deserialize<T>).Invoke(responsecontent);
                     final.StatusCode = response.StatusCode;
-                    final.Succeed = true;
+                    final.Succeed = String.IsNullOrEmpty(final.Errors);
                     return final;
                 }
             }

@@ -8,7 +8,7 @@ namespace TelnoZa.Models
         public string NameValue { get; set; }
         public ICommand Command { get; set; }
         public bool Clickable => Command != null;
-        public bool HasIcon => string.IsNullOrWhiteSpace(Icon);
+        public bool HasIcon => !string.IsNullOrWhiteSpace(Icon);
         public bool HasArrow { get; set; }
     }
 }

@@ -30,7 +30,7 @@ namespace TelnoZa.Models
         [JsonIgnore]
         public string FullName
         {
-            get => _fullName;
+            get => _fullName ?? $"{FirstName} {LastName}".Trim();
             set => SetProperty(ref _fullName, value);
         }
 

@@ -189,6 +189,8 @@ namespace TelnoZa.ViewModels
             catch (Exception e)
             {
                 Logger.Debug(this, null, e);
+                IsLoading = false;
+                await ShowDefaultErrorAsync();
                 IsBusy = false;
             }
         }
@@ -359,7 +361,10 @@ namespace TelnoZa.ViewModels
             try
             {
                 if (item.VariantId == variant.Id)
+                {
+                    IsBusy = false;
                     return;
+                }
 
                 IsLoading = true;
                 await OrderService.ChangeCartItemVariantAsync(item.Id, variant.Id, item.Quantity);

@@ -9,6 +9,7 @@ using FlexiMvvm.Collections;
 using Prism.Navigation;
 using Prism.Services;
 using TelnoZa.Contracts;
+using TelnoZa.CoreResources;
 using TelnoZa.Exceptions;
 using TelnoZa.Extentions;
 using TelnoZa.Localization;
@@ -663,7 +664,7 @@ namespace TelnoZa.ViewModels
 
             if ((Password = await tcs.Task) != null)
             {
-                if (string.IsNullOrWhiteSpace(User.Email) || !Regex.IsMatch(User.Email, @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$"))
+                if (string.IsNullOrWhiteSpace(User.Email) || !Regex.IsMatch(User.Email, Constants.EMAIL_REGEX))
                 {
                     await PageDialogService.DisplayAlertAsync(LocalizationResource.Error, LocalizationResource.SignUp_IncorrectEmail, LocalizationResource.Ok);
                     return false;

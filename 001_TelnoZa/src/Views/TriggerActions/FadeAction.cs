@@ -13,7 +13,8 @@ namespace TelnoZa.Views.TriggerActions
 
         protected override void Invoke(View sender)
         {
-            sender.IsVisible = Opacity != 0;
+            if (Opacity != 0)
+                sender.IsVisible = true;
 
             var animation = new Animation(
                 (a) =>

@@ -61,6 +61,10 @@ namespace TelnoZa.Services
 			var requestUrl = $"https://shop.example/_common/cashbacks";
 
 			var response = await BaseAPI.SendAsync<CashbackPageItemsResponse>(requestUrl, type: RequestMethodType.GET);
+
+			if (!response.Succeed)
+				throw new Exception(response.Errors);
+
 			var client = BaseAPI.Client;
 
 			var tasks = new List<Task<CashbackPageItem>>();

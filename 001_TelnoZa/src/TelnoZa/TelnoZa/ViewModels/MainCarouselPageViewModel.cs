@@ -41,7 +41,14 @@ namespace TelnoZa.ViewModels
         public override async void Initialize(INavigationParameters parameters)
         {
             base.Initialize(parameters);
-            Cashback = await _cashbackService.GetCashbackAsync();
+            try
+            {
+                Cashback = await _cashbackService.GetCashbackAsync();
+            }
+            catch (Exception e)
+            {
+                ProcessException(e);
+            }
         }
 
         public override void OnNavigatedTo(INavigationParameters parameters)

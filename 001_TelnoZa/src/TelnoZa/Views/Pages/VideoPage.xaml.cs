@@ -49,11 +49,15 @@ namespace TelnoZa.Views.Pages
             base.OnAppearing();
 
             videoView.PropertyChanged += VideoView_PropertyChanged;
+
+            if (videoView.IsPlaying)
+                StartTimer();
         }
 
         protected override void OnDisappearing()
         {
             videoView.PropertyChanged -= VideoView_PropertyChanged;
+            KillTimer();
 
             base.OnDisappearing();
         }

@@ -2,8 +2,10 @@ using SkiaSharp;
 using SkiaSharp.Extended.Svg;
 using SkiaSharp.Views.Forms;
 using System;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -64,7 +66,7 @@ namespace TelnoZa.Views.Controls
             }
         }
 
-        protected override async void OnPaintSurface(SKPaintSurfaceEventArgs e)
+        protected override void OnPaintSurface(SKPaintSurfaceEventArgs e)
         {
             base.OnPaintSurface(e);
 
@@ -82,11 +84,12 @@ namespace TelnoZa.Views.Controls
                 }
                 else if (Source is UriImageSource uriImageSource)
                 {
-                    svg.Load(uriImageSource.Uri.AbsoluteUri);
+                    using (var client = new HttpClient())
+                        svg.Load(Task.Run(() => client.GetStreamAsync(uriImageSource.Uri)).GetAwaiter().GetResult());
                 }
                 else if (Source is StreamImageSource streamImageSource)
                 {
-                    svg.Load(await streamImageSource.Stream(CancellationToken.None));
+                    svg.Load(Task.Run(() => streamImageSource.Stream(CancellationToken.None)).GetAwaiter().GetResult());
                 }
                 else
                 {

@@ -175,7 +175,7 @@ namespace TelnoZa.ViewModels
             if (!SetBusy())
                 return;
 
-            foreach (var filter in Filters)
+            foreach (var filter in Filters ?? new List<BaseFilter>())
             {
                 if (filter is PriceFilter priceFilter)
                 {
