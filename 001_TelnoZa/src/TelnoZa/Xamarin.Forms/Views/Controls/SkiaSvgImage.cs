@@ -41,6 +41,8 @@ namespace TelnoZa.Views.Controls
             set => SetValue(CommandParameterProperty, value);
         }
 
+        private static readonly HttpClient Client = new HttpClient();
+
         private TapGestureRecognizer TapGesture { get; set; }
 
         public event EventHandler Clicked;
@@ -84,8 +86,8 @@ namespace TelnoZa.Views.Controls
                 }
                 else if (Source is UriImageSource uriImageSource)
                 {
-                    using (var client = new HttpClient())
-                        svg.Load(Task.Run(() => client.GetStreamAsync(uriImageSource.Uri)).GetAwaiter().GetResult());
+                    using (var stream = Task.Run(() => Client.GetStreamAsync(uriImageSource.Uri)).GetAwaiter().GetResult())
+                        svg.Load(stream);
                 }
                 else if (Source is StreamImageSource streamImageSource)
                 {
