@@ -1,289 +1,386 @@
 using System;
-using System.Reflection;
-using FFImageLoading;
-using FFImageLoading.Forms;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Web;
+using System.Threading;
+using System.Threading.Tasks;
+
+using Prism;
+using Prism.Plugin.Popups;
 using Prism.Ioc;
-using Rg.Plugins.Popup.Enums;
-using Rg.Plugins.Popup.Pages;
-using TelnoZa.Converters;
-using TelnoZa.Views;
-using TelnoZa.Views.Controls;
-using TelnoZa.Views.DataTemplateSelectors;
-using TelnoZa.Views.Pages;
-using Xamarin.CommunityToolkit.Converters;
-using Xamarin.Essentials;
+using Prism.Common;
+using Prism.DryIoc;
+using Prism.Navigation;
+
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using Xamarin.Forms.Xaml;
+using Xamarin.Essentials;
+
+using Newtonsoft.Json;
+using Microsoft.Extensions.DependencyInjection;
+
+using TelnoZa.Localization;
+using TelnoZa.Models;
+using TelnoZa.Contracts;
+using TelnoZa.Resources;
+using TelnoZa.Services;
+using TelnoZa.ViewModels;
+using TelnoZa.Views.Pages;
+using TelnoZa.Extentions;
+
+using Plugin.FirebasePushNotification;
+using ZXing.Net.Mobile.Forms;
+using Rg.Plugins.Popup.Pages;
+using FFImageLoading;
+using FFImageLoading.Svg.Forms;
 
 namespace TelnoZa
 {
-    public partial class App : Prism.DryIoc.PrismApplication
+    public partial class App : PrismApplication
     {
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private void InitializeComponent()
+        private IBaseAPI baseAPI;
+        private IBaseAPI authAPIClient;
+
+        public static App CurrentApp => Current as App;
+        public LogService LogService { get; private set; }
+
+        public App(IPlatformInitializer initializer) : base(initializer)
         {
-            var resources = new ResourceDictionary();
-            Resources = resources;
 
-            resources.MergedDictionaries.Add(LoadMergedDictionary("Resources/Colors.xaml"));
-            resources.MergedDictionaries.Add(LoadMergedDictionary("Resources/Styles/LabelsStyles.xaml"));
-            resources.MergedDictionaries.Add(LoadMergedDictionary("Resources/Styles/ButtonsStyles.xaml"));
-            resources.MergedDictionaries.Add(LoadMergedDictionary("Resources/Styles/ActivityIndicatorsStyles.xaml"));
+        }
 
-            resources.Add("BaseViewDTS", new BaseViewDTS());
-            resources.Add("AccountViewDTS", new AccountViewDTS());
-            resources.Add("GreaterThanConverter", new GreaterThanConverter());
-            resources.Add("IsNullOrEmptyConverter", new IsNullOrEmptyConverter());
-            resources.Add("IsNotNullOrEmptyConverter", new IsNotNullOrEmptyConverter());
-            resources.Add("NotEqualConverter", new NotEqualConverter());
-            resources.Add("EqualConverter", new EqualConverter());
-            resources.Add("invBool", new InvertBoolConverter());
-            resources.Add("invertToString", new DateTimeToString());
-            resources.Add("codeConverter", new StatusCodeConverter());
-            resources.Add("OrderStatusConverter", new OrderStatusConverter());
-            resources.Add("EqualToMultiConverter", new EqualToMultiConverter());
-            resources.Add("EqualToConverter", new EqualToConverter());
-            resources.Add("AnyTrueConverter", new AnyTrueConverter());
-            resources.Add("DecimalToStringConverter", new DecimalToStringConverter());
-            resources.Add("AllTrueConverter", new AllTrueConverter());
-
-            resources.Add("WtiteButton", new Style(typeof(Button))
+        protected override async void OnInitialized()
+        {
+            var logService = Container.Resolve<ILogService>();
+            InitializeComponent();
+            IProfileService profileService;
+            try
             {
-                Setters =
+                logService.Initialize();
+                logService.Trace(nameof(App), nameof(OnInitialized));
+
+                profileService = Container.Resolve<IProfileService>();
+                var authService = Container.Resolve<IAuthService>();
+                baseAPI.SetNavigationService(NavigationService);
+                authAPIClient.SetNavigationService(NavigationService);
+
+                Extending.TrySetCulture(Preferences.Get("appLang", ""));
+                await profileService.InitAsync();
+
+                authService.TokenChanged += OnAuthTokenChanged;
+                var commonService = Container.Resolve<ICommonService>();
+                if (string.IsNullOrWhiteSpace(commonService.GetSplashImagePath()))
                 {
-                    new Setter { Property = VisualElement.HeightRequestProperty, Value = 44d },
-                    new Setter { Property = VisualElement.BackgroundColorProperty, Value = resources["PrimaryColor"] },
-                    new Setter { Property = Button.BorderColorProperty, Value = resources["PrimaryDarkColor"] },
-                    new Setter { Property = Button.TextColorProperty, Value = resources["PrimaryDarkColor"] },
-                    new Setter { Property = Button.CornerRadiusProperty, Value = 0 },
-                    new Setter { Property = Button.BorderWidthProperty, Value = 2d },
-                },
-            });
-
-            resources.Add("Divider", new Style(typeof(BoxView))
-            {
-                Setters =
+                    await NavigationService.NavigateAsync("MainTabbedPage?selectedTab=MainCarouselPage");
+                }
+                else
                 {
-                    new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.FromHex("#ccd3d3d3") },
-                    new Setter { Property = VisualElement.HeightRequestProperty, Value = 1d },
-                },
-            });
+                    await NavigationService.NavigateAsync(nameof(CustomSplashPage));
+                }
 
-            resources.Add("ShadowImage", new Style(typeof(Image))
-            {
-                Setters =
+                
+                Task.Run(async () =>
                 {
-                    new Setter { Property = Image.SourceProperty, Value = ImageSource.FromFile("Shadow_Background") },
-                    new Setter { Property = VisualElement.HeightRequestProperty, Value = 3d },
-                    new Setter { Property = Image.AspectProperty, Value = Aspect.Fill },
-                    new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Start },
-                },
-            });
+                    await commonService.UpdateBannersAsync();
+                    await commonService.UpdateDeviceInfoAsync();
+                });
 
-            resources.Add("ImageIcon", new Style(typeof(Image))
+                AddGeneratedResources();
+            }
+            catch (Exception e)
             {
-                Setters =
-                {
-                    new Setter { Property = VisualElement.HeightRequestProperty, Value = 25d },
-                    new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.Center },
-                    new Setter { Property = Image.AspectProperty, Value = Aspect.AspectFit },
-                },
-            });
+                logService.Error(this, exception: e);
+            }
+        }
 
-            resources.Add(new Style(typeof(ContentPage))
+        private void AddGeneratedResources()
+        {
+            var native = Container.Resolve<INative>();
+            var topPadding = native.GetBottomInsetSize();
+            var bottomBarHeight = Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS ? native.GetBottomInsetSize() : 0;
+            Resources[nameof(DynamicResources.PopupPagePadding)] = new Thickness() { Top = topPadding, Bottom = bottomBarHeight, Left = 0, Right = 0 };
+            Resources[nameof(DynamicResources.PopupBottomPadding)] = new Thickness() { Top = 0, Bottom = bottomBarHeight, Left = 0, Right = 0 };
+            var displayInfo = DeviceDisplay.MainDisplayInfo;
+            var x = displayInfo.Width * 0.8 / displayInfo.Density;
+            var xHalf = x / 2;
+            Resources[nameof(DynamicResources.QrCodeHeight)] = xHalf;
+            Resources[nameof(DynamicResources.QrCodeWidth)] = x;
+        }
+
+        private void InitializePushNotification()
+        {
+            CrossFirebasePushNotification.Current.Subscribe("total");
+            CrossFirebasePushNotification.Current.OnTokenRefresh -= OnNotificationTokenRefreshed;
+            CrossFirebasePushNotification.Current.OnTokenRefresh += OnNotificationTokenRefreshed;
+            CrossFirebasePushNotification.Current.OnNotificationReceived -= OnNotificationRecevied;
+            CrossFirebasePushNotification.Current.OnNotificationReceived += OnNotificationRecevied;
+            CrossFirebasePushNotification.Current.OnNotificationOpened -= OnNotificationOpened;
+            CrossFirebasePushNotification.Current.OnNotificationOpened += OnNotificationOpened;
+        }
+
+        protected override void OnStart()
+        {
+            InitializePushNotification();
+            UpdateIconAsync();
+        }
+
+        private async Task UpdateIconAsync()
+        {
+            await Task.Delay(2500);
+            await MainThread.InvokeOnMainThreadAsync(async () =>
             {
-                ApplyToDerivedTypes = true,
-                Setters =
-                {
-                    new Setter { Property = NavigationPage.HasNavigationBarProperty, Value = false },
-                    new Setter { Property = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.UseSafeAreaProperty, Value = true },
-                },
-            });
-
-            resources.Add("PopupPageStyle", new Style(typeof(PopupPage))
-            {
-                Setters =
-                {
-                    new Setter { Property = PopupPage.SystemPaddingSidesProperty, Value = PaddingSide.Bottom },
-                    new Setter { Property = PopupPage.HasSystemPaddingProperty, Value = Device.RuntimePlatform != Device.iOS },
-                },
-            });
-
-            resources.Add("WishlistBuyButton", new Style(typeof(WishlistBuyButton))
-            {
-                Setters =
-                {
-                    new Setter { Property = VisualElement.HeightRequestProperty, Value = 44d },
-                    new Setter { Property = VisualElement.BackgroundColorProperty, Value = resources["PrimaryDarkColor"] },
-                    new Setter { Property = Button.TextColorProperty, Value = resources["PrimaryColor"] },
-                    new Setter { Property = Button.CornerRadiusProperty, Value = 0 },
-                },
-            });
-
-            resources.Add("CartItemStyle", new Style(typeof(Views.Controls.CartItemView))
-            {
-                ApplyToDerivedTypes = true,
-                Setters =
-                {
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(5, 10, 5, 5) },
-                    new Setter { Property = Grid.RowSpacingProperty, Value = 5d },
-                    new Setter { Property = Grid.ColumnSpacingProperty, Value = 5d },
-                    new Setter
-                    {
-                        Property = Grid.ColumnDefinitionsProperty,
-                        Value = new ColumnDefinitionCollection
-                        {
-                            new ColumnDefinition { Width = GridLength.Auto },
-                            new ColumnDefinition { Width = GridLength.Star },
-                        },
-                    },
-                    new Setter
-                    {
-                        Property = Grid.RowDefinitionsProperty,
-                        Value = new RowDefinitionCollection
-                        {
-                            new RowDefinition { Height = GridLength.Auto },
-                            new RowDefinition { Height = new GridLength(1) },
-                        },
-                    },
-                },
-            });
-
-            resources.Add("CartItemPropertyStyle", new Style(typeof(StackLayout))
-            {
-                Setters =
-                {
-                    new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.FillAndExpand },
-                    new Setter { Property = StackLayout.OrientationProperty, Value = StackOrientation.Horizontal },
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0, 10, 10, 10) },
-                },
-            });
-
-            resources.Add("CartItemImageStyle", new Style(typeof(CachedImage))
-            {
-                Setters =
-                {
-                    new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center },
-                    new Setter { Property = VisualElement.WidthRequestProperty, Value = 120d },
-                    new Setter { Property = CachedImage.AspectProperty, Value = Aspect.AspectFit },
-                    new Setter { Property = CachedImage.DownsampleToViewSizeProperty, Value = true },
-                },
-            });
-
-            resources.Add("CartItemDeleteButtonStyle", new Style(typeof(Button))
-            {
-                BasedOn = (Style)resources["BlackButton"],
-                Setters =
-                {
-                    new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.Red },
-                    new Setter { Property = View.MarginProperty, Value = new Thickness(0, 5, 0, 0) },
-                },
-            });
-
-            var defaultCatalogueLoader = new bf { root = this };
-            var defaultCatalogueProductTemplate = new DataTemplate(defaultCatalogueLoader.LoadDataTemplate);
-            defaultCatalogueLoader.parentValues = new object[] { defaultCatalogueProductTemplate, resources, this };
-            resources.Add("DefaultCatalogueProductTemplate", defaultCatalogueProductTemplate);
-
-            var discountedCatalogueLoader = new bg { root = this };
-            var discountedCatalogueProductTemplate = new DataTemplate(discountedCatalogueLoader.LoadDataTemplate);
-            discountedCatalogueLoader.parentValues = new object[] { discountedCatalogueProductTemplate, resources, this };
-            resources.Add("DiscountedCatalogueProductTemplate", discountedCatalogueProductTemplate);
-
-            resources.Add("CatalogueTemplateSelector", new ProductTemplateSelector
-            {
-                DefaultTemplate = defaultCatalogueProductTemplate,
-                DiscountedProductTemplate = discountedCatalogueProductTemplate,
-            });
-
-            var defaultRecommendationLoader = new bh { root = this };
-            var defaultRecommendationTemplate = new DataTemplate(defaultRecommendationLoader.LoadDataTemplate);
-            defaultRecommendationLoader.parentValues = new object[] { defaultRecommendationTemplate, resources, this };
-            resources.Add("DefaultRecommendationTemplate", defaultRecommendationTemplate);
-
-            var discountedRecommendationLoader = new bi { root = this };
-            var discountedRecommendationTemplate = new DataTemplate(discountedRecommendationLoader.LoadDataTemplate);
-            discountedRecommendationLoader.parentValues = new object[] { discountedRecommendationTemplate, resources, this };
-            resources.Add("DiscountedRecommendationTemplate", discountedRecommendationTemplate);
-
-            resources.Add("RecommendationTemplateSelector", new ProductTemplateSelector
-            {
-                DefaultTemplate = defaultRecommendationTemplate,
-                DiscountedProductTemplate = discountedRecommendationTemplate,
-            });
-
-            var wishlistProductLoader = new bj { root = this };
-            var wishlistProductTemplate = new DataTemplate(wishlistProductLoader.LoadDataTemplate);
-            wishlistProductLoader.parentValues = new object[] { wishlistProductTemplate, resources, this };
-            resources.Add("WishlistProductTemplate", wishlistProductTemplate);
-
-            var wishlistSaleProductLoader = new bk { root = this };
-            var wishlistSaleProductTemplate = new DataTemplate(wishlistSaleProductLoader.LoadDataTemplate);
-            wishlistSaleProductLoader.parentValues = new object[] { wishlistSaleProductTemplate, resources, this };
-            resources.Add("WishlistSaleProductTemplate", wishlistSaleProductTemplate);
-
-            resources.Add("WishlistTemplateSelector", new WishlistItemTemplateSelector
-            {
-                DefaultTemplate = wishlistProductTemplate,
-                DiscountedProductTemplate = wishlistSaleProductTemplate,
-            });
-
-            var cartItemLoader = new bl { root = this };
-            var cartItemTemplate = new DataTemplate(cartItemLoader.LoadDataTemplate);
-            cartItemLoader.parentValues = new object[] { cartItemTemplate, resources, this };
-            resources.Add("CartItemTemplate", cartItemTemplate);
-
-            var cartItemNotEnoughLoader = new bm { root = this };
-            var cartItemNotEnoughTemplate = new DataTemplate(cartItemNotEnoughLoader.LoadDataTemplate);
-            cartItemNotEnoughLoader.parentValues = new object[] { cartItemNotEnoughTemplate, resources, this };
-            resources.Add("CartItemNotEnoughTemplate", cartItemNotEnoughTemplate);
-
-            var saleCartItemLoader = new SaleCartItemTemplate { root = this };
-            var saleCartItemTemplate = new DataTemplate(saleCartItemLoader.LoadDataTemplate);
-            saleCartItemLoader.parentValues = new object[] { saleCartItemTemplate, resources, this };
-            resources.Add("SaleCartItemTemplate", saleCartItemTemplate);
-
-            var saleCartItemNotEnoughLoader = new bo { root = this };
-            var saleCartItemNotEnoughTemplate = new DataTemplate(saleCartItemNotEnoughLoader.LoadDataTemplate);
-            saleCartItemNotEnoughLoader.parentValues = new object[] { saleCartItemNotEnoughTemplate, resources, this };
-            resources.Add("SaleCartItemNotEnoughTemplate", saleCartItemNotEnoughTemplate);
-
-            resources.Add("CartItemTemplateSelector", new CartItemTemplateSelector
-            {
-                NotEnoughTemplate = cartItemNotEnoughTemplate,
-                DiscountedProductTemplate = saleCartItemTemplate,
-                DiscountedNotEnoughTemplate = saleCartItemNotEnoughTemplate,
-                DefaultTemplate = cartItemTemplate,
-            });
-
-            var labelLoader = new CashbackLabelTemplate { root = this };
-            var labelTemplate = new DataTemplate(labelLoader.LoadDataTemplate);
-            labelLoader.parentValues = new object[] { labelTemplate, resources, this };
-            resources.Add("LabelTemplate", labelTemplate);
-
-            var imageLoader = new CashbackImageTemplate { root = this };
-            var imageTemplate = new DataTemplate(imageLoader.LoadDataTemplate);
-            imageLoader.parentValues = new object[] { imageTemplate, resources, this };
-            resources.Add("ImageTemplate", imageTemplate);
-
-            resources.Add("Selector", new CashbackPageItemParagraphTemplateSelector
-            {
-                ImageTemplate = imageTemplate,
-                TextTemplate = labelTemplate,
+                var config = await Container.Resolve<IConfigService>().GetConfigurationAsync();
+                await Container.Resolve<INative>().SetAppIconAsync(config.AppIcon);
             });
         }
 
-        private static ResourceDictionary LoadMergedDictionary(string resourcePath)
+        protected override void OnSleep()
         {
-            var dictionary = new ResourceDictionary();
-            dictionary.SetAndLoadSource(
-                new Uri(resourcePath + ";assembly=TelnoZa", UriKind.RelativeOrAbsolute),
-                resourcePath,
-                typeof(App).GetTypeInfo().Assembly,
-                null);
-            return dictionary;
+
+        }
+
+        protected override void OnResume()
+        {
+            var commonService = Container.Resolve<ICommonService>();
+            Task.Run(async () =>
+            {
+                await commonService.UpdateDeviceInfoAsync();
+                await UpdateIconAsync();
+            });
+        }
+
+        private async Task ShowReceivedNotificationAsync(IDictionary<string, object> data)
+        {
+            try
+            {
+                var titleKey = DeviceInfo.Platform == DevicePlatform.iOS ? "aps.alert.title" : "title";
+                var bodyKey = DeviceInfo.Platform == DevicePlatform.iOS ? "aps.alert.body" : "body";
+                var page = PageUtilities.GetCurrentPage(MainPage);
+                if (data.ContainsKey(titleKey) && data.ContainsKey(bodyKey) && page?.BindingContext is BaseViewModel vm)
+                {
+                    if (MainThread.IsMainThread)
+                        await vm.ShowAlert(data[titleKey].ToString(), data[bodyKey].ToString());
+                    else
+                        MainThread.BeginInvokeOnMainThread(async () => await vm.ShowAlert(data[titleKey].ToString(), data[bodyKey].ToString()));
+                }
+            }
+            catch (Exception exception)
+            {
+                var logService = Container.Resolve<ILogService>();
+                logService?.Warn(this, "Show notification alert issue", exception);
+            }
+        }
+
+        //MARK: - Notification
+        void OnNotificationOpened(object source, FirebasePushNotificationResponseEventArgs e)
+        {
+            LogService.Trace(this, JsonConvert.SerializeObject(e.Data));
+            try
+            {
+                if (e.Data == null || e.Data.Count == 0)
+                {
+                    return;
+                }
+                if (MainThread.IsMainThread)
+                {
+                    CurrentApp?.ProcessOpenNotificationAsync(e.Data);
+                }
+                else
+                {
+                    MainThread.BeginInvokeOnMainThread(async () => 
+                    {
+                        await CurrentApp?.ProcessOpenNotificationAsync(e.Data);
+                    });
+                }
+            }
+            catch (Exception exception)
+            {
+                LogService?.Warn(CurrentApp, "Open notification issue", exception);
+            }
+        }
+
+        void OnNotificationRecevied(object source, FirebasePushNotificationDataEventArgs e)
+        {
+            ShowReceivedNotificationAsync(e.Data);
+        }
+
+        async void OnNotificationTokenRefreshed(object source, FirebasePushNotificationTokenEventArgs e)
+        {
+            Container.Resolve<ILogService>().Trace(this, "NewNotificationToken received");
+            await Container.Resolve<ICommonService>().UpdateDeviceInfoAsync();
+        }
+
+        async void OnAuthTokenChanged(object sender, TokenChangedEventArgs e)
+        {
+            Container.Resolve<ILogService>().Trace(this, "Changed auth token.");
+            await Container.Resolve<ICommonService>().UpdateDeviceInfoAsync();
+        }
+
+        protected override void OnAppLinkRequestReceived(Uri uri)
+        {
+            if (!uri.Host.EndsWith("store.example"))
+            {
+                return;
+            }
+            ProcessLinkAsync(uri.ToString());
+        }
+
+        private async Task ProcessLinkAsync(string url)
+        {
+            try
+            {
+                var queryLastIndexOf = url.LastIndexOf("/");
+                if (queryLastIndexOf < 0 || queryLastIndexOf == url.Length - 1)
+                {
+                    return;
+                }
+                var afterSlash = url[queryLastIndexOf + 1];
+                if (afterSlash == 'p')
+                {
+                    await OpenProductAsync(url);
+                }
+                else if (afterSlash == 'c')
+                {
+                    await OpenCategoryAsync(url);
+                }
+                else if (url.Substring(queryLastIndexOf + 1)?.ToLower() == "sale")
+                {
+                    await OpenSaleAsync();
+                }
+                else if (url.Substring(queryLastIndexOf + 1)?.ToLower() == "novelty")
+                {
+                    await OpenNoveltiesAsync();
+                }
+            }
+            catch (Exception exception)
+            {
+                var logService = Container.Resolve<ILogService>();
+                logService?.Debug(this, "Exception", exception);
+                var page = MainPage;
+                if (page?.BindingContext is BaseViewModel vm)
+                {
+                    await vm.ShowDefaultErrorAsync();
+                }
+            }
+        }
+
+        private async Task OpenSaleAsync()
+        {
+            var navigationService = Container.Resolve<INavigationService>();
+            var pageName = nameof(SalePage);
+            if (MainPage is CustomSplashPage page && page?.BindingContext is CustomSplashPageViewModel vm)
+            {
+                vm.SetNavigateUri($"{nameof(MainTabbedPage)}?selectedTab={nameof(MainCarouselPage)}", new NavigationParameters() { { "_selected_carousel_page_", nameof(SalePage) } });
+            }
+            else
+            {
+                var parameters = new NavigationParameters();
+                parameters.Add("is_search", true);
+                parameters.Add("_title_key_", LocalizationResource.MainPage_Sale);
+                await Task.Delay(DeviceInfo.Platform == DevicePlatform.iOS ? 250 : 50);
+                var vm2 = PageUtilities.GetCurrentPage(Application.Current.MainPage)?.BindingContext as BaseViewModel;
+                if (vm2 != null)
+                {
+                    await vm2.Navigation.NavigateAsync(pageName, parameters);
+                }
+            }
+        }
+
+        private async Task OpenNoveltiesAsync()
+        {
+            var navigationService = Container.Resolve<INavigationService>();
+            var pageName = nameof(NoveltiesPage);
+            if (MainPage is CustomSplashPage page && page?.BindingContext is CustomSplashPageViewModel vm)
+            {
+                vm.SetNavigateUri($"{nameof(MainTabbedPage)}?selectedTab={nameof(MainCarouselPage)}", new NavigationParameters() { { "_selected_carousel_page_", nameof(NoveltiesPage) } });
+            }
+            else
+            {
+                var parameters = new NavigationParameters();
+                parameters.Add("is_search", true);
+                parameters.Add("_title_key_", LocalizationResource.MainPage_Novelty);
+                await Task.Delay(DeviceInfo.Platform == DevicePlatform.iOS ? 250 : 50);
+                var vm2 = PageUtilities.GetCurrentPage(Application.Current.MainPage)?.BindingContext as BaseViewModel;
+                if (vm2 != null)
+                {
+                    await vm2.Navigation.NavigateAsync(pageName, parameters);
+                }
+            }
+        }
+
+        private async Task OpenCategoryAsync(string url)
+        {
+            var category = await Container.Resolve<ICategoriesService>().GetCategoryByUrlAsync(url);
+            var navigationService = Container.Resolve<INavigationService>();
+            var pageName = string.Empty;
+            INavigationParameters parameters;
+            if (category.Children is null || !category.Children.Any())
+            {
+                pageName = nameof(CategoryProductsPage);
+                var p = new NavigationParameters();
+                p.Add("category", category);
+                p.Add("is_search", true);
+                parameters = p;
+            }
+            else
+            {
+                pageName = "SubSearchPage";
+                var p = new NavigationParameters();
+                p.Add("catalogs", category.Children);
+                parameters = p;
+            }
+            
+            if (MainPage is CustomSplashPage  page && page?.BindingContext is CustomSplashPageViewModel vm)
+            {
+                vm.SetNavigateUri($"{nameof(MainTabbedPage)}?selectedTab={nameof(MainCarouselPage)}/{pageName}", parameters);
+            }
+            else
+            {
+                await Task.Delay(DeviceInfo.Platform == DevicePlatform.iOS ? 250 : 50);
+                var vm2 = PageUtilities.GetCurrentPage(Application.Current.MainPage)?.BindingContext as BaseViewModel;
+                if (vm2 != null)
+                {
+                    await vm2.Navigation.NavigateAsync(pageName, parameters);
+                }
+                
+            }
+        }
+
+        private async Task OpenProductAsync(string url)
+        {
+            var product = await Container.Resolve<IProductsService>().GetProductByUrlAsync(url);
+            var navigationService = Container.Resolve<INavigationService>();
+            var parameters = new NavigationParameters();
+            parameters.Add("product", product);
+            if (MainPage is CustomSplashPage page && page?.BindingContext is CustomSplashPageViewModel vm)
+            {
+                vm.SetNavigateUri($"{nameof(MainTabbedPage)}?selectedTab={nameof(MainCarouselPage)}/ProductPage", parameters);
+            }
+            else
+            {
+                await Task.Delay(DeviceInfo.Platform == DevicePlatform.iOS ? 250 : 50);
+                var vm2 = PageUtilities.GetCurrentPage(Application.Current.MainPage)?.BindingContext as BaseViewModel;
+                if (vm2 != null)
+                {
+                    await vm2.Navigation.NavigateAsync("ProductPage", parameters);
+                }
+            }
+        }
+
+        private HttpClient GetHTTPClient()
+        {
+            var services = new ServiceCollection();
+            services.AddHttpClient("http_client", _client =>
+            {
+                _client.DefaultRequestHeaders.Accept.Add
+                (new MediaTypeWithQualityHeaderValue("application/ld+json"));
+                _client.Timeout = TimeSpan.FromMilliseconds(15000);
+            });
+
+            var serviceProvider = services.BuildServiceProvider();
+
+            return serviceProvider.GetService<IHttpClientFactory>().CreateClient("http_client");
         }
     }
 }
