@@ -10,7 +10,7 @@ namespace TelnoZa.Droid.Implementations
 {
     public class Localize_Android : ILocalize
     {
-        const string _defaultLangueage = "uk";
+        const string _defaultLanguage = "uk";
         public void SetLocale(CultureInfo ci)
         {
             Thread.CurrentThread.CurrentCulture = ci;
@@ -19,9 +19,7 @@ namespace TelnoZa.Droid.Implementations
 
         public CultureInfo GetCurrentCultureInfo()
         {
-            string androidLanguage = _defaultLangueage;
-
-            androidLanguage = AndroidToDotnetLanguage(Java.Util.Locale.Default.ToString().Replace("_", "-"));
+            string androidLanguage = AndroidToDotnetLanguage(Java.Util.Locale.Default.ToString().Replace("_", "-"));
 
             CultureInfo ci = null;
             try
@@ -36,7 +34,7 @@ namespace TelnoZa.Droid.Implementations
                 }
                 catch (CultureNotFoundException)
                 {
-                    ci = new CultureInfo(_defaultLangueage);
+                    ci = new CultureInfo(_defaultLanguage);
                 }
             }
             return ci;

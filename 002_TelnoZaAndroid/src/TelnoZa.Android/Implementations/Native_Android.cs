@@ -16,8 +16,6 @@ namespace TelnoZa.Droid.Implementations
         {
             try
             {
-                var displayMetrics = context.Resources.DisplayMetrics;
-                float width = displayMetrics.WidthPixels;
                 float density = global::Android.Content.Res.Resources.System.DisplayMetrics.Density;
                 return MainActivity.SoftKeysHeight / density;
             }
@@ -31,8 +29,6 @@ namespace TelnoZa.Droid.Implementations
         {
             try
             {
-                var displayMetrics = context.Resources.DisplayMetrics;
-                float width = displayMetrics.WidthPixels;
                 float density = global::Android.Content.Res.Resources.System.DisplayMetrics.Density;
                 return MainActivity.StatusBarHeight / density;
             }

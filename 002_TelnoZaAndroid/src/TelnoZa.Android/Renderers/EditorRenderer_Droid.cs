@@ -4,13 +4,13 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Editor), typeof(TelnoZa.Droid.Renderers.EditorRednerer_Droid))]
+[assembly: ExportRenderer(typeof(Editor), typeof(TelnoZa.Droid.Renderers.EditorRenderer_Droid))]
 
 namespace TelnoZa.Droid.Renderers
 {
-    public class EditorRednerer_Droid : EditorRenderer
+    public class EditorRenderer_Droid : EditorRenderer
     {
-        public EditorRednerer_Droid(Context context) : base(context)
+        public EditorRenderer_Droid(Context context) : base(context)
         {
 
         }
@@ -20,13 +20,10 @@ namespace TelnoZa.Droid.Renderers
             base.OnElementChanged(e);
             if (Control != null)
             {
-                if(Control != null)
-                {
-                    Android.Graphics.Drawables.GradientDrawable gd = new Android.Graphics.Drawables.GradientDrawable();
-                    gd.SetColor((int)Android.Graphics.Color.Transparent);
-                    Control.Background = gd;
-                    Control.SetRawInputType(Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationVisiblePassword | Android.Text.InputTypes.TextFlagNoSuggestions);
-                }
+                Android.Graphics.Drawables.GradientDrawable gd = new Android.Graphics.Drawables.GradientDrawable();
+                gd.SetColor((int)Android.Graphics.Color.Transparent);
+                Control.Background = gd;
+                Control.SetRawInputType(Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationVisiblePassword | Android.Text.InputTypes.TextFlagNoSuggestions);
             }
         }
     }

@@ -44,8 +44,8 @@ namespace TelnoZa.Droid.Renderers
         {
             double xDist = x - prevX;
             double yDist = y - prevY;
-            var pow = System.Math.Sqrt(xDist * xDist + yDist * yDist);
-            if (pow > 100)
+            var distance = System.Math.Sqrt(xDist * xDist + yDist * yDist);
+            if (distance > 100)
             {
                 return false;
             }
@@ -132,13 +132,13 @@ namespace TelnoZa.Droid.Renderers
                             PointerCoords item2 = new PointerCoords();
                             e.GetPointerCoords(1, item2);
 
-                            float pow_x = item2.X - item1.X;
-                            float pow_y = item2.Y - item1.Y;
-                            double d = System.Math.Sqrt(pow_x * pow_x + pow_y * pow_y);
+                            float x = item2.X - item1.X;
+                            float y = item2.Y - item1.Y;
+                            double distance = System.Math.Sqrt(x * x + y * y);
 
                             var scalex = ScalePoint.X / density;
                             var scaley = ScalePoint.Y / density;
-                            var overScale = ((d) / BaseDistance);
+                            var overScale = distance / BaseDistance;
 
                             _scale(overScale, scalex, scaley);
 

@@ -20,11 +20,11 @@ namespace TelnoZa.Droid.Renderers
             base.OnElementChanged(e);
             if (e.NewElement != null)
             {
-                var nativeWebView = Element as PDFWebView;
-                if (!string.IsNullOrWhiteSpace(nativeWebView.Url))
+                var pdfWebView = Element as PDFWebView;
+                if (!string.IsNullOrWhiteSpace(pdfWebView.Url))
                 {
                     Control.Settings.AllowUniversalAccessFromFileURLs = true;
-                    Control.LoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + nativeWebView.Url);
+                    Control.LoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + pdfWebView.Url);
 
                 }
 
@@ -34,13 +34,13 @@ namespace TelnoZa.Droid.Renderers
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.OnElementPropertyChanged(sender, e);
-            var nativeWebView = Element as PDFWebView;
+            var pdfWebView = Element as PDFWebView;
             if (e.PropertyName == "Url")
             {
-                if (!string.IsNullOrWhiteSpace(nativeWebView.Url))
+                if (!string.IsNullOrWhiteSpace(pdfWebView.Url))
                 {
                     Control.Settings.AllowUniversalAccessFromFileURLs = true;
-                    Control.LoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + nativeWebView.Url);
+                    Control.LoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + pdfWebView.Url);
                 }
             }
         }

@@ -75,16 +75,16 @@ namespace TelnoZa.Droid.Renderers
             }
             else
             {
-                List<View> temp = new List<View>();
+                List<View> childViews = new List<View>();
                 for(int i = 0; i < viewGroup.ChildCount; i++)
                 {
                     var child = viewGroup.GetChildAt(i);
                     var views = new List<View> { child };
                     views.AddRange(GetAllChildViews(child));
-                    temp.AddRange(views);
+                    childViews.AddRange(views);
 
                 }
-                return temp.Distinct().ToList();
+                return childViews.Distinct().ToList();
             }
         }
 
