@@ -43,7 +43,7 @@ namespace TelnoZa
 
                     if (accountTab is NavigationPage navigationPage
                         && navigationPage.RootPage is AccountPage accountPage
-                        && accountPage?.BindingContext is BaseViewModel viewModel)
+                        && accountPage.BindingContext is BaseViewModel viewModel)
                     {
                         await Task.Delay(50);
 
@@ -66,7 +66,7 @@ namespace TelnoZa
                     }
                 }
                 else if (MainPage is CustomSplashPage splashPage
-                         && splashPage?.BindingContext is CustomSplashPageViewModel splashViewModel)
+                         && splashPage.BindingContext is CustomSplashPageViewModel splashViewModel)
                 {
                     if (profileService?.IsAuthorized != true)
                     {

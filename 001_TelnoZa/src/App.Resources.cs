@@ -40,7 +40,7 @@ namespace TelnoZa
             resources.Add("NotEqualConverter", new NotEqualConverter());
             resources.Add("EqualConverter", new EqualConverter());
             resources.Add("invBool", new InvertBoolConverter());
-            resources.Add("invertToString", new DateTimeToString());
+            resources.Add("DateTimeToString", new DateTimeToString());
             resources.Add("codeConverter", new StatusCodeConverter());
             resources.Add("OrderStatusConverter", new OrderStatusConverter());
             resources.Add("EqualToMultiConverter", new EqualToMultiConverter());
@@ -49,7 +49,7 @@ namespace TelnoZa
             resources.Add("DecimalToStringConverter", new DecimalToStringConverter());
             resources.Add("AllTrueConverter", new AllTrueConverter());
 
-            resources.Add("WtiteButton", new Style(typeof(Button))
+            resources.Add("WhiteButton", new Style(typeof(Button))
             {
                 Setters =
                 {
@@ -182,12 +182,12 @@ namespace TelnoZa
                 },
             });
 
-            var defaultCatalogueLoader = new bf { root = this };
+            var defaultCatalogueLoader = new DefaultCatalogueProductTemplate { root = this };
             var defaultCatalogueProductTemplate = new DataTemplate(defaultCatalogueLoader.LoadDataTemplate);
             defaultCatalogueLoader.parentValues = new object[] { defaultCatalogueProductTemplate, resources, this };
             resources.Add("DefaultCatalogueProductTemplate", defaultCatalogueProductTemplate);
 
-            var discountedCatalogueLoader = new bg { root = this };
+            var discountedCatalogueLoader = new DiscountedCatalogueProductTemplate { root = this };
             var discountedCatalogueProductTemplate = new DataTemplate(discountedCatalogueLoader.LoadDataTemplate);
             discountedCatalogueLoader.parentValues = new object[] { discountedCatalogueProductTemplate, resources, this };
             resources.Add("DiscountedCatalogueProductTemplate", discountedCatalogueProductTemplate);
@@ -198,12 +198,12 @@ namespace TelnoZa
                 DiscountedProductTemplate = discountedCatalogueProductTemplate,
             });
 
-            var defaultRecommendationLoader = new bh { root = this };
+            var defaultRecommendationLoader = new DefaultRecommendationTemplate { root = this };
             var defaultRecommendationTemplate = new DataTemplate(defaultRecommendationLoader.LoadDataTemplate);
             defaultRecommendationLoader.parentValues = new object[] { defaultRecommendationTemplate, resources, this };
             resources.Add("DefaultRecommendationTemplate", defaultRecommendationTemplate);
 
-            var discountedRecommendationLoader = new bi { root = this };
+            var discountedRecommendationLoader = new DiscountedRecommendationTemplate { root = this };
             var discountedRecommendationTemplate = new DataTemplate(discountedRecommendationLoader.LoadDataTemplate);
             discountedRecommendationLoader.parentValues = new object[] { discountedRecommendationTemplate, resources, this };
             resources.Add("DiscountedRecommendationTemplate", discountedRecommendationTemplate);
@@ -214,12 +214,12 @@ namespace TelnoZa
                 DiscountedProductTemplate = discountedRecommendationTemplate,
             });
 
-            var wishlistProductLoader = new bj { root = this };
+            var wishlistProductLoader = new WishlistProductTemplate { root = this };
             var wishlistProductTemplate = new DataTemplate(wishlistProductLoader.LoadDataTemplate);
             wishlistProductLoader.parentValues = new object[] { wishlistProductTemplate, resources, this };
             resources.Add("WishlistProductTemplate", wishlistProductTemplate);
 
-            var wishlistSaleProductLoader = new bk { root = this };
+            var wishlistSaleProductLoader = new WishlistSaleProductTemplate { root = this };
             var wishlistSaleProductTemplate = new DataTemplate(wishlistSaleProductLoader.LoadDataTemplate);
             wishlistSaleProductLoader.parentValues = new object[] { wishlistSaleProductTemplate, resources, this };
             resources.Add("WishlistSaleProductTemplate", wishlistSaleProductTemplate);
@@ -230,12 +230,12 @@ namespace TelnoZa
                 DiscountedProductTemplate = wishlistSaleProductTemplate,
             });
 
-            var cartItemLoader = new bl { root = this };
+            var cartItemLoader = new CartItemTemplate { root = this };
             var cartItemTemplate = new DataTemplate(cartItemLoader.LoadDataTemplate);
             cartItemLoader.parentValues = new object[] { cartItemTemplate, resources, this };
             resources.Add("CartItemTemplate", cartItemTemplate);
 
-            var cartItemNotEnoughLoader = new bm { root = this };
+            var cartItemNotEnoughLoader = new CartItemNotEnoughTemplate { root = this };
             var cartItemNotEnoughTemplate = new DataTemplate(cartItemNotEnoughLoader.LoadDataTemplate);
             cartItemNotEnoughLoader.parentValues = new object[] { cartItemNotEnoughTemplate, resources, this };
             resources.Add("CartItemNotEnoughTemplate", cartItemNotEnoughTemplate);
@@ -245,7 +245,7 @@ namespace TelnoZa
             saleCartItemLoader.parentValues = new object[] { saleCartItemTemplate, resources, this };
             resources.Add("SaleCartItemTemplate", saleCartItemTemplate);
 
-            var saleCartItemNotEnoughLoader = new bo { root = this };
+            var saleCartItemNotEnoughLoader = new SaleCartItemNotEnoughTemplate { root = this };
             var saleCartItemNotEnoughTemplate = new DataTemplate(saleCartItemNotEnoughLoader.LoadDataTemplate);
             saleCartItemNotEnoughLoader.parentValues = new object[] { saleCartItemNotEnoughTemplate, resources, this };
             resources.Add("SaleCartItemNotEnoughTemplate", saleCartItemNotEnoughTemplate);

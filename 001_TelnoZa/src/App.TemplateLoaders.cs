@@ -11,47 +11,47 @@ namespace TelnoZa
             internal object[] parentValues;
         }
 
-        private sealed class bf : TemplateLoader
+        private sealed class DefaultCatalogueProductTemplate : TemplateLoader
         {
             internal object LoadDataTemplate() => CreateProductTemplate().CreateContent();
         }
 
-        private sealed class bg : TemplateLoader
+        private sealed class DiscountedCatalogueProductTemplate : TemplateLoader
         {
             internal object LoadDataTemplate() => CreateDiscountedProductTemplate().CreateContent();
         }
 
-        private sealed class bh : TemplateLoader
+        private sealed class DefaultRecommendationTemplate : TemplateLoader
         {
             internal object LoadDataTemplate() => CreateRecommendationTemplate().CreateContent();
         }
 
-        private sealed class bi : TemplateLoader
+        private sealed class DiscountedRecommendationTemplate : TemplateLoader
         {
             internal object LoadDataTemplate() => CreateRecommendationProductTemplate().CreateContent();
         }
 
-        private sealed class bj : TemplateLoader
+        private sealed class WishlistProductTemplate : TemplateLoader
         {
             internal object LoadDataTemplate() => CreateWishlistItemTemplate().CreateContent();
         }
 
-        private sealed class bk : TemplateLoader
+        private sealed class WishlistSaleProductTemplate : TemplateLoader
         {
             internal object LoadDataTemplate() => CreateSaleWishlistItemTemplate().CreateContent();
         }
 
-        private sealed class bl : TemplateLoader
+        private sealed class CartItemTemplate : TemplateLoader
         {
             internal object LoadDataTemplate() => SaleCartItemTemplate.BindCartItemCommands(new Views.CartItemView());
         }
 
-        private sealed class bm : TemplateLoader
+        private sealed class CartItemNotEnoughTemplate : TemplateLoader
         {
             internal object LoadDataTemplate() => SaleCartItemTemplate.BindCartItemCommands(new CartItemNotEnoughView());
         }
 
-        private sealed class bo : TemplateLoader
+        private sealed class SaleCartItemNotEnoughTemplate : TemplateLoader
         {
             internal object LoadDataTemplate() => SaleCartItemTemplate.BindCartItemCommands(new SaleCartItemNotEnoughView());
         }

@@ -102,10 +102,10 @@ namespace TelnoZa
             Resources[nameof(DynamicResources.PopupPagePadding)] = new Thickness() { Top = topPadding, Bottom = bottomBarHeight, Left = 0, Right = 0 };
             Resources[nameof(DynamicResources.PopupBottomPadding)] = new Thickness() { Top = 0, Bottom = bottomBarHeight, Left = 0, Right = 0 };
             var displayInfo = DeviceDisplay.MainDisplayInfo;
-            var x = displayInfo.Width * 0.8 / displayInfo.Density;
-            var xHalf = x / 2;
-            Resources[nameof(DynamicResources.QrCodeHeight)] = xHalf;
-            Resources[nameof(DynamicResources.QrCodeWidth)] = x;
+            var qrCodeWidth = displayInfo.Width * 0.8 / displayInfo.Density;
+            var qrCodeHeight = qrCodeWidth / 2;
+            Resources[nameof(DynamicResources.QrCodeHeight)] = qrCodeHeight;
+            Resources[nameof(DynamicResources.QrCodeWidth)] = qrCodeWidth;
         }
 
         private void InitializePushNotification()
@@ -113,8 +113,8 @@ namespace TelnoZa
             CrossFirebasePushNotification.Current.Subscribe("total");
             CrossFirebasePushNotification.Current.OnTokenRefresh -= OnNotificationTokenRefreshed;
             CrossFirebasePushNotification.Current.OnTokenRefresh += OnNotificationTokenRefreshed;
-            CrossFirebasePushNotification.Current.OnNotificationReceived -= OnNotificationRecevied;
-            CrossFirebasePushNotification.Current.OnNotificationReceived += OnNotificationRecevied;
+            CrossFirebasePushNotification.Current.OnNotificationReceived -= OnNotificationReceived;
+            CrossFirebasePushNotification.Current.OnNotificationReceived += OnNotificationReceived;
             CrossFirebasePushNotification.Current.OnNotificationOpened -= OnNotificationOpened;
             CrossFirebasePushNotification.Current.OnNotificationOpened += OnNotificationOpened;
         }
@@ -200,7 +200,7 @@ namespace TelnoZa
             }
         }
 
-        void OnNotificationRecevied(object source, FirebasePushNotificationDataEventArgs e)
+        void OnNotificationReceived(object source, FirebasePushNotificationDataEventArgs e)
         {
             ShowReceivedNotificationAsync(e.Data);
         }
@@ -230,12 +230,12 @@ namespace TelnoZa
         {
             try
             {
-                var queryLastIndexOf = url.LastIndexOf("/");
-                if (queryLastIndexOf < 0 || queryLastIndexOf == url.Length - 1)
+                var lastSlashIndex = url.LastIndexOf("/");
+                if (lastSlashIndex < 0 || lastSlashIndex == url.Length - 1)
                 {
                     return;
                 }
-                var afterSlash = url[queryLastIndexOf + 1];
+                var afterSlash = url[lastSlashIndex + 1];
                 if (afterSlash == 'p')
                 {
                     await OpenProductAsync(url);
@@ -244,11 +244,11 @@ namespace TelnoZa
                 {
                     await OpenCategoryAsync(url);
                 }
-                else if (url.Substring(queryLastIndexOf + 1)?.ToLower() == "sale")
+                else if (url.Substring(lastSlashIndex + 1)?.ToLower() == "sale")
                 {
                     await OpenSaleAsync();
                 }
-                else if (url.Substring(queryLastIndexOf + 1)?.ToLower() == "novelty")
+                else if (url.Substring(lastSlashIndex + 1)?.ToLower() == "novelty")
                 {
                     await OpenNoveltiesAsync();
                 }
@@ -267,9 +267,8 @@ namespace TelnoZa
 
         private async Task OpenSaleAsync()
         {
-            var navigationService = Container.Resolve<INavigationService>();
             var pageName = nameof(SalePage);
-            if (MainPage is CustomSplashPage page && page?.BindingContext is CustomSplashPageViewModel vm)
+            if (MainPage is CustomSplashPage page && page.BindingContext is CustomSplashPageViewModel vm)
             {
                 vm.SetNavigateUri($"{nameof(MainTabbedPage)}?selectedTab={nameof(MainCarouselPage)}", new NavigationParameters() { { "_selected_carousel_page_", nameof(SalePage) } });
             }
@@ -289,9 +288,8 @@ namespace TelnoZa
 
         private async Task OpenNoveltiesAsync()
         {
-            var navigationService = Container.Resolve<INavigationService>();
             var pageName = nameof(NoveltiesPage);
-            if (MainPage is CustomSplashPage page && page?.BindingContext is CustomSplashPageViewModel vm)
+            if (MainPage is CustomSplashPage page && page.BindingContext is CustomSplashPageViewModel vm)
             {
                 vm.SetNavigateUri($"{nameof(MainTabbedPage)}?selectedTab={nameof(MainCarouselPage)}", new NavigationParameters() { { "_selected_carousel_page_", nameof(NoveltiesPage) } });
             }
@@ -312,7 +310,6 @@ namespace TelnoZa
         private async Task OpenCategoryAsync(string url)
         {
             var category = await Container.Resolve<ICategoriesService>().GetCategoryByUrlAsync(url);
-            var navigationService = Container.Resolve<INavigationService>();
             var pageName = string.Empty;
             INavigationParameters parameters;
             if (category.Children is null || !category.Children.Any())
@@ -331,7 +328,7 @@ namespace TelnoZa
                 parameters = p;
             }
             
-            if (MainPage is CustomSplashPage  page && page?.BindingContext is CustomSplashPageViewModel vm)
+            if (MainPage is CustomSplashPage  page && page.BindingContext is CustomSplashPageViewModel vm)
             {
                 vm.SetNavigateUri($"{nameof(MainTabbedPage)}?selectedTab={nameof(MainCarouselPage)}/{pageName}", parameters);
             }
@@ -350,10 +347,9 @@ namespace TelnoZa
         private async Task OpenProductAsync(string url)
         {
             var product = await Container.Resolve<IProductsService>().GetProductByUrlAsync(url);
-            var navigationService = Container.Resolve<INavigationService>();
             var parameters = new NavigationParameters();
             parameters.Add("product", product);
-            if (MainPage is CustomSplashPage page && page?.BindingContext is CustomSplashPageViewModel vm)
+            if (MainPage is CustomSplashPage page && page.BindingContext is CustomSplashPageViewModel vm)
             {
                 vm.SetNavigateUri($"{nameof(MainTabbedPage)}?selectedTab={nameof(MainCarouselPage)}/ProductPage", parameters);
             }

@@ -93,7 +93,7 @@ namespace TelnoZa.Services
 
         private Logger GetLogger(string name, string memberName, int lineNumber, string filePath, [System.Runtime.CompilerServices.CallerFilePath] string loggerFilePath = null)
         {
-            var assemblyFolder = loggerFilePath.Replace("TelnoZa/Services/LogService.cs", "");
+            var assemblyFolder = loggerFilePath.Replace("Services/LogService.cs", "");
             filePath = filePath.Replace(assemblyFolder, "");
             return _logFactory?.GetLogger(name)
                                .WithProperty("MemberName", memberName)
