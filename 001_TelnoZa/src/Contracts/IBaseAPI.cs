@@ -15,11 +15,11 @@ namespace TelnoZa.Contracts
 
         Dictionary<string, string> GetHydraHeaders();
 
-        Task<ApiServiceResponse> SendAsync(string url, RequestMethodType type = RequestMethodType.GET, object keys = null,
+        Task<ApiServiceResponse> SendAsync(string url, RequestMethodType type = RequestMethodType.GET, object body = null,
             Dictionary<string, string> headers = null, bool refreshIfUnauthorize = true, CancellationToken cancellationToken = default);
 
         Task<ApiServiceResponse<T>> SendAsync<T>(string url, RequestMethodType type = RequestMethodType.GET,
-            object keys = null, Func<string, ApiServiceResponse<T>> deserializeFunc = default,
+            object body = null, Func<string, ApiServiceResponse<T>> deserializeFunc = default,
             Dictionary<string, string> headers = null, bool refreshIfUnauthorize = true, CancellationToken cancellationToken = default)
             where T : new();
 

@@ -114,11 +114,11 @@ namespace TelnoZa.Services
             }
         }
 
-        public Task<ApiServiceResponse> SendAsync(string url, RequestMethodType type = RequestMethodType.GET, object keys = null,
+        public Task<ApiServiceResponse> SendAsync(string url, RequestMethodType type = RequestMethodType.GET, object body = null,
             Dictionary<string, string> headers = null, bool refreshIfUnauthorize = true, CancellationToken cancellationToken = default)
-            => SendAsync(url, type, keys, headers, refreshIfBadGatewayTries: 5, afterRefresh: !refreshIfUnauthorize, cancellationToken: cancellationToken);
+            => SendAsync(url, type, body, headers, refreshIfBadGatewayTries: 5, afterRefresh: !refreshIfUnauthorize, cancellationToken: cancellationToken);
 
-        async Task<ApiServiceResponse> SendAsync(string url, RequestMethodType type, object keys,
+        async Task<ApiServiceResponse> SendAsync(string url, RequestMethodType type, object body,
             Dictionary<string, string> headers, int refreshIfBadGatewayTries, bool afterRefresh, CancellationToken cancellationToken)
         {
             _logService.Trace(nameof(BaseAPI), $"SendAsync({url}, {type}, refreshIfBadGatewayTries: {refreshIfBadGatewayTries})");
@@ -128,7 +128,7 @@ namespace TelnoZa.Services
                 {
                     headers = GetHydraHeaders();
                 }
-                var response = await ExecuteSendCoreAsync(url, type, keys, headers, cancellationToken);
+                var response = await ExecuteSendCoreAsync(url, type, body, headers, cancellationToken);
                 if (response?.StatusCode != HttpStatusCode.OK)
                 {
                     _logService.Info(nameof(BaseAPI), $"SendAsync({url}, {type}, refreshIfBadGatewayTries: {refreshIfBadGatewayTries}) - StatusCode: {response?.StatusCode}");
@@ -139,13 +139,13 @@ namespace TelnoZa.Services
                     if (succeedRefresh)
                     {
                         headers["Authorization"] = GetHydraHeaders()["Authorization"];
-                        return await SendAsync(url, type, keys, headers, refreshIfBadGatewayTries, afterRefresh: true, cancellationToken);
+                        return await SendAsync(url, type, body, headers, refreshIfBadGatewayTries, afterRefresh: true, cancellationToken);
                     }
                 }
                 if (response.StatusCode == HttpStatusCode.BadGateway && refreshIfBadGatewayTries > 0)
                 {
                     await Task.Delay(200);
-                    return await SendAsync(url, type, keys, headers, refreshIfBadGatewayTries - 1, afterRefresh, cancellationToken);
+                    return await SendAsync(url, type, body, headers, refreshIfBadGatewayTries - 1, afterRefresh, cancellationToken);
                 }
                 else if (response.Succeed == false)
                 {
@@ -165,17 +165,17 @@ namespace TelnoZa.Services
             catch (Exception ex)
             {
                 _logService.Warn(nameof(BaseAPI), $"SendAsync({url}, {type}, refreshIfBadGatewayTries: {refreshIfBadGatewayTries})", ex);
-                return await TryRestoreConnectionAsync(() => SendAsync(url, type, keys, headers, refreshIfBadGatewayTries, afterRefresh, cancellationToken), ex);
+                return await TryRestoreConnectionAsync(() => SendAsync(url, type, body, headers, refreshIfBadGatewayTries, afterRefresh, cancellationToken), ex);
             }
         }
 
         public Task<ApiServiceResponse<T>> SendAsync<T>(string url, RequestMethodType type = RequestMethodType.GET,
-            object keys = null, Func<string, ApiServiceResponse<T>> deserializeFunc = default,
+            object body = null, Func<string, ApiServiceResponse<T>> deserializeFunc = default,
             Dictionary<string, string> headers = null, bool refreshIfUnauthorize = true, CancellationToken cancellationToken = default)
             where T : new()
-            => SendAsync(url, type, keys, deserializeFunc, headers, refreshIfBadGatewayTries: 5, afterRefresh: !refreshIfUnauthorize, cancellationToken: cancellationToken);
+            => SendAsync(url, type, body, deserializeFunc, headers, refreshIfBadGatewayTries: 5, afterRefresh: !refreshIfUnauthorize, cancellationToken: cancellationToken);
 
-        async Task<ApiServiceResponse<T>> SendAsync<T>(string url, RequestMethodType type, object keys,
+        async Task<ApiServiceResponse<T>> SendAsync<T>(string url, RequestMethodType type, object body,
             Func<string, ApiServiceResponse<T>> deserializer, Dictionary<string, string> headers,
             int refreshIfBadGatewayTries, bool afterRefresh, CancellationToken cancellationToken)
             where T : new()
@@ -187,7 +187,7 @@ namespace TelnoZa.Services
                 {
                     headers = GetHydraHeaders();
                 }
-                var response = await ExecuteSendCoreAsync(url, type, keys, headers, cancellationToken);
+                var response = await ExecuteSendCoreAsync(url, type, body, headers, cancellationToken);
                 if (response?.StatusCode != HttpStatusCode.OK)
                 {
                     _logService.Info(this, $"SendAsync<{typeof(T)?.Name}>({url}, {type}, refreshIfBadGatewayTries: {refreshIfBadGatewayTries}) - StatusCode: {response?.StatusCode}");
@@ -198,13 +198,13 @@ namespace TelnoZa.Services
                     if (succeedRefresh)
                     {
                         headers["Authorization"] = GetHydraHeaders()["Authorization"];
-                        return await SendAsync(url, type, keys, deserializer, headers, refreshIfBadGatewayTries, afterRefresh: true, cancellationToken);
+                        return await SendAsync(url, type, body, deserializer, headers, refreshIfBadGatewayTries, afterRefresh: true, cancellationToken);
                     }
                 }
                 if (response.StatusCode == HttpStatusCode.BadGateway && refreshIfBadGatewayTries > 0)
                 {
                     await Task.Delay(200);
-                    return await SendAsync(url, type, keys, deserializer, headers, refreshIfBadGatewayTries - 1, afterRefresh, cancellationToken);
+                    return await SendAsync(url, type, body, deserializer, headers, refreshIfBadGatewayTries - 1, afterRefresh, cancellationToken);
                 }
                 else if (response.Succeed == false)
                 {
@@ -227,7 +227,7 @@ namespace TelnoZa.Services
             catch (Exception ex)
             {
                 _logService.Warn(nameof(BaseAPI), $"SendAsync<{typeof(T)?.Name}>({url}, {type}, refreshIfBadGatewayTries: {refreshIfBadGatewayTries})", ex);
-                return await TryRestoreConnectionAsync(() => SendAsync(url, type, keys, deserializer, headers, 5, afterRefresh, cancellationToken), ex);
+                return await TryRestoreConnectionAsync(() => SendAsync(url, type, body, deserializer, headers, 5, afterRefresh, cancellationToken), ex);
             }
         }
 
@@ -345,11 +345,11 @@ namespace TelnoZa.Services
             }
         }
 
-        async Task<ApiServiceResponse> ExecuteSendCoreAsync(string url, RequestMethodType type = RequestMethodType.GET, object keys = null, Dictionary<string, string> headers = null, CancellationToken cancellationToken = default)
+        async Task<ApiServiceResponse> ExecuteSendCoreAsync(string url, RequestMethodType type = RequestMethodType.GET, object body = null, Dictionary<string, string> headers = null, CancellationToken cancellationToken = default)
         {
             var response = new HttpResponseMessage();
             var httpClient = Client;
-            var message = GetHttpRequest(url, keys, type, headers);
+            var message = GetHttpRequest(url, body, type, headers);
             response = await Task.Run(async () =>
             {
                 return await httpClient.SendAsync(message, cancellationToken);
@@ -421,7 +421,7 @@ namespace TelnoZa.Services
             return new UriBuilder(uri) { Scheme = ApiUrl.Scheme, Host = ApiUrl.Host, Port = ApiUrl.Port }.Uri.ToString();
         }
 
-        StringContent GetStringContent(object content, string contentType = "appliction/json")
+        StringContent GetStringContent(object content, string contentType = "application/json")
         {
             var json = JsonConvert.SerializeObject(content);
             _logService.Trace(this, $"GetHttpRequest content length: {json?.Length}");

@@ -130,13 +130,11 @@ namespace TelnoZa.Services
 
 			var taskResult = await Task.WhenAll(tasks);
 
-			var cashbackPageItem = new CashbackPageItem
+			return new CashbackPageItem
 			{
 				Margin = GetThicknessFromString(dto.Margin),
 				Paragraphs = taskResult.ToList()
 			};
-
-			return cashbackPageItem;
 		}
 
 		private async Task<ICashbackPageItemParagraph> GetParagraphFromDtoAsync(

@@ -32,8 +32,8 @@ namespace TelnoZa.Services
 		{
 			NameValueCollection queryParams = new NameValueCollection()
 			{
-				{ $"{nameof(page)}", page.ToString() },
-				{ $"{nameof(itemsPerPage)}", itemsPerPage.ToString() },
+				{ nameof(page), page.ToString() },
+				{ nameof(itemsPerPage), itemsPerPage.ToString() },
 			};
 
 			if (!string.IsNullOrWhiteSpace(productId))

@@ -40,7 +40,7 @@ namespace TelnoZa.Services
 
                 if (response.ResponseObject.Parameters?.Price is { } price && price.Min != price.Max)
                 {
-                    resultList.Add(response.ResponseObject.Parameters.Price);
+                    resultList.Add(price);
                 }
 
                 if (response.ResponseObject.Parameters.Color?.Values?.Any() == true && response.ResponseObject.Parameters.Color.Values.Count > 1)
@@ -114,18 +114,18 @@ namespace TelnoZa.Services
 
             foreach (var filter in filters.Where(x => x is not PriceFilter))
             {
-                var amp = filtersQuery.LastOrDefault() == '&' ? "" : "&";
+                var filterPart = filtersQuery.LastOrDefault() == '&' ? "" : "&";
                 var selectedValues = filter.Values.Where(x => x.Selected).ToList();
                 for (var i = 0; i < selectedValues.Count; i++)
                 {
-                    amp += $"filter[{filter.ParameterName}][{i}]={HttpUtility.UrlEncode(selectedValues[i]?.Value)}";
+                    filterPart += $"filter[{filter.ParameterName}][{i}]={HttpUtility.UrlEncode(selectedValues[i]?.Value)}";
 
                     if (i < selectedValues.Count - 1)
                     {
-                        amp += "&";
+                        filterPart += "&";
                     }
                 }
-                filtersQuery += amp;
+                filtersQuery += filterPart;
             }
             return filtersQuery;
         }

@@ -85,8 +85,6 @@ namespace TelnoZa.Services
                     item.Variant = x;
                 });
 
-                cart.Items = cartItems;
-
                 return cart;
             }
             catch (Exception e)
@@ -109,7 +107,7 @@ namespace TelnoZa.Services
 
                 if (!result.Succeed)
                 {
-                    return await OnGetCartFailueAsync(result).ConfigureAwait(false);
+                    return await OnGetCartFailureAsync(result).ConfigureAwait(false);
                 }
 
                 return result.ResponseObject;
@@ -148,7 +146,7 @@ namespace TelnoZa.Services
             }
         }
 
-        private async Task<Cart> OnGetCartFailueAsync(IApiServiceResponse response)
+        private async Task<Cart> OnGetCartFailureAsync(IApiServiceResponse response)
         {
             switch (response.StatusCode)
             {
@@ -269,7 +267,7 @@ namespace TelnoZa.Services
 
                 await AddToCartAsync(variantId, count).ConfigureAwait(false);
 
-                updCart = await WaitForUpdatedCartAsync(updCart.Version, CartToken).ConfigureAwait(false);
+                await WaitForUpdatedCartAsync(updCart.Version, CartToken).ConfigureAwait(false);
             }
             catch (Exception e)
             {
@@ -435,7 +433,7 @@ namespace TelnoZa.Services
             Cart updCart = null;
             var count = 0;
 
-            while (count < 10)
+            while (count < HydraRepeatCount)
             {
                 try
                 {
@@ -641,7 +639,7 @@ namespace TelnoZa.Services
         {
             try
             {
-                var chck = await GetCheckoutAsync().ConfigureAwait(false);
+                var checkout = await GetCheckoutAsync().ConfigureAwait(false);
 
                 var body = new
                 {
@@ -657,7 +655,7 @@ namespace TelnoZa.Services
 
                 ValidateResponse(response);
 
-                await WaitForUpdatedCheckoutAsync(chck.Version).ConfigureAwait(false);
+                await WaitForUpdatedCheckoutAsync(checkout.Version).ConfigureAwait(false);
             }
             catch (Exception e)
             {
@@ -758,7 +756,7 @@ namespace TelnoZa.Services
             {
                 _logService.Trace(nameof(OrderService), $"{nameof(UpdateShippingMethodAsync)}()");
 
-                var chck = await GetCheckoutAsync().ConfigureAwait(false);
+                var checkout = await GetCheckoutAsync().ConfigureAwait(false);
 
                 var body = new
                 {
@@ -774,7 +772,7 @@ namespace TelnoZa.Services
 
                 ValidateResponse(response);
 
-                await WaitForUpdatedCheckoutAsync(chck.Version).ConfigureAwait(false);
+                await WaitForUpdatedCheckoutAsync(checkout.Version).ConfigureAwait(false);
             }
             catch (Exception e)
             {
@@ -1068,14 +1066,12 @@ namespace TelnoZa.Services
                         JsonConvert.DeserializeObject<T>(hydraResponse["result"].ToString());
                 }
 
-                var parsedResponse = new ApiServiceResponse<T>
+                return new ApiServiceResponse<T>
                 {
                     ResponseObject = deserializedObject,
                     Succeed = success == "Да" || success == "Yes" || success == "Так",
                     Errors = errorDescription
                 };
-
-                return parsedResponse;
             }
             catch (Exception e)
             {
@@ -1096,12 +1092,10 @@ namespace TelnoZa.Services
 
                 var cost = hydraResponse["cost"].ToObject<int>();
 
-                var parsedResponse = new ApiServiceResponse<int>
+                return new ApiServiceResponse<int>
                 {
                     ResponseObject = cost
                 };
-
-                return parsedResponse;
             }
             catch (Exception e)
             {

@@ -105,13 +105,13 @@ namespace TelnoZa.Services
         {
             try
             {
-                var object_ = new
+                var request = new
                 {
                     phone = phoneNumber
                 };
 
                 var url = $"{Constants.COMMON_API_URL}/callback_requests";
-                var response = await BaseAPI.SendAsync(url, RequestMethodType.POST, object_);
+                var response = await BaseAPI.SendAsync(url, RequestMethodType.POST, request);
                 if (!response.Succeed) throw new Exception(response.Errors);
             }
             catch (Exception e)

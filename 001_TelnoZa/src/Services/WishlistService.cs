@@ -168,14 +168,12 @@ namespace TelnoZa.Services
                     return;
                 }
 
-                var object_ = new
+                var request = new
                 {
                     product = productId
                 };
 
-                var url = $"{Constants.WISHLIST_URL}";
-
-                var response = await BaseAPI.SendAsync(url, RequestMethodType.POST, object_, headers: BaseAPI.GetHydraHeaders());
+                var response = await BaseAPI.SendAsync(Constants.WISHLIST_URL, RequestMethodType.POST, request, headers: BaseAPI.GetHydraHeaders());
                 if (!response.Succeed && !response.Errors.ToLowerInvariant().Contains("товар вже додано до списку обраних"))
                 {
                     throw new Exception(response.Errors);
@@ -223,8 +221,7 @@ namespace TelnoZa.Services
                 var response = await BaseAPI.SendAsync($"{Constants.WISHLIST_URL}/{itemId}", RequestMethodType.DELETE, headers: BaseAPI.GetHydraHeaders());
                 if (!response.Succeed)
                 {
-                    var needThrow = response.StatusCode != HttpStatusCode.NotFound;
-                    if (needThrow) throw new Exception(response.Errors);
+                    if (response.StatusCode != HttpStatusCode.NotFound) throw new Exception(response.Errors);
                 }
             }
             catch (Exception e)
