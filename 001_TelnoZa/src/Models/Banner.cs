@@ -29,7 +29,7 @@ namespace TelnoZa.Models
 
         [JsonProperty(PropertyName = "fast")]
         [JsonConverter(typeof(IntToBoolJsonConverter))]
-        public bool IsSpash { get; set; }
+        public bool IsSplash { get; set; }
 
         [JsonProperty(PropertyName = "enable")]
         [JsonConverter(typeof(IntToBoolJsonConverter))]

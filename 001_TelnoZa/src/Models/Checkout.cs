@@ -159,7 +159,7 @@ namespace TelnoZa.Models
         {
             set
             {
-                SetProperty(ref _promoDiscount, value, () => RaisePropertyChanged(nameof(PromoDiscountChekcoutLabel)));
+                SetProperty(ref _promoDiscount, value, () => RaisePropertyChanged(nameof(PromoDiscountCheckoutLabel)));
             }
             get
             {
@@ -168,7 +168,7 @@ namespace TelnoZa.Models
         }
 
         [JsonIgnore]
-        public string PromoDiscountChekcoutLabel => $"{PromoDiscount:F2} {LocalizationResource.CheckOut_UAH}";
+        public string PromoDiscountCheckoutLabel => $"{PromoDiscount:F2} {LocalizationResource.CheckOut_UAH}";
 
         [JsonProperty(PropertyName = "promo")]
         public string Promo

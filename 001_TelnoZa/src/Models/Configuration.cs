@@ -56,7 +56,7 @@ namespace TelnoZa.Models
         public string SaleSharingUrl { get; set; }
 
         [JsonProperty(PropertyName = "novelty_sharing_url")]
-        public string NovelrySharingUrl { get; set; }
+        public string NoveltySharingUrl { get; set; }
 
         [JsonProperty(PropertyName = "delivery_discount_threshold")]
         public int DeliveryDiscountThreshold { get; set; } = -1;

@@ -51,7 +51,7 @@ namespace TelnoZa.Services
                 _banners = response.ResponseObject;
                 File.WriteAllText(BannersFilePath, JsonConvert.SerializeObject(_banners));
 
-                var splash = _banners.FirstOrDefault(x => x.IsEnable && x.IsSpash && !string.IsNullOrWhiteSpace(x.App));
+                var splash = _banners.FirstOrDefault(x => x.IsEnable && x.IsSplash && !string.IsNullOrWhiteSpace(x.App));
                 if (splash is null)
                 {
                     File.Delete(SplashFilePath);

@@ -41,7 +41,7 @@ namespace TelnoZa.ViewModels
 
         public ICommand ShowVerificationCommand { get; }
 
-        public ICommand GoToNotifications { get; }
+        public ICommand GoToNotificationsCommand { get; }
 
         private ICommand _goToAccountDetailsCommand;
 
@@ -60,7 +60,7 @@ namespace TelnoZa.ViewModels
 
         private ICommand _goToStoresCommand;
 
-        public ICommand GoToStroresCommand =>
+        public ICommand GoToStoresCommand =>
             _goToStoresCommand ??= new Command(GoToStores);
 
         private ICommand _goToSupportCommand;
@@ -103,7 +103,7 @@ namespace TelnoZa.ViewModels
                 await ShowVerificationPopup();
             });
 
-            GoToNotifications = GetBusyCommand(GoToNotificationsAsync);
+            GoToNotificationsCommand = GetBusyCommand(GoToNotificationsAsync);
 
             GoToCooperationCommand = GetBusyCommand(async () => await OpenWebViewPage("https://shop.example/cooperation?for_app=1",
                 LocalizationResource.Account_Cooperation));
@@ -285,7 +285,7 @@ namespace TelnoZa.ViewModels
                 {
                     Icon = "ic_notifications",
                     NameValue = LocalizationResource.Account_Notifications,
-                    Command = GoToNotifications
+                    Command = GoToNotificationsCommand
                 },
 
                 "line",
@@ -294,7 +294,7 @@ namespace TelnoZa.ViewModels
                 {
                     Icon = "ic_store",
                     NameValue = LocalizationResource.Account_Shops,
-                    Command = GoToStroresCommand
+                    Command = GoToStoresCommand
                 },
 
                 "line",
@@ -380,7 +380,7 @@ namespace TelnoZa.ViewModels
                 {
                     Icon = "ic_store",
                     NameValue = LocalizationResource.Account_Shops,
-                    Command = GoToStroresCommand
+                    Command = GoToStoresCommand
                 },
 
                 "line",

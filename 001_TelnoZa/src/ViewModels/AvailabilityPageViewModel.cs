@@ -73,7 +73,7 @@ namespace TelnoZa.ViewModels
             {
                 ProcessException(e);
                 if (AvailabilityList == null
-                    || AvailabilityList?.Count == 0)
+                    || AvailabilityList.Count == 0)
                 {
                     await ShowAlert(LocalizationResource.Error, LocalizationResource.Error_Stores);
                 }

@@ -118,18 +118,18 @@ namespace TelnoZa.ViewModels
             if (parameters.ContainsKey("initialization"))
                 return;
 
-            var needReloadFilters = true;
+            var useCurrentFilters = true;
 
             if (parameters.TryGetValue("category", out Category category))
             {
                 if (category.Id != Category?.Id)
                 {
                     Category = category;
-                    needReloadFilters = false;
+                    useCurrentFilters = false;
                 }
             }
 
-            await UpdateFiltersAsync(needReloadFilters);
+            await UpdateFiltersAsync(useCurrentFilters);
         }
 
         protected virtual Task<IEnumerable<BaseFilter>> GetFiltersAsync(bool useCurrentFilters)
@@ -196,17 +196,17 @@ namespace TelnoZa.ViewModels
             IsBusy = false;
         }
 
-        protected async Task UpdateFiltersAsync(bool userCurrentFilters)
+        protected async Task UpdateFiltersAsync(bool useCurrentFilters)
         {
             PriceFilter oldPriceFilter = default;
 
             try
             {
-                var newFilters = (await GetFiltersAsync(userCurrentFilters)).ToList();
+                var newFilters = (await GetFiltersAsync(useCurrentFilters)).ToList();
 
                 if (newFilters.FirstOrDefault(x => x is PriceFilter) is PriceFilter newPriceFilter
                     && (oldPriceFilter = Filters?.FirstOrDefault(x => x is PriceFilter) as PriceFilter) != null
-                    && userCurrentFilters)
+                    && useCurrentFilters)
                 {
                     newPriceFilter.LowerValue = oldPriceFilter.LowerValue;
                     newPriceFilter.UpperValue = oldPriceFilter.UpperValue;

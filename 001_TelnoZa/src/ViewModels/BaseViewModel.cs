@@ -165,7 +165,7 @@ namespace TelnoZa.ViewModels
 
           return (initializeAttribute, propertyInfo);
         })
-        .Where(typle => typle.initializeAttribute != null && typle.propertyInfo.CanWrite);
+        .Where(tuple => tuple.initializeAttribute != null && tuple.propertyInfo.CanWrite);
 
       if (queryProps is { } && queryProps.Any())
       {

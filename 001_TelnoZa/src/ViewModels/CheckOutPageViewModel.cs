@@ -88,7 +88,7 @@ namespace TelnoZa.ViewModels
             set => SetProperty(ref _shippingMethods, value);
         }
 
-        private ShippingMethod _selectedShippingMethod => _shippingMethods.FirstOrDefault(m => m.IsSelected);
+        private ShippingMethod SelectedShippingMethod => _shippingMethods.FirstOrDefault(m => m.IsSelected);
 
         private bool _isShipNP;
         public bool IsShipNP
@@ -244,7 +244,7 @@ namespace TelnoZa.ViewModels
                 var label = LocalizationResource.CheckOut_Pay;
                 if (!string.IsNullOrWhiteSpace(SelectedPaymentMethod?.ConfirmButtonTranslationKey))
                 {
-                    label = SelectedPaymentMethod?.ConfirmButtonTranslationKey.GetLocalizationByKey(LocalizationResource.CheckOut_Pay);
+                    label = SelectedPaymentMethod.ConfirmButtonTranslationKey.GetLocalizationByKey(LocalizationResource.CheckOut_Pay);
                 }
 
                 return label;
@@ -344,8 +344,7 @@ namespace TelnoZa.ViewModels
                     if (City != city)
                     {
                         City = city;
-                        var price = await _orderService.CalculateShippingCostAsync(_selectedShippingMethod.HydraId, city.HydraId);
-                        ShippingCost = price;
+                        ShippingCost = await _orderService.CalculateShippingCostAsync(SelectedShippingMethod.HydraId, city.HydraId);
                         Warehouse = null;
                     }
                 }
@@ -455,8 +454,7 @@ namespace TelnoZa.ViewModels
                             await _orderService.UpdateCashbackAsync(0, Checkout.Version);
                         }
 
-                        var checkoutWithPromo = await _orderService.GetCheckoutAsync(AppliedPromo.PromoCode);
-                        Checkout = checkoutWithPromo;
+                        Checkout = await _orderService.GetCheckoutAsync(AppliedPromo.PromoCode);
                     }
                 }
             }
@@ -569,14 +567,12 @@ namespace TelnoZa.ViewModels
                 {
                     City = City.HydraId,
                     Warehouse = Warehouse?.HydraId,
-                    Type = _selectedShippingMethod.Type,
+                    Type = SelectedShippingMethod.Type,
                     Street = Street,
                     House = House,
                     Apartment = Apartment
                 };
-                var comment = Comment;
-
-                var order = await _orderService.CreateOrderAsync(User, paymentId, shippingAddress, _selectedShippingMethod.HydraId, comment);
+                var order = await _orderService.CreateOrderAsync(User, paymentId, shippingAddress, SelectedShippingMethod.HydraId, Comment);
 
                 await OnOrderCreatedAsync(order);
             }
@@ -676,7 +672,7 @@ namespace TelnoZa.ViewModels
                     return false;
                 }
 
-                if (Password.Length < 8)
+                if (Password.Length < Res.MinimumPasswordLength)
                 {
                     await PageDialogService.DisplayAlertAsync(LocalizationResource.Error, LocalizationResource.Password_TooShort, LocalizationResource.Ok);
                     return false;

@@ -45,13 +45,13 @@ namespace TelnoZa.ViewModels
             try
             {
                 var userTask = ProfileService.GetCurrentUserAsync();
-                var cahbackTask = CashbackService.GetCashbackAsync();
+                var cashbackTask = CashbackService.GetCashbackAsync();
                 var cashbackItemsTask = CashbackService.GetCashbackPageItemsAsync();
 
-                await Task.WhenAll(userTask, cahbackTask, cashbackItemsTask);
+                await Task.WhenAll(userTask, cashbackTask, cashbackItemsTask);
 
                 User = userTask.Result;
-                Cashback = cahbackTask.Result;
+                Cashback = cashbackTask.Result;
                 CashbackItems = cashbackItemsTask.Result;
 
                 IsInitialized = true;

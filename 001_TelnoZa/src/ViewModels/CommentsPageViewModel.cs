@@ -58,7 +58,7 @@ namespace TelnoZa.ViewModels
         
         public ICommand OpenProductCommand { get; }
         
-        public ICommand OpenImagecommand { get; }
+        public ICommand OpenImageCommand { get; }
 
         public CommentsPageViewModel(ICommentsService commentsService, 
             IProductsService productsService, 
@@ -70,14 +70,14 @@ namespace TelnoZa.ViewModels
             _commentsService = commentsService;
             _productsService = productsService;
             Comments = new ObservableRangeCollection<Comment>();
-            RefreshCommand = GetCanExecuteCommand(() => RefreshMessagesAsync(), () => !IsRefreshing, () => IsRefreshing);
-            LoadMoreCommand = GetBusyCommand(() => LoadMoreMessagesAsync());
+            RefreshCommand = GetCanExecuteCommand(() => RefreshCommentsAsync(), () => !IsRefreshing, () => IsRefreshing);
+            LoadMoreCommand = GetBusyCommand(() => LoadMoreCommentsAsync());
             ExpandReplaysCommand = GetBusyCommand<Comment>(ExpandReplays);
             AddCommentsCommand = GetBusyCommand(() => AddCommentsAsync());
-            ReplyCommand  = new DelegateCommand<Comment>(async comment => await ReplyToCommandAsync(comment));
+            ReplyCommand  = new DelegateCommand<Comment>(async comment => await ReplyToCommentAsync(comment));
             LikeCommand = GetBusyCommand<Comment>(LikeCommentAsync);
             OpenProductCommand = GetBusyCommand<Comment>(OpenProductAsync);
-            OpenImagecommand = GetBusyCommand<string>(OpenImageAsync);
+            OpenImageCommand = GetBusyCommand<string>(OpenImageAsync);
         }
 
         public override void Initialize(INavigationParameters parameters)
@@ -85,7 +85,7 @@ namespace TelnoZa.ViewModels
             base.Initialize(parameters);
             _productId = parameters.GetParam("product_id", string.Empty);
             RaisePropertyChanged(nameof(ShowBackButton));
-            RefreshMessagesAsync();
+            RefreshCommentsAsync();
         }
 
         public override void OnAppearing()
@@ -94,23 +94,23 @@ namespace TelnoZa.ViewModels
             if (_lastAuthorizeStatus != ProfileService.IsAuthorized)
             {
                 IsRefreshing = true;
-                RefreshMessagesAsync();
+                RefreshCommentsAsync();
             }
         }
 
-        private async Task RefreshMessagesAsync()
+        private async Task RefreshCommentsAsync()
         {
             Comments.Clear();
             _isAll = false;
-            await ReleaseWithBusyAsync(() => LoadMessagesAsync());
+            await ReleaseWithBusyAsync(() => LoadCommentsAsync());
             IsRefreshing = false;
             await Task.Delay(200);
             IsInitialized = true;
         }
 
-        private Task LoadMoreMessagesAsync() => ReleaseWithBusyAsync(() => LoadMessagesAsync());
+        private Task LoadMoreCommentsAsync() => ReleaseWithBusyAsync(() => LoadCommentsAsync());
 
-        private async Task LoadMessagesAsync()
+        private async Task LoadCommentsAsync()
         {
             _lastAuthorizeStatus = ProfileService.IsAuthorized;
             try
@@ -154,7 +154,7 @@ namespace TelnoZa.ViewModels
             }
         }
 
-        private async Task ReplyToCommandAsync(Comment comment)
+        private async Task ReplyToCommentAsync(Comment comment)
         {
             if (!IsAuthorized)
             {

@@ -16,14 +16,14 @@ namespace TelnoZa.ViewModels
         private Timer _timer;
         
         public int _secondsLeft;
-        private string _slpashPath;
+        private string _splashPath;
         private string _skipLabel;
         private INavigationParameters _parameters;
 
         public string SplashPath
         {
-            get => _slpashPath;
-            set => SetProperty(ref _slpashPath, value);
+            get => _splashPath;
+            set => SetProperty(ref _splashPath, value);
         }
 
         public string SkipLabel

@@ -52,12 +52,12 @@ namespace TelnoZa.ViewModels
         {
             base.Initialize(parameters);
 
-            CheckPoupAsync();
+            CheckPopupAsync();
         }
         #endregion
 
         #region -- Private helpers --
-        private async Task CheckPoupAsync()
+        private async Task CheckPopupAsync()
         {
             try
             {

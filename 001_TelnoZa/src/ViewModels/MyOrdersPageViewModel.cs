@@ -49,7 +49,6 @@ namespace TelnoZa.ViewModels
                 IsBusy = true;
                 Status = ProductsLoadStatus.Loading;
                 Orders = await OrderService.GetOrdersAsync();
-                Status = ProductsLoadStatus.EmptyListLoaded;
                 Status = Orders.Any() ? ProductsLoadStatus.ProductsLoaded : ProductsLoadStatus.EmptyListLoaded;
 
                 IsInitialized = true;

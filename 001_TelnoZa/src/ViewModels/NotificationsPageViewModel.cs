@@ -123,7 +123,7 @@ namespace TelnoZa.ViewModels
             {
                 SetBusy();
 
-                if (message.Type == 2 && !string.IsNullOrWhiteSpace(message.OrderId) && !string.IsNullOrWhiteSpace(message.OrderToken))
+                if (message.Type == (int)MessageType.Order && !string.IsNullOrWhiteSpace(message.OrderId) && !string.IsNullOrWhiteSpace(message.OrderToken))
                 {
                     message.Processing = true;
                     var order = await _orderService.GetOrderAsync(message.OrderId, message.OrderToken);
@@ -134,8 +134,7 @@ namespace TelnoZa.ViewModels
             }
             catch (Exception)
             {
-                if (message != null)
-                    message.Processing = false;
+                message.Processing = false;
 
                 await ShowDefaultErrorAsync();
             }

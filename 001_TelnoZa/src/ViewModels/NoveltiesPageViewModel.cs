@@ -20,7 +20,7 @@ namespace TelnoZa.ViewModels
             _configService = configService;
             ShareButton = new ButtonTabItem
             { 
-                Image = $"ic_share_gray",
+                Image = "ic_share_gray",
                 Title = LocalizationResource.Product_Share,
                 Command = GetBusyCommand(ShareAsync)
             };
@@ -47,12 +47,12 @@ namespace TelnoZa.ViewModels
         private async Task ShareAsync()
         {
             var config = await _configService.GetConfigurationAsync();
-            if (string.IsNullOrWhiteSpace(config.NovelrySharingUrl))
+            if (string.IsNullOrWhiteSpace(config.NoveltySharingUrl))
                 return;
 
             await Share.RequestAsync(new ShareTextRequest
             {
-                Uri = config.NovelrySharingUrl,
+                Uri = config.NoveltySharingUrl,
                 Title = LocalizationResource.Novelty_Sharing_Title,
             });
         }

@@ -81,7 +81,7 @@ namespace TelnoZa.ViewModels
                         LocalizationResource.Ok);
                     return;
                 }
-                if (NewPassword.Length < 8)
+                if (NewPassword.Length < MinimumPasswordLength)
                 {
                     await PageDialogService.DisplayAlertAsync(
                         LocalizationResource.Error,

@@ -16,7 +16,7 @@ namespace TelnoZa.ViewModels
         private bool _isCard;
         private bool _isRegisteredUser;
         private ICommand _goSupportCommand;
-        private ICommand _goToOrderCommand;
+        private ICommand _goToOrdersCommand;
 
         [AutoInitialize("order_id", true)]
         public string OrderId { get; private set; }
@@ -40,7 +40,7 @@ namespace TelnoZa.ViewModels
         }
         
         public ICommand GoSupportCommand => _goSupportCommand ??= new Command( ExecuteGoSupportCommand);
-        public ICommand GoToOrdersCommand => _goToOrderCommand ??= new Command( ExecuteGoToOrdersCommand);
+        public ICommand GoToOrdersCommand => _goToOrdersCommand ??= new Command( ExecuteGoToOrdersCommand);
 
         private readonly IOrderService OrderService;
         public ProcessedOrderPageViewModel(

@@ -45,7 +45,7 @@ namespace TelnoZa.ViewModels
 
         private ICommand _deliveryInfoCommand;
 
-        private ICommand _sizeGuidCommand;
+        private ICommand _sizeGuideCommand;
 
         private ICommand _imageCommand;
 
@@ -114,7 +114,7 @@ namespace TelnoZa.ViewModels
 
         public ICommand DeliveryInfoCommand => _deliveryInfoCommand ?? (_deliveryInfoCommand = new Command(DeliveryInfo));
 
-        public ICommand SizeGuidCommand => _sizeGuidCommand ?? (_sizeGuidCommand = new Command(GoToSizeGuide));
+        public ICommand SizeGuideCommand => _sizeGuideCommand ?? (_sizeGuideCommand = new Command(GoToSizeGuide));
 
         public ICommand ImageCommand => _imageCommand ?? (_imageCommand = new Command<string>(GoToImage));
 
@@ -164,7 +164,7 @@ namespace TelnoZa.ViewModels
             GoToCommentsCommand = GetBusyCommand(GoToCommentsAsync);
 
             ShareCommand = GetBusyCommand(ShareAsync);
-            GoToCategoryCommand = GetBusyCommand(GoToCategyAsync);
+            GoToCategoryCommand = GetBusyCommand(GoToCategoryAsync);
         }
 
         #endregion
@@ -688,7 +688,7 @@ namespace TelnoZa.ViewModels
             });
         }
 
-        private async Task GoToCategyAsync()
+        private async Task GoToCategoryAsync()
         {
             if(Category is null)
             {
@@ -707,7 +707,6 @@ namespace TelnoZa.ViewModels
             };
 
             await NavigateAsync("CategoryProductsPage", parameters);
-            IsBusy = false;
             IsBusy = false;
         }
         #endregion

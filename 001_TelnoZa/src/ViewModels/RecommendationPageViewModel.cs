@@ -86,7 +86,7 @@ namespace TelnoZa.ViewModels
                 MainCategories.AddRange(_allCategories.Where(category => category.Parent == null), NotifyCollectionChangedAction.Add);
                 SelectMainCategory(MainCategories.FirstOrDefault(category => category.Children?.Any() == true));
 
-                Banners = bannersTask.Result?.Where(banner => banner.IsEnable && !banner.IsSpash && !string.IsNullOrWhiteSpace(banner.App))
+                Banners = bannersTask.Result?.Where(banner => banner.IsEnable && !banner.IsSplash && !string.IsNullOrWhiteSpace(banner.App))
                                   .ToList() ?? new List<Banner>();
             }
             catch (Exception e)

@@ -39,8 +39,7 @@ namespace TelnoZa.ViewModels
 
         protected override async Task<IEnumerable<Product>> GetProductsAsync()
         {
-            var products = await ProductsService.GetProductsBySearchAsync(SearchText, PageSize, Page, Sorting, Filters);
-            return products;
+            return await ProductsService.GetProductsBySearchAsync(SearchText, PageSize, Page, Sorting, Filters);
         }
     }
 }

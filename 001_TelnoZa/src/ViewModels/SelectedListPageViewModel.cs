@@ -92,9 +92,7 @@ namespace TelnoZa.ViewModels
         {
             try
             {
-                var entry = Query;
-                if (entry != Query) return;
-                FilteredItems = GetFilteredItems(entry);
+                FilteredItems = GetFilteredItems(Query);
             }
             catch (Exception) { }
         }

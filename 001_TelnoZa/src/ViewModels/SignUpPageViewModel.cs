@@ -104,7 +104,7 @@ namespace TelnoZa.ViewModels
                     return;
                 }
 
-                if (Password.Length < 8)
+                if (Password.Length < Res.MinimumPasswordLength)
                 {
                     await PageDialogService.DisplayAlertAsync(
                         LocalizationResource.Error,

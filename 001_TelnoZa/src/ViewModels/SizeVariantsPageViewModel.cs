@@ -27,7 +27,7 @@ namespace TelnoZa.ViewModels
         public TaskCompletionSource<Variant> TCS { get; private set; }
 
         private ICommand _confirmVariantCommand;
-        public ICommand ConfirmVariantCommand => _confirmVariantCommand ?? (_confirmVariantCommand = new Command<Variant>((color) => ConfirmVariant(color)));
+        public ICommand ConfirmVariantCommand => _confirmVariantCommand ?? (_confirmVariantCommand = new Command<Variant>((variant) => ConfirmVariant(variant)));
 
         public SizeVariantsPageViewModel(ILogService logService, INavigationService navigationService, IProfileService profileService, IPageDialogService pageDialogService)
             : base(logService, navigationService, profileService, pageDialogService)

@@ -76,7 +76,7 @@ namespace TelnoZa.ViewModels
             ChangeUserInfoCommand = new Command(async (ob) => await ChangeUserInfo(ob.ToString()));
             LogoutCommand = GetBusyCommand(LogOut);
             SaveUserInfoCommand = GetBusyCommand(SaveUserInfo);
-            DeleteAccountCommand = GetBusyCommand(AskFroDeletionAsync);
+            DeleteAccountCommand = GetBusyCommand(AskForDeletionAsync);
         }
 
         #endregion
@@ -212,7 +212,7 @@ namespace TelnoZa.ViewModels
             return true;
         }
 
-        private async Task AskFroDeletionAsync()
+        private async Task AskForDeletionAsync()
         {
             string confirm = LocalizationResource.Button_Delete;
             var result = await PageDialogService.DisplayActionSheetAsync(LocalizationResource.UserInfo_AreYouSureToDelete, LocalizationResource.Cancel, confirm);

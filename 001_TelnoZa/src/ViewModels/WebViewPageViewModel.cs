@@ -39,12 +39,12 @@ namespace TelnoZa.ViewModels
                     await tcs.Task;
                 }
 
-                string _url = parameters.GetParam("_url_", "");
-                if (string.IsNullOrWhiteSpace(_url))
+                string url = parameters.GetParam("_url_", "");
+                if (string.IsNullOrWhiteSpace(url))
                 {
                     throw new System.ArgumentException("Wrong _url_ parameter", "url");
                 }
-                this.Url = _url;
+                this.Url = url;
                 IsBusy = false;
             }
             catch(System.Exception e)

@@ -110,7 +110,6 @@ namespace TelnoZa.ViewModels
         {
             try
             {
-                var canTakePhoto = MediaPicker.IsCaptureSupported;
                 FileResult photo = await MediaPicker.CapturePhotoAsync(new MediaPickerOptions { Title = "Вибрати фото" });
                 await ProcessPhotoAsync(photo);
             }
@@ -125,7 +124,6 @@ namespace TelnoZa.ViewModels
         {
             try
             {
-                var canTakePhoto = MediaPicker.IsCaptureSupported;
                 FileResult photo = await MediaPicker.PickPhotoAsync(new MediaPickerOptions { Title = "Вибрати фото" });
                 await ProcessPhotoAsync(photo);
             }

@@ -117,7 +117,7 @@ namespace TelnoZa.ViewModels
             }
 
             await Task.Delay(DeviceInfo.Platform == DevicePlatform.iOS ? 250 : 50);
-            var currentPage = Prism.Common.PageUtilities.GetCurrentPage(Prism.PrismApplicationBase.Current.MainPage) as Xamarin.Forms.Page;
+            var currentPage = Prism.Common.PageUtilities.GetCurrentPage(Prism.PrismApplicationBase.Current.MainPage);
             var viewModel = currentPage?.BindingContext as BaseViewModel;
             if (viewModel != null)
             {
@@ -134,7 +134,7 @@ namespace TelnoZa.ViewModels
                 {"product", product}
             };
             await Task.Delay(DeviceInfo.Platform == DevicePlatform.iOS ? 250 : 50);
-            var page = Prism.Common.PageUtilities.GetCurrentPage(App.CurrentApp.MainPage) as Xamarin.Forms.Page;
+            var page = Prism.Common.PageUtilities.GetCurrentPage(App.CurrentApp.MainPage);
             var viewModel = page?.BindingContext as BaseViewModel;
             if (viewModel != null)
             {
@@ -153,7 +153,7 @@ namespace TelnoZa.ViewModels
             {
                 if (navigationPage.RootPage is AccountPage accountPage)
                 {
-                    if (accountPage?.BindingContext is BaseViewModel viewModel)
+                    if (accountPage.BindingContext is BaseViewModel viewModel)
                     {
                         await Task.Delay(50);
                         
@@ -187,7 +187,7 @@ namespace TelnoZa.ViewModels
             {
                 if (navigationPage.RootPage is AccountPage accountPage)
                 {
-                    if (accountPage?.BindingContext is BaseViewModel viewModel)
+                    if (accountPage.BindingContext is BaseViewModel viewModel)
                     {
                         await Task.Delay(50);
                         

@@ -54,7 +54,7 @@ namespace TelnoZa.Views.Pages
             commentEditor.SetBinding(VisualElement.IsFocusedProperty, nameof(CheckOutPageViewModel.IsCommentFocus), BindingMode.OneWayToSource);
 
             var promoDiscountLabel = new Label();
-            promoDiscountLabel.SetBinding(Label.TextProperty, "Checkout.PromoDiscountChekcoutLabel");
+            promoDiscountLabel.SetBinding(Label.TextProperty, "Checkout.PromoDiscountCheckoutLabel");
 
             var totalLabel = new Label { FontAttributes = FontAttributes.Bold };
             totalLabel.SetBinding(Label.TextProperty, "Checkout.TotalLabel");

@@ -19,7 +19,7 @@ namespace TelnoZa.Views.Pages {
                 internal object LoadDataTemplate()
                 {
                     var cachedImage = new global::FFImageLoading.Forms.CachedImage();
-                    cachedImage.SetValue(global::FFImageLoading.Forms.CachedImage.CacheTypeProperty, (global::FFImageLoading.Cache.CacheType?)global::FFImageLoading.Cache.CacheType.Memory);
+                    cachedImage.SetValue(global::FFImageLoading.Forms.CachedImage.CacheTypeProperty, global::FFImageLoading.Cache.CacheType.Memory);
                     cachedImage.SetValue(global::Xamarin.Forms.VisualElement.HeightRequestProperty, 80d);
                     cachedImage.SetValue(global::Xamarin.Forms.VisualElement.WidthRequestProperty, 80d);
                     cachedImage.SetValue(global::Xamarin.Forms.View.HorizontalOptionsProperty, global::Xamarin.Forms.LayoutOptions.Center);
@@ -27,7 +27,7 @@ namespace TelnoZa.Views.Pages {
                     cachedImage.SetValue(global::FFImageLoading.Forms.CachedImage.DownsampleToViewSizeProperty, true);
                     cachedImage.SetBinding(global::FFImageLoading.Forms.CachedImage.SourceProperty, new Binding("."));
                     var relativeBindingSource = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(CommentsPageViewModel));
-                    cachedImage.SetBinding(TouchEffect.CommandProperty, new Binding("OpenImagecommand", source: relativeBindingSource));
+                    cachedImage.SetBinding(TouchEffect.CommandProperty, new Binding("OpenImageCommand", source: relativeBindingSource));
                     cachedImage.SetBinding(TouchEffect.CommandParameterProperty, new Binding("."));
                     cachedImage.SetValue(global::FFImageLoading.Forms.CachedImage.AspectProperty, global::Xamarin.Forms.Aspect.AspectFill);
                     return cachedImage;

@@ -127,7 +127,7 @@ namespace TelnoZa.Views.Pages {
             var sizeRow = CreateRow(LocalizationResource.ThingDetail_Size, "SizeCommand", "NotSingleSize");
             sizeRow.Children.Insert(1, CreateValueLabel("Variant.Size", LocalizationResource.ThingDetail_SelectSize));
             
-            var sizeGuideRow = CreateRow(LocalizationResource.ThingDetail_SizeGuide, "SizeGuidCommand", null);
+            var sizeGuideRow = CreateRow(LocalizationResource.ThingDetail_SizeGuide, "SizeGuideCommand", null);
             var availabilityRow = CreateRow(LocalizationResource.ThingDetail_Availability, "AvailabilityCommand", null);
             var deliveryRow = CreateRow(LocalizationResource.ThingDetail_Delivery, "DeliveryInfoCommand", null);
             
