@@ -18,7 +18,7 @@ namespace TelnoZa.Views
     {
       if (e.PropertyName == "ItemsSource")
       {
-        if (products.ItemsSource is System.Collections.Specialized.INotifyCollectionChanged source && Device.RuntimePlatform == "Android")
+        if (products.ItemsSource is System.Collections.Specialized.INotifyCollectionChanged source && Device.RuntimePlatform == Device.Android)
         {
           source.CollectionChanged += Products_CollectionChanged;
         }

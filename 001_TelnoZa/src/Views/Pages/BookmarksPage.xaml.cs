@@ -44,7 +44,7 @@ namespace TelnoZa.Views.Pages
             }
 
             var sender = parameter.Sender;
-            var args = parameter.Item;
+            var item = parameter.Item;
 
             var currentLabel = sender.Parent as View;
             var currentStackLayout = currentLabel.Parent as StackLayout;
@@ -64,9 +64,9 @@ namespace TelnoZa.Views.Pages
 
             Application.Current.Resources["ColorPopupTop"] = point.Y;
 
-            ScrollToTop(args, viewHeight, Collection);
+            ScrollToTop(item, viewHeight, Collection);
 
-            await bookmarksPageViewModel.ColorCommand.ExecuteAsync(args);
+            await bookmarksPageViewModel.ColorCommand.ExecuteAsync(item);
 
             Collection.AbortAnimation(WishlistAnimation);
 

@@ -141,10 +141,10 @@ namespace TelnoZa.Views.Pages
 			View sender = parameter.Sender;
 			CartItem item = parameter.Item;
 
-			double rightPopupY = GetViewYCoordinate(sender, true);
+			double popupTop = GetViewYCoordinate(sender, true);
 			_minimizedCollectionHeight = parameter.RootView.Height;
 
-			Application.Current.Resources["ColorPopupTop"] = rightPopupY;
+			Application.Current.Resources["ColorPopupTop"] = popupTop;
 			viewModel.ColorCommand.Execute(item);
 		}
 
@@ -159,10 +159,10 @@ namespace TelnoZa.Views.Pages
 			View sender = parameter.Sender;
 			CartItem item = parameter.Item;
 
-			double rightPopupY = GetViewYCoordinate(sender, true);
+			double popupTop = GetViewYCoordinate(sender, true);
 			_minimizedCollectionHeight = parameter.RootView.Height;
 
-			Application.Current.Resources["SizePopupTop"] = rightPopupY;
+			Application.Current.Resources["SizePopupTop"] = popupTop;
 			viewModel.SizeCommand.Execute(item);
 		}
 
@@ -177,10 +177,10 @@ namespace TelnoZa.Views.Pages
 			View sender = parameter.Sender;
 			CartItem item = parameter.Item;
 
-			double rightPopupY = GetViewYCoordinate(sender, false);
+			double popupTop = GetViewYCoordinate(sender, false);
 			_minimizedCollectionHeight = parameter.RootView.Height;
 
-			Application.Current.Resources["QuantityPopupTop"] = rightPopupY;
+			Application.Current.Resources["QuantityPopupTop"] = popupTop;
 			viewModel.QuantityCommand.Execute(item);
 		}
 

@@ -122,8 +122,8 @@ namespace TelnoZa.Views.Pages
         private CustomEntry CreateUserEntry(string textPath, string focusPath, string placeholder)
         {
             var entry = new CustomEntry { Placeholder = placeholder };
-            entry.Focused += Entry_Focused;
-            entry.Unfocused += Entry_Focused;
+            entry.Focused += Entry_FocusChanged;
+            entry.Unfocused += Entry_FocusChanged;
             entry.SetBinding(Entry.TextProperty, textPath);
             entry.SetBinding(CustomEntry.IsFocusProperty, focusPath);
             return entry;

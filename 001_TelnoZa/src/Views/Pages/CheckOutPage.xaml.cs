@@ -15,7 +15,7 @@ namespace TelnoZa.Views.Pages
 			InitializeComponent();
 		}
 
-		private void Entry_Focused(object sender, FocusEventArgs e)
+		private void Entry_FocusChanged(object sender, FocusEventArgs e)
 		{
 			if (!(sender is Controls.CustomEntry entry))
 				return;
@@ -39,7 +39,7 @@ namespace TelnoZa.Views.Pages
 			if (StringExtensions.IsNullOrWhiteSpace(e.NewTextValue))
 				return;
 
-			if (!double.TryParse(e.NewTextValue, out double temp))
+			if (!double.TryParse(e.NewTextValue, out double value))
 			{
 				entry.Text = e.OldTextValue;
 				return;
@@ -47,23 +47,23 @@ namespace TelnoZa.Views.Pages
 
 			if (cashbackSlider.Minimum < cashbackSlider.Maximum)
 			{
-				if (temp > cashbackSlider.Maximum)
+				if (value > cashbackSlider.Maximum)
 				{
 					entry.Text = string.Format("{0}", cashbackSlider.Maximum);
 				}
-				else if(temp < cashbackSlider.Minimum)
+				else if(value < cashbackSlider.Minimum)
 				{
 					entry.Text = string.Format("{0}", cashbackSlider.Minimum);
 				}
 			}
 
-			var comaNumber = e.NewTextValue.Split(new[] { '.', ',' });
-			if(comaNumber.Length > 1)
+			var parts = e.NewTextValue.Split(new[] { '.', ',' });
+			if(parts.Length > 1)
 			{
-				if (comaNumber[1].Length > 2)
+				if (parts[1].Length > 2)
 				{
-					var del = e.NewTextValue[comaNumber[0].Length];
-					entry.Text = $"{comaNumber[0]}{del}{comaNumber[1].Remove(2)}";
+					var separator = e.NewTextValue[parts[0].Length];
+					entry.Text = $"{parts[0]}{separator}{parts[1].Remove(2)}";
 				}
 			}
 
@@ -83,17 +83,17 @@ namespace TelnoZa.Views.Pages
 			viewModel.OnCashbackValueSelectedCommand?.Execute(result);
 		}
 
-		private void StreetGreed_Tapped(object sender, EventArgs e)
+		private void StreetGrid_Tapped(object sender, EventArgs e)
 		{
 			StreetEntry.Focus();
 		}
 
-		private void HouseGreed_Tapped(object sender, EventArgs e)
+		private void HouseGrid_Tapped(object sender, EventArgs e)
 		{
 			HouseEntry.Focus();
 		}
 
-		private void ApartmentGreed_Tapped(object sender, EventArgs e)
+		private void ApartmentGrid_Tapped(object sender, EventArgs e)
 		{
 			ApartmentEntry.Focus();
 		}

@@ -18,13 +18,13 @@ namespace TelnoZa.Views.Pages
 
             foreach (var entry in new[] { StreetEntry, HouseEntry, ApartmentEntry })
             {
-                entry.Focused += Entry_Focused;
-                entry.Unfocused += Entry_Focused;
+                entry.Focused += Entry_FocusChanged;
+                entry.Unfocused += Entry_FocusChanged;
             }
 
-            AddTap(StreetGrid, StreetGreed_Tapped);
-            AddTap(HouseEntry, HouseGreed_Tapped);
-            AddTap(ApartmentEntry, ApartmentGreed_Tapped);
+            AddTap(StreetGrid, StreetGrid_Tapped);
+            AddTap(HouseEntry, HouseGrid_Tapped);
+            AddTap(ApartmentEntry, ApartmentGrid_Tapped);
 
             Content = new ScrollView
             {

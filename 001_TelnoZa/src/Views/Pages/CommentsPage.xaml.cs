@@ -7,8 +7,8 @@ namespace TelnoZa.Views.Pages
 	public partial class CommentsPage : ContentPage
 	{
 		private ContentPage This;
-		private RefreshView CartRefreshView;
-		private CollectionView CartCollection;
+		private RefreshView CommentsRefreshView;
+		private CollectionView CommentsCollection;
 
 		public CommentsPage()
 		{

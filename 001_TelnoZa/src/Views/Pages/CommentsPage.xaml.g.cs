@@ -46,21 +46,21 @@ namespace TelnoZa.Views.Pages
             navigationBar.RightView = cartImage;
             grid.Children.Add(navigationBar);
 
-            CartRefreshView = new RefreshView();
-            Grid.SetRow(CartRefreshView, 1);
-            CartRefreshView.SetBinding(RefreshView.IsRefreshingProperty, "IsRefreshing");
-            CartRefreshView.SetBinding(RefreshView.CommandProperty, "RefreshCommand");
+            CommentsRefreshView = new RefreshView();
+            Grid.SetRow(CommentsRefreshView, 1);
+            CommentsRefreshView.SetBinding(RefreshView.IsRefreshingProperty, "IsRefreshing");
+            CommentsRefreshView.SetBinding(RefreshView.CommandProperty, "RefreshCommand");
 
-            CartCollection = new CollectionView
+            CommentsCollection = new CollectionView
             {
                 ItemSizingStrategy = ItemSizingStrategy.MeasureAllItems,
                 SelectionMode = SelectionMode.None,
                 RemainingItemsThreshold = 2,
                 ItemsUpdatingScrollMode = ItemsUpdatingScrollMode.KeepScrollOffset
             };
-            CartCollection.SetBinding(ItemsView.ItemsSourceProperty, "Comments");
-            CartCollection.SetBinding(ItemsView.RemainingItemsThresholdReachedCommandProperty, "LoadMoreCommand");
-            CartCollection.ItemTemplate = new DataTemplate(new cu { root = this, parentValues = new object[] { CartCollection, CartRefreshView, grid, this } }.LoadDataTemplate);
+            CommentsCollection.SetBinding(ItemsView.ItemsSourceProperty, "Comments");
+            CommentsCollection.SetBinding(ItemsView.RemainingItemsThresholdReachedCommandProperty, "LoadMoreCommand");
+            CommentsCollection.ItemTemplate = new DataTemplate(new CommentItemTemplate { root = this, parentValues = new object[] { CommentsCollection, CommentsRefreshView, grid, this } }.LoadDataTemplate);
 
             var emptyImage = new Image { Aspect = Aspect.AspectFit };
             emptyImage.SetBinding(Image.SourceProperty, "NoRepliesImage");
@@ -68,12 +68,12 @@ namespace TelnoZa.Views.Pages
             emptyVisibility.Bindings.Add(new Binding("IsRefreshing", converter: (IValueConverter)FindResource("invBool")));
             emptyVisibility.Bindings.Add(new Binding("IsInitialized"));
             emptyImage.SetBinding(IsVisibleProperty, emptyVisibility);
-            CartCollection.EmptyView = emptyImage;
+            CommentsCollection.EmptyView = emptyImage;
 
-            CartCollection.Footer = new StackLayout { HeightRequest = 64 };
+            CommentsCollection.Footer = new StackLayout { HeightRequest = 64 };
 
-            CartRefreshView.Content = CartCollection;
-            grid.Children.Add(CartRefreshView);
+            CommentsRefreshView.Content = CommentsCollection;
+            grid.Children.Add(CommentsRefreshView);
 
             var busyIndicator = new ActivityIndicator
             {

@@ -13,7 +13,7 @@ namespace TelnoZa.Views.Pages
         {
             InitializeComponent();
 
-            webView.PropertyChanged += Source_PropertyChanged;
+            webView.PropertyChanged += WebView_PropertyChanged;
 
         }
 
@@ -22,7 +22,7 @@ namespace TelnoZa.Views.Pages
             (BindingContext as ContractPageViewModel).IsBusy = true;
         }
 
-        private void Source_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void WebView_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             PDFWebView webview = sender as PDFWebView;
 

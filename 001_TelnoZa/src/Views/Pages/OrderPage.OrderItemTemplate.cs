@@ -32,7 +32,7 @@ namespace TelnoZa.Views.Pages {
                 priceLabel.FontSize = 14d;
                 priceLabel.TextColor = (global::Xamarin.Forms.Color)FindResource("PrimaryDarkColor");
                 priceLabel.HorizontalOptions = global::Xamarin.Forms.LayoutOptions.Start;
-                ((global::Xamarin.Forms.Internals.IDynamicResourceHandler)priceLabel).SetDynamicResource(global::Xamarin.Forms.VisualElement.StyleProperty, "PrimaryLabelStyle");
+                priceLabel.SetDynamicResource(global::Xamarin.Forms.VisualElement.StyleProperty, "PrimaryLabelStyle");
                 grid.Children.Add(priceLabel);
 
                 var nameLabel = new global::Xamarin.Forms.Label();

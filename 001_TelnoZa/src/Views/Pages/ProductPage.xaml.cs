@@ -27,7 +27,7 @@ namespace TelnoZa.Views.Pages
 			scroll.Scrolled += (s, e) =>
 			{
 				var pos = Point.Zero;
-				if (imagesIndicator.Parent is Grid imsindp)
+				if (imagesIndicator.Parent is Grid)
 				{
 					var offset = -e.ScrollY < -100 ? -e.ScrollY - 100 : 0;
 					imagesIndicator.TranslateTo(0, offset, 50, Easing.SinOut);

@@ -14,7 +14,7 @@ namespace TelnoZa.Views.Pages
 
         void OnFocus(Object ob, EventArgs args)
         {
-            if (Device.RuntimePlatform =="iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 box.IsVisible = true;
             }
@@ -22,7 +22,7 @@ namespace TelnoZa.Views.Pages
 
         void OnUnfocus(Object ob, EventArgs args)
         {
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 box.IsVisible = false;
             }

@@ -77,7 +77,7 @@ namespace TelnoZa.Views.Pages
 
         void OnSearchFocused(object sender, EventArgs e)
         {
-            if (BindingContext is ViewModels.ShopsPageViewModel viewModel)
+            if (BindingContext is ViewModels.ShopsPageViewModel)
             {
                 if (sender is View bindable)
                 {

@@ -22,8 +22,7 @@ namespace TelnoZa.Views.Pages
             {
                 var imageInformation = e.ImageInformation;
                 var ratio = (double)imageInformation.CurrentWidth / imageInformation.CurrentHeight;
-                var width = imageView.Width;
-                imageHeight = width / ratio;
+                imageHeight = imageView.Width / ratio;
 
                 Device.BeginInvokeOnMainThread(() =>
                 {

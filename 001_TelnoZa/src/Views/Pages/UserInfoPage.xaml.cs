@@ -15,19 +15,19 @@ namespace TelnoZa.Views.Pages
 
         private void Entry_TextChanged(object sender, EventArgs e)
         {
-            if ((BindingContext as UserInfoPageViewModel) is not UserInfoPageViewModel vm) return;
+            if (BindingContext is not UserInfoPageViewModel vm) return;
             vm.UserChanged();
         }
 
         private void Picker_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if ((BindingContext as UserInfoPageViewModel) is not UserInfoPageViewModel vm) return;
+            if (BindingContext is not UserInfoPageViewModel vm) return;
             vm.UserChanged();
         }
 
         private void Picker_Unfocused(object sender, EventArgs e)
         {
-            if ((BindingContext as UserInfoPageViewModel) is not UserInfoPageViewModel vm || sender is not VisualElement ve) return;
+            if (BindingContext is not UserInfoPageViewModel vm || sender is not VisualElement ve) return;
             ve.IsVisible = false;
             vm.UserChanged();
         }

@@ -7,7 +7,7 @@ namespace TelnoZa.Views.Pages
 {
     public partial class CommentsPage : ContentPage
     {
-        private sealed partial class cu
+        private sealed partial class CommentItemTemplate
         {
             internal object[] parentValues;
             internal CommentsPage root;
