@@ -9,12 +9,12 @@ namespace TelnoZa.Views.Behaviors
         {
             base.OnAttachedTo(bindable);
 
-            (bindable as VisualElement).SizeChanged += Frame_SizeChanged;
+            bindable.SizeChanged += Frame_SizeChanged;
         }
 
         protected override void OnDetachingFrom(Frame bindable)
         {
-            (bindable as VisualElement).SizeChanged -= Frame_SizeChanged;
+            bindable.SizeChanged -= Frame_SizeChanged;
             base.OnDetachingFrom(bindable);
         }
 

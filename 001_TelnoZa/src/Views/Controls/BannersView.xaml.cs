@@ -115,7 +115,7 @@ namespace TelnoZa.Views.Controls
         {
             InitializeComponent();
 
-            _scrollTimer = new System.Threading.Timer(ChangeBanner, null, -1, -1);
+            _scrollTimer = new System.Threading.Timer(ChangeBanner, null, System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
             this.SizeChanged += OnSizeChanged;
         }
@@ -160,7 +160,6 @@ namespace TelnoZa.Views.Controls
                 }
 
                 view.IsVisible = true;
-                var density = DeviceDisplay.MainDisplayInfo.Density;
 
                 FFImageLoading.ImageService
                     .Instance
@@ -193,7 +192,7 @@ namespace TelnoZa.Views.Controls
             }
 
             var isActive = (bool)newValue;
-            bannersView._scrollTimer.Change(isActive ? _timeout : -1, isActive ? _timeout : -1);
+            bannersView._scrollTimer.Change(isActive ? _timeout : System.Threading.Timeout.Infinite, isActive ? _timeout : System.Threading.Timeout.Infinite);
         }
 
         private static void OnCurrentBannerIndexChanged(BindableObject bindable, object oldValue, object newValue)
@@ -207,7 +206,7 @@ namespace TelnoZa.Views.Controls
             if (
                 (int)oldValue == newIndex
                 || newIndex < 0
-                || newIndex >= bannersView.Banners?.Count)
+                || newIndex >= bannersView.Banners.Count)
             {
                 return;
             }

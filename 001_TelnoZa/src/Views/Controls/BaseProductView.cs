@@ -52,7 +52,7 @@ namespace TelnoZa.Views.Controls
                 return;
             }
             
-            App.CurrentApp?.LogService?.Debug(this, $"ID: {product?.Id}; Name: {product?.Name}; URL: {product?.MainPic?.ImageSource}", e.Exception);
+            App.CurrentApp?.LogService?.Debug(this, $"ID: {product.Id}; Name: {product.Name}; URL: {product.MainPic?.ImageSource}", e.Exception);
         }
 
         protected void SizesLabelBindingContextChanged(object sender, EventArgs e)

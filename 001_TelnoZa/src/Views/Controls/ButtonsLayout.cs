@@ -48,12 +48,12 @@ namespace TelnoZa.Views.Controls
                 return;
             }
 
-            ColumnDefinitionCollection column_definitions = new ColumnDefinitionCollection();
+            ColumnDefinitionCollection columnDefinitions = new ColumnDefinitionCollection();
             for (int i = 0; i < buttons.Count; i++)
             {
-                column_definitions.Add(new ColumnDefinition {Width = GridLength.Star});
+                columnDefinitions.Add(new ColumnDefinition {Width = GridLength.Star});
             }
-            layout.ColumnDefinitions = column_definitions;
+            layout.ColumnDefinitions = columnDefinitions;
 
             
             for (int i = 0; i < buttons.Count; i++)

@@ -75,21 +75,21 @@ namespace TelnoZa.Views.Controls
                 TapGestureRecognizer recognizer = new TapGestureRecognizer();
                 recognizer.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(nameof(tab.Command), source:tab));
 
-                StackLayout container_2 = new StackLayout();
-                container_2.Children.Add(container);
+                StackLayout tabCell = new StackLayout();
+                tabCell.Children.Add(container);
 
-                container_2.SetDynamicResource(BackgroundColorProperty, "PrimaryColor");
-                container_2.GestureRecognizers.Add(recognizer);
-                Children.Add(container_2, ColumnDefinitions.Count - 1, 0);
+                tabCell.SetDynamicResource(BackgroundColorProperty, "PrimaryColor");
+                tabCell.GestureRecognizers.Add(recognizer);
+                Children.Add(tabCell, ColumnDefinitions.Count - 1, 0);
 
             }
         }
 
         private static void OnTabsPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            if (bindable is ButtonsTabControl buttons)
+            if (bindable is ButtonsTabControl control)
             {
-                buttons.Refresh();
+                control.Refresh();
             }
         }
     }

@@ -25,7 +25,7 @@ namespace TelnoZa.Views.Controls
                 return;
             }
 
-            CompletedCommand?.Execute(Text);
+            CompletedCommand.Execute(Text);
 
             Task.Delay(1000);
             Text = "";

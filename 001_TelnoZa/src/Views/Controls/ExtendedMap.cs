@@ -41,7 +41,7 @@ namespace TelnoZa.Views.Controls
         {
             if(!(bindable is ExtendedMap map)) return;
 
-            map?.Pins.Clear();
+            map.Pins.Clear();
             if (!(newValue is List<MapModel> pins) || !pins.Any()) return;
             pins.ForEach(map.Pins.Add);
         }
@@ -49,9 +49,9 @@ namespace TelnoZa.Views.Controls
         private static void OnLocationChanged(BindableObject bindable, object oldValue, object newValue)
         {
             if(!(bindable is ExtendedMap map)) return;
-            var item = (Position)newValue;
-            if (item.Latitude == 0 && item.Longitude == 0) return;
-            map.MoveToRegion(MapSpan.FromCenterAndRadius((Position) newValue, Distance.FromKilometers(150)));
+            var position = (Position)newValue;
+            if (position.Latitude == 0 && position.Longitude == 0) return;
+            map.MoveToRegion(MapSpan.FromCenterAndRadius(position, Distance.FromKilometers(150)));
         }
 
         public void SelectPin(MapModel pin)

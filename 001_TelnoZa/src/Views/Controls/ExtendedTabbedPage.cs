@@ -12,7 +12,7 @@ namespace TelnoZa.Views.Controls
             nameof(BarIndicatorColor), typeof(Color), typeof(ExtendedTabbedPage), Color.White,
             BindingMode.OneWay);
 
-        public static readonly BindableProperty SwipeEnabledColorProperty =
+        public static readonly BindableProperty SwipeEnabledProperty =
             BindableProperty.Create(nameof(SwipeEnabled), typeof(bool), typeof(ExtendedTabbedPage), true,
                 BindingMode.OneWay);
 
@@ -42,8 +42,8 @@ namespace TelnoZa.Views.Controls
 
         public bool SwipeEnabled
         {
-            get { return (bool) GetValue(SwipeEnabledColorProperty); }
-            set { SetValue(SwipeEnabledColorProperty, value); }
+            get { return (bool) GetValue(SwipeEnabledProperty); }
+            set { SetValue(SwipeEnabledProperty, value); }
         }
 
         public int CurrentIndex

@@ -12,7 +12,7 @@ namespace TelnoZa.Views.Controls
         View _rightView;
         RelativeLayout relativeLayout;
         ColumnDefinition left, center, right;
-        StackLayout st;
+        StackLayout titleStack;
         BoxView line;
         public event EventHandler IconClicked;
         public View LeftView
@@ -69,7 +69,7 @@ namespace TelnoZa.Views.Controls
                     if (_titleView != null)
                     {
                         _titleView.PropertyChanged -= this.OnTitlePositionCalculate;
-                        st.Children.Remove(_titleView);
+                        titleStack.Children.Remove(_titleView);
                     }
                 }
                 catch
@@ -80,7 +80,7 @@ namespace TelnoZa.Views.Controls
                 if (_titleView != null)
                 {
                     _titleView.PropertyChanged += this.OnTitlePositionCalculate;
-                    st.Children.Add(_titleView);
+                    titleStack.Children.Add(_titleView);
                 }
             }
         }
@@ -114,33 +114,33 @@ namespace TelnoZa.Views.Controls
 
         public NavigationBar()
         {
-            st = new StackLayout();
-            st.PropertyChanged += this.OnTitlePositionCalculate;
+            titleStack = new StackLayout();
+            titleStack.PropertyChanged += this.OnTitlePositionCalculate;
             var titleTap = new TapGestureRecognizer();
             titleTap.Tapped += (s, e) => IconClicked?.Invoke(this, EventArgs.Empty);
-            st.GestureRecognizers.Add(titleTap);
+            titleStack.GestureRecognizers.Add(titleTap);
 
             RowDefinitions = new RowDefinitionCollection
             {
-                new RowDefinition { Height = (GridLength)44 },
-                new RowDefinition { Height = (GridLength)1 }
+                new RowDefinition { Height = 44 },
+                new RowDefinition { Height = 1 }
             };
             left = new ColumnDefinition { Width = GridLength.Auto };
             center = new ColumnDefinition { Width = GridLength.Star };
             right = new ColumnDefinition { Width = GridLength.Auto };
             ColumnDefinitions = new ColumnDefinitionCollection
             {
-                new ColumnDefinition { Width = (GridLength)5 },
+                new ColumnDefinition { Width = 5 },
                 left,
                 center,
                 right,
-                new ColumnDefinition { Width = (GridLength)5 },
+                new ColumnDefinition { Width = 5 },
             };
             ColumnSpacing = 5;
             RowSpacing = 0;
 
             relativeLayout = new RelativeLayout();
-            relativeLayout.Children.Add(st, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(p => p.Width), Constraint.RelativeToParent(p => p.Height));
+            relativeLayout.Children.Add(titleStack, Constraint.Constant(0), Constraint.Constant(0), Constraint.RelativeToParent(p => p.Width), Constraint.RelativeToParent(p => p.Height));
             Children.Add(relativeLayout, 2, 0);
 
             line = new BoxView()
@@ -163,13 +163,13 @@ namespace TelnoZa.Views.Controls
                 var translation = (rightWidth - leftWidth) / 2;
                 var maxWidthTranslation = (containerWidth - titleWidth) / 2;
                 var translationX = Math.Abs(translation) > maxWidthTranslation ? maxWidthTranslation * (translation >= 0 ? +1 : -1) : translation;
-                this.st.TranslationX = translationX;
+                this.titleStack.TranslationX = translationX;
             }
         }
 
         Label GetTitleLabel()
         {
-            var lbl = new Label()
+            return new Label()
             {
                 Style = Res.GetRes<Style>("PrimaryBoldLabelStyle"),
                 FontSize = 16,
@@ -178,7 +178,6 @@ namespace TelnoZa.Views.Controls
                 TextColor = TitleColor,
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
-            return lbl;
         }
 
         public static BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(NavigationBar), defaultValue: null, defaultBindingMode: BindingMode.OneWay, propertyChanged: OnTitlePropertyChanged);

@@ -105,7 +105,7 @@ namespace TelnoZa.Views.Controls
             switch (e.ActionType)
             {
                 case SKTouchAction.Pressed:
-                    var x = (float)e.Location.X;
+                    var x = e.Location.X;
 
                     var actionControlBounds = height / 2;
 
@@ -128,8 +128,8 @@ namespace TelnoZa.Views.Controls
                 case SKTouchAction.Moved:
                     if (lowerTriggered || upperTriggered)
                         e.Handled = true;
-                    var width = e.Location.X;
-                    var value = GetValue(width + deltaX - height / 2);
+                    var touchX = e.Location.X;
+                    var value = GetValue(touchX + deltaX - height / 2);
 
                     if (lowerTriggered)
                     {

@@ -105,11 +105,11 @@ namespace TelnoZa.Views.Controls
             canvasWidth = info.Width;
             canvas.Clear();
             int pad = info.Height / 2;
-            SKRect myRect = new SKRect(pad, info.Rect.Top, info.Rect.Right - pad, info.Rect.Bottom);
-            rectWidth = myRect.Width;
+            SKRect trackRect = new SKRect(pad, info.Rect.Top, info.Rect.Right - pad, info.Rect.Bottom);
+            rectWidth = trackRect.Width;
 
-            var left = new SKPointI((int)myRect.Left, (int)myRect.MidY);
-            var right = new SKPointI((int)myRect.Right, (int)myRect.MidY);
+            var left = new SKPointI((int)trackRect.Left, (int)trackRect.MidY);
+            var right = new SKPointI((int)trackRect.Right, (int)trackRect.MidY);
 
             canvas.DrawLine(left, right, outlinePaint);
             if (Minimum >= Maximum)
@@ -140,8 +140,8 @@ namespace TelnoZa.Views.Controls
             paint.Style = SKPaintStyle.Fill;
             canvas.DrawCircle(x, y, radius - paint.StrokeWidth / 2, paint);
 
-            var darker = Color.FromRgb(ThumbColor.R, ThumbColor.G, ThumbColor.B);
-            paint.Color = darker.ToSKColor();
+            var thumbCenterColor = Color.FromRgb(ThumbColor.R, ThumbColor.G, ThumbColor.B);
+            paint.Color = thumbCenterColor.ToSKColor();
             canvas.DrawCircle(x, y, radius / 3, paint);
         }
 

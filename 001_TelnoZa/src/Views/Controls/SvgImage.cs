@@ -106,23 +106,23 @@ namespace TelnoZa.Views.Controls
                 return measureResult;
             }
 
-            var heightToUse = double.IsInfinity(widthConstraint) ? heightConstraint * _ratio : widthConstraint;
-            var widthToUse = double.IsInfinity(heightConstraint) ? widthConstraint / _ratio : heightConstraint;
+            var availableWidth = double.IsInfinity(widthConstraint) ? heightConstraint * _ratio : widthConstraint;
+            var availableHeight = double.IsInfinity(heightConstraint) ? widthConstraint / _ratio : heightConstraint;
             bool horizontalFillFlag = HorizontalOptions.Alignment == LayoutAlignment.Fill;
             bool verticalFillFlag = VerticalOptions.Alignment == LayoutAlignment.Fill;
             if (horizontalFillFlag && verticalFillFlag)
             {
-                size.Width = Math.Min(widthToUse * (_ratio), heightToUse);
-                size.Height = Math.Min(heightToUse / (_ratio), widthToUse);
+                size.Width = Math.Min(availableHeight * (_ratio), availableWidth);
+                size.Height = Math.Min(availableWidth / (_ratio), availableHeight);
             }
             else if (verticalFillFlag)
             {
-                size.Height = widthToUse;
+                size.Height = availableHeight;
                 size.Width = size.Height * _ratio;
             }
             else if (horizontalFillFlag)
             {
-                size.Width = heightToUse;
+                size.Width = availableWidth;
                 size.Height = size.Width / _ratio;
             }
             else

@@ -19,7 +19,7 @@ namespace TelnoZa.Views
 		bool IsTouched;
 
 		double HideY ;
-		double y;
+		double touchStartY;
 
 		public HintPopUp()
 		{
@@ -28,9 +28,9 @@ namespace TelnoZa.Views
 			InputTransparent = true;
 			Native = Prism.PrismApplicationBase.Current.Container.Resolve<INative>();
 
-            TouchEffect te = new TouchEffect { Capture = true };
+            TouchEffect touchEffect = new TouchEffect { Capture = true };
 
-            Effects.Add(te);
+            Effects.Add(touchEffect);
 
             new EventHandlerWeakEventSubscription<HintPopUp, TouchActionEventArgs>(this,
                 (source, handler) => TouchEffect.TouchAction += handler,
@@ -51,9 +51,9 @@ namespace TelnoZa.Views
 			new Animation(
 			   a => TranslationY = a,
 			   TranslationY, 0
-			   ).Commit(this, AnimationTAG, 16, duration, null, async (v, completed) =>
+			   ).Commit(this, AnimationTAG, 16, duration, null, async (v, canceled) =>
 			   {
-				   if (!IsTouched && !completed)
+				   if (!IsTouched && !canceled)
 				   {
 					   await Task.Delay(2000);
 					   HidePopUpAnimation(400);
@@ -114,7 +114,7 @@ namespace TelnoZa.Views
 			{
 				case TouchActionType.Pressed:
 
-					y = e.Location.Y;
+					touchStartY = e.Location.Y;
 
 					IsTouched = true;
 			this.AbortAnimation(AnimationTAG);
@@ -123,7 +123,7 @@ namespace TelnoZa.Views
 
 					IsTouched = true;
 
-					var delta = y - e.Location.Y - TranslationY;
+					var delta = touchStartY - e.Location.Y - TranslationY;
 					if (delta <= 0)
 					{
 						TranslationY = 0;

@@ -14,7 +14,7 @@ namespace TelnoZa.Views.DataTemplateSelectors
                 {
                     { typeof(AccountInfo), new DataTemplate(typeof(AccountInfoView)) }
                 };
-        private DataTemplate separatorTemplate = new DataTemplate(GetCell);
+        private DataTemplate separatorTemplate = new DataTemplate(GetSeparator);
         private DataTemplate lineTemplate = new DataTemplate(GetLine);
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
@@ -51,7 +51,7 @@ namespace TelnoZa.Views.DataTemplateSelectors
 			}
         }
 
-        public static View GetCell()
+        public static View GetSeparator()
         {
             var grid = new Grid();
             grid.HeightRequest = 50;

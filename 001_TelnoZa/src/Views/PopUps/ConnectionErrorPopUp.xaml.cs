@@ -10,8 +10,7 @@ namespace TelnoZa.Views.PopUps
         public ConnectionErrorPopUp()
         {
             InitializeComponent();
-            string imageName = "NoConnection".Localize();
-            errorImage.ImageName = imageName + ".svg";
+            errorImage.ImageName = "NoConnection".Localize() + ".svg";
         }
     }
 }

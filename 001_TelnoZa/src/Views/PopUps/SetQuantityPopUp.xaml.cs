@@ -38,9 +38,9 @@ namespace TelnoZa.Views
             VisibleBody.SizeChanged -= VisibleBody_SizeChanged;
             
             var startY = VisibleBody.TranslationY;
-            var endY = _top - VisibleBody.Height; // ir direto para o top
+            var endY = _top - VisibleBody.Height; // straight to the top
 
-            // Cria uma animação personalizada
+            // a custom animation
             var animation = new Animation(v => VisibleBody.TranslationY = v, startY, endY, null, null);
             
             animation.Commit(VisibleBody, "QuantityPopupAnimation", length: 250);

@@ -13,9 +13,9 @@ namespace TelnoZa.Views
 
         protected override bool OnBackButtonPressed()
         {
-            if (BindingContext is ViewModels.VerificationPageViewModel _viewModel)
+            if (BindingContext is ViewModels.VerificationPageViewModel viewModel)
             {
-                _viewModel.BackAsync(null);
+                viewModel.BackAsync(null);
                 return true;
             }
 

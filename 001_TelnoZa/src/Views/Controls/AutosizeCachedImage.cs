@@ -10,7 +10,7 @@ using ImageSource = FFImageLoading.Work.ImageSource;
 
 namespace TelnoZa.Views.Controls
 {
-	public class AutosizeCahcedImage : CachedImage
+	public class AutosizeCachedImage : CachedImage
     {
         public StackOrientation AutoSizeOrientation
         {
@@ -20,7 +20,7 @@ namespace TelnoZa.Views.Controls
 
         private float _ratio = 1;
 
-        public AutosizeCahcedImage()
+        public AutosizeCachedImage()
         {
             SizeChanged += OnSizeChanged;
 		}

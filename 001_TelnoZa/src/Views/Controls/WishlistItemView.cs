@@ -40,29 +40,29 @@ namespace TelnoZa.Views.Controls
 
         public virtual void OnDeleteButtonClicked(object sender, EventArgs e)
         {
-            if (!(BindingContext is WishlistItem product)) return;
+            if (!(BindingContext is WishlistItem wishlistItem)) return;
 
-            DeleteCommand?.Execute(product);
+            DeleteCommand?.Execute(wishlistItem);
         }
 
         public virtual void OnBuyButtonClicked(object sender, EventArgs e)
         {
-            if (!(BindingContext is WishlistItem product)) return;
+            if (!(BindingContext is WishlistItem wishlistItem)) return;
 
-            BuyCommand?.Execute(product.Product);
+            BuyCommand?.Execute(wishlistItem.Product);
         }
         public virtual void OnColorButtonClicked(object sender, EventArgs e)
         {
-            if (!(BindingContext is WishlistItem product)) return;
+            if (!(BindingContext is WishlistItem wishlistItem)) return;
             if (!(sender is View button)) return;
 
-            ColorCommand?.Execute(new CollectionItemClickedParameter<WishlistItem>(button, product, this));
+            ColorCommand?.Execute(new CollectionItemClickedParameter<WishlistItem>(button, wishlistItem, this));
         }
         public virtual void OnProductClicked(object sender, EventArgs e)
         {
-            if (!(BindingContext is WishlistItem product)) return;
+            if (!(BindingContext is WishlistItem wishlistItem)) return;
 
-            ProductCommand?.Execute(product);
+            ProductCommand?.Execute(wishlistItem);
         }
     }
 }

@@ -78,7 +78,7 @@ namespace TelnoZa.Views.Controls
                 Progress = 0;
 
             var timeLeft = CurrentTime - Duration;
-            StartTimeLabel = CurrentTime.ToString(@"m\:ss") ?? "";
+            StartTimeLabel = CurrentTime.ToString(@"m\:ss");
             EndTimeLabel = "-" + timeLeft.ToString(@"m\:ss");
 
             IsPlaying &= CurrentTime != Duration;
