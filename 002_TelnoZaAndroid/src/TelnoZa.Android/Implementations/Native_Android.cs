@@ -10,8 +10,6 @@ namespace TelnoZa.Droid.Implementations
 {
     public class Native_Android : INative
     {
-        Android.Content.Context context = global::Android.App.Application.Context;
-
         public double GetBottomInsetSize()
         {
             try
