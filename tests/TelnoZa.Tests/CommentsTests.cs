@@ -85,6 +85,21 @@ namespace TelnoZa.Tests
             Assert.Contains($"<image {mine.Id}-1.png>", screen);
         }
 
+        [Fact]
+        public void Each_pull_on_the_comments_tab_loads_the_list_again()
+        {
+            using var phone = StartTests.StartPhone();
+            phone.Do("back");
+            phone.Do("tab CommentsPage");
+
+            foreach (var text in new[] { "Перший відгук після оновлення", "Другий відгук після оновлення" })
+            {
+                lock (BackEnd.State) BackEnd.State.Comments.Add(new ShopApi.CommentData { Id = ShopApi.ShopState.NewId(), Name = "Тарас", Content = text });
+                Assert.Contains(text, phone.Do("refresh"));
+            }
+            lock (BackEnd.State) BackEnd.State.Comments.RemoveAll(c => c.Name == "Тарас");
+        }
+
         [Theory]
         [InlineData("Залишити відгук")]
         [InlineData("like")]

@@ -465,7 +465,8 @@ namespace Xamarin.Forms
     public class RefreshView : ContentView
     {
         public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Create(nameof(IsRefreshing), typeof(bool), typeof(RefreshView), false, BindingMode.TwoWay,
-            propertyChanged: (b, o, n) => ((RefreshView)b).OnIsRefreshing((bool)n));
+            propertyChanged: (b, o, n) => ((RefreshView)b).OnIsRefreshing((bool)n),
+            coerceValue: (b, v) => (bool)v && ((RefreshView)b).Command?.CanExecute(((RefreshView)b).CommandParameter) == false ? false : v);
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(RefreshView), null);
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(RefreshView), null);
         public static readonly BindableProperty RefreshColorProperty = BindableProperty.Create(nameof(RefreshColor), typeof(Color), typeof(RefreshView), Color.Default);
@@ -481,7 +482,7 @@ namespace Xamarin.Forms
         {
             if (!value) return;
             Refreshing?.Invoke(this, EventArgs.Empty);
-            if (Command?.CanExecute(CommandParameter) == true) Command.Execute(CommandParameter);
+            Command?.Execute(CommandParameter);
         }
     }
 
