@@ -14,12 +14,18 @@ namespace TelnoZa.Tests
         const string DressId = "dd6ca041-a739-5872-b0c7-a1a53369e2a6";
         const string IrynaComment = "c673f9c8-0c86-59f1-a92e-0da93986079e";
 
-        /// <summary>The dress's comments, opened from its product page (reached from the comments tab).</summary>
-        static Phone OpenDressComments()
+        static Phone OpenCommentsTab()
         {
             var phone = StartTests.StartPhone();
             phone.Do("back");
             phone.Do("tab CommentsPage");
+            return phone;
+        }
+
+        /// <summary>The dress's comments, opened from its product page (reached from the comments tab).</summary>
+        static Phone OpenDressComments()
+        {
+            var phone = OpenCommentsTab();
             Assert.Contains("== ProductPage ==", phone.Do("tap Сукня міді з поясом"));
             return phone;
         }
@@ -54,7 +60,15 @@ namespace TelnoZa.Tests
         [Fact]
         public void Comments_of_a_product_with_replies_likes_and_a_new_comment_with_a_photo_that_its_author_sees()
         {
-            using var phone = OpenDressComments();
+            using var phone = OpenCommentsTab();
+            // Each pull on the tab loads the list again.
+            foreach (var text in new[] { "Перший відгук після оновлення", "Другий відгук після оновлення" })
+            {
+                lock (BackEnd.State) BackEnd.State.Comments.Add(new ShopApi.CommentData { Id = ShopApi.ShopState.NewId(), Name = "Тарас", Content = text });
+                Assert.Contains(text, phone.Do("refresh"));
+            }
+            lock (BackEnd.State) BackEnd.State.Comments.RemoveAll(c => c.Name == "Тарас");
+            Assert.Contains("== ProductPage ==", phone.Do("tap Сукня міді з поясом"));
 
             var screen = phone.Do("tap Відгуки");
             Assert.Contains("Сукня чудово сидить", screen);
@@ -83,21 +97,6 @@ namespace TelnoZa.Tests
             Assert.Equal(DressId, mine.Product);
             Assert.Contains("Сукня якраз по фігурі", screen);
             Assert.Contains($"<image {mine.Id}-1.png>", screen);
-        }
-
-        [Fact]
-        public void Each_pull_on_the_comments_tab_loads_the_list_again()
-        {
-            using var phone = StartTests.StartPhone();
-            phone.Do("back");
-            phone.Do("tab CommentsPage");
-
-            foreach (var text in new[] { "Перший відгук після оновлення", "Другий відгук після оновлення" })
-            {
-                lock (BackEnd.State) BackEnd.State.Comments.Add(new ShopApi.CommentData { Id = ShopApi.ShopState.NewId(), Name = "Тарас", Content = text });
-                Assert.Contains(text, phone.Do("refresh"));
-            }
-            lock (BackEnd.State) BackEnd.State.Comments.RemoveAll(c => c.Name == "Тарас");
         }
 
         [Theory]
