@@ -97,7 +97,7 @@ namespace TelnoZa
         private void AddGeneratedResources()
         {
             var native = Container.Resolve<INative>();
-            var topPadding = native.GetBottomInsetSize();
+            var topPadding = native.GetStatusBarHeight();
             var bottomBarHeight = Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS ? native.GetBottomInsetSize() : 0;
             Resources[nameof(DynamicResources.PopupPagePadding)] = new Thickness() { Top = topPadding, Bottom = bottomBarHeight, Left = 0, Right = 0 };
             Resources[nameof(DynamicResources.PopupBottomPadding)] = new Thickness() { Top = 0, Bottom = bottomBarHeight, Left = 0, Right = 0 };

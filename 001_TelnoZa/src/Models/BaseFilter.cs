@@ -69,7 +69,7 @@ namespace TelnoZa.Models
         {
             get
             {
-                if (!Values.Any(x => x.Selected)) return LocalizationResource.Filter_Any;
+                if (Values?.Any(x => x.Selected) != true) return LocalizationResource.Filter_Any;
 
                 return string.Join(", ", Values.Where(x => x.Selected).Select(x => x.Name));
             }

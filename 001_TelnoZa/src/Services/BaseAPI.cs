@@ -360,7 +360,7 @@ namespace TelnoZa.Services
                 responsecontent = await response.Content.ReadAsStringAsync();
                 cancellationToken.ThrowIfCancellationRequested();
             }
-            catch (Exception readEx)
+            catch (Exception readEx) when (!(readEx is OperationCanceledException))
             {
                 _logService.Warn(nameof(BaseAPI), $"ExecuteSendCoreAsync({url}, {type}) - read content", readEx);
             }

@@ -168,11 +168,17 @@ namespace TelnoZa.Services
 
 			var fullFilePath = Path.Combine(dataFolderPath, fileNameFromUrl);
 
-			using (var ms = await (await client.GetAsync(url)).Content.ReadAsStreamAsync())
-			using (var fileStream = File.Create(fullFilePath))
+			using (var response = await client.GetAsync(url))
 			{
-				await ms.CopyToAsync(fileStream);
-				return new FileImageSource { File = fullFilePath };
+				if (!response.IsSuccessStatusCode)
+					return null;
+
+				using (var ms = await response.Content.ReadAsStreamAsync())
+				using (var fileStream = new FileStream(fullFilePath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+				{
+					await ms.CopyToAsync(fileStream);
+					return new FileImageSource { File = fullFilePath };
+				}
 			}
 		}
 	}

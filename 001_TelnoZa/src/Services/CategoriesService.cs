@@ -46,7 +46,7 @@ namespace TelnoZa.Services
 		{
 			try
 			{
-				var requestUrl = $"https://shop.example/_product/product_data?url={url}&type=catalog";
+				var requestUrl = $"https://shop.example/_product/product_data?url={Uri.EscapeDataString(url)}&type=catalog";
 
 				var response = await BaseAPI.SendAsync<UuidResponseDTO>(requestUrl,
 					cancellationToken: cancellationToken);

@@ -620,11 +620,11 @@ namespace TelnoZa.Services
                         headers)
                     .ConfigureAwait(false);
 
-                if (!result.Succeed && result.Errors.Contains(CashbackLimitExceedingTag))
+                if (!result.Succeed && result.Errors?.Contains(CashbackLimitExceedingTag) == true)
                 {
                     result.Errors = LocalizationResource.CheckOut_CashbackLimitMessage;
-                    ValidateResponse(result);
                 }
+                ValidateResponse(result);
 
                 return await WaitForUpdatedCheckoutAsync(version).ConfigureAwait(false);
             }

@@ -290,7 +290,7 @@ namespace TelnoZa.Services
 
                 var product = productTask.Result;
                 var sizes = product.AvailabilityOptions.Keys;
-                product.Variants = sizes.Select(x => variantsTask.Result.FirstOrDefault(y => y.Size == x)).ToList();
+                product.Variants = sizes.Select(x => variantsTask.Result.FirstOrDefault(y => y.Size == x)).Where(x => x != null).ToList();
 
                 product.Color = product.Variants.FirstOrDefault()?.Color;
                 return product;
@@ -310,7 +310,7 @@ namespace TelnoZa.Services
         {
             try
             {
-                var source = $"{ProductApiUrl}/product_data?url={url}&type=product";
+                var source = $"{ProductApiUrl}/product_data?url={Uri.EscapeDataString(url)}&type=product";
                 var idRes = await BaseAPI.SendAsync<UuidResponseDTO>(source, cancellationToken: cancellationToken);
                 if (!idRes.Succeed)
                 {
@@ -325,7 +325,7 @@ namespace TelnoZa.Services
 
                     var product = productTask.Result;
                     var sizes = product.AvailabilityOptions.Keys;
-                    product.Variants = sizes.Select(x => variantsTask.Result.FirstOrDefault(y => y.Size == x)).ToList();
+                    product.Variants = sizes.Select(x => variantsTask.Result.FirstOrDefault(y => y.Size == x)).Where(x => x != null).ToList();
 
                     product.Color = product.Variants.FirstOrDefault()?.Color;
                     return product;
@@ -359,7 +359,7 @@ namespace TelnoZa.Services
                     }
                     else
                     {
-                        return sizes.Select(x => response.ResponseObject.Variants.FirstOrDefault(y => y.Size == x)).ToList();
+                        return sizes.Select(x => response.ResponseObject.Variants.FirstOrDefault(y => y.Size == x)).Where(x => x != null).ToList();
                     }
                 }
             }
@@ -483,7 +483,7 @@ namespace TelnoZa.Services
         {
             try
             {
-                var response = await BaseAPI.SendAsync<ProductsResponse>($"{ProductApiUrl}/products/{productId}/recommendeds", RequestMethodType.GET, null, null, BaseAPI.GetHydraHeaders());
+                var response = await BaseAPI.SendAsync<ProductsResponse>($"{ProductApiUrl}/products/{productId}/recommendeds", RequestMethodType.GET, null, null, BaseAPI.GetHydraHeaders(), cancellationToken: ct);
                 if (!response.Succeed)
                 {
                     throw new Exception(response.Errors);

@@ -140,7 +140,7 @@ namespace TelnoZa.Services
 
         public async Task DeleteAccountAsync(CancellationToken cancellationToken = default)
         {
-            var response = await BaseAPI.SendAsync($"{Constants.USERS_URL}{UserId}/remove", RequestMethodType.GET);
+            var response = await BaseAPI.SendAsync($"{Constants.USERS_URL}{UserId}/remove", RequestMethodType.GET, cancellationToken: cancellationToken);
             if (!response.Succeed) throw new ResponseException(response);
         }
     }

@@ -136,19 +136,22 @@ namespace TelnoZa.Services
             {
                 try
                 {
-                    if (CachedWishlistItems != null) return CachedWishlistItems;
-
-                    CachedWishlistItems = new List<WishlistItem>();
-                    var path = $"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create)}{Path.DirectorySeparatorChar}{WishlistPath}";
-                    if (!File.Exists(path))
+                    lock (WishlistPath)
                     {
+                        if (CachedWishlistItems != null) return CachedWishlistItems;
+
+                        CachedWishlistItems = new List<WishlistItem>();
+                        var path = $"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create)}{Path.DirectorySeparatorChar}{WishlistPath}";
+                        if (!File.Exists(path))
+                        {
+                            return CachedWishlistItems;
+                        }
+
+                        var str = File.ReadAllText(path);
+                        CachedWishlistItems = JsonConvert.DeserializeObject<List<WishlistItem>>(str);
+
                         return CachedWishlistItems;
                     }
-
-                    var str = File.ReadAllText(path);
-                    CachedWishlistItems = JsonConvert.DeserializeObject<List<WishlistItem>>(str);
-
-                    return CachedWishlistItems;
                 }
                 catch (Exception e)
                 {
@@ -190,13 +193,16 @@ namespace TelnoZa.Services
         {
             try
             {
-                if (CachedWishlistItems.Any(x => x.ProductId == productId)) return;
-
-                CachedWishlistItems.Add(new WishlistItem()
+                lock (WishlistPath)
                 {
-                    Id = $"{Guid.NewGuid()}",
-                    ProductId = productId
-                });
+                    if (CachedWishlistItems.Any(x => x.ProductId == productId)) return;
+
+                    CachedWishlistItems.Add(new WishlistItem()
+                    {
+                        Id = $"{Guid.NewGuid()}",
+                        ProductId = productId
+                    });
+                }
 
                 await SaveCacheAsync();
             }
@@ -241,7 +247,10 @@ namespace TelnoZa.Services
                     return;
                 }
 
-                CachedWishlistItems.Remove(item);
+                lock (WishlistPath)
+                {
+                    CachedWishlistItems.Remove(item);
+                }
                 await SaveCacheAsync();
             }
             catch (Exception e)

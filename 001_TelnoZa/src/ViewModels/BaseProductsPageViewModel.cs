@@ -163,6 +163,7 @@ namespace TelnoZa.ViewModels {
                 IsInitialized = true;
             } catch (Exception ex) {
                 Logger.Debug(this, exception: ex);
+                Status = ProductsLoadStatus.Failure;
             }
             finally { 
                 IsRefreshing = false;

@@ -527,6 +527,7 @@ namespace TelnoZa.ViewModels
       if (args.PropertyName == nameof(IsActive))
       {
         OnActiveChanged();
+        IsActiveChanged?.Invoke(this, EventArgs.Empty);
       }
     }
 

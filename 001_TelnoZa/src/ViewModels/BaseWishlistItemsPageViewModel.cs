@@ -55,6 +55,7 @@ namespace TelnoZa.ViewModels
       set => SetProperty(ref _isHintProductVisible, value);
     }
     private bool IsWishlistItemsLoading { get; set; }
+    private bool IsWishlistItemsReloadNeeded { get; set; }
 
     private ICommand _wishlistCommand;
     public ICommand WishlistCommand => _wishlistCommand ?? (_wishlistCommand = new Command<Product>(ChangeWishlistStatus));
@@ -85,6 +86,7 @@ namespace TelnoZa.ViewModels
     {
       if (IsWishlistItemsLoading)
       {
+        IsWishlistItemsReloadNeeded = true;
         return;
       }
 
@@ -103,6 +105,12 @@ namespace TelnoZa.ViewModels
       finally
       {
         IsWishlistItemsLoading = false;
+      }
+
+      if (IsWishlistItemsReloadNeeded)
+      {
+        IsWishlistItemsReloadNeeded = false;
+        await LoadWishlistItemsAsync();
       }
     }
 

@@ -182,7 +182,7 @@ namespace TelnoZa.ViewModels
                     var recommendationsTask = ProductsService.GetRecommendedProductsAsync(Product.Id);
                     var groupTask = ProductsService.GetProductsGroupAsync(Product.Id, true);
                     var wishlistTask = WishlistService.GetWishlistItemsAsync();
-                    var categoryTask = Task.FromResult(new Category());
+                    var categoryTask = Task.FromResult<Category>(null);
 
                     if (!string.IsNullOrWhiteSpace(Product.CategoryPath))
                     {

@@ -55,7 +55,11 @@ namespace TelnoZa.ViewModels
                 
                 SearchAddress = Stores.ToObservableCollection();
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                ProcessException(ex);
+                await ShowDefaultErrorAsync();
+            }
             var status = await Permissions.RequestAsync<Permissions.LocationWhenInUse>();
             if (status == PermissionStatus.Granted)
                 GetUserLocation();

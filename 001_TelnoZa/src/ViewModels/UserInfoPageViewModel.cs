@@ -128,7 +128,8 @@ namespace TelnoZa.ViewModels
                 Email = user.Email,
                 PhoneNumber = user.PhoneNumber,
                 FirstName = user.FirstName,
-                LastName = user.LastName
+                LastName = user.LastName,
+                ImagePath = user.ImagePath
             };
 
         public void UserChanged()

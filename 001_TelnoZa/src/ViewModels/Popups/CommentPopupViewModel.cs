@@ -141,7 +141,7 @@ namespace TelnoZa.ViewModels
 
             using (var stream = await photo.OpenReadAsync())
             using (var resized = stream.ResizeImage(1500))
-            using (var fileStream = File.OpenWrite(newFile))
+            using (var fileStream = File.Create(newFile))
                 await resized.CopyToAsync(fileStream);
 
             var image = new FileImage(newFile);

@@ -18,7 +18,7 @@ namespace TelnoZa.Views.Controls
             Completed += OnCompletedCommand;
         }
 
-        private void OnCompletedCommand(object sender, EventArgs e)
+        private async void OnCompletedCommand(object sender, EventArgs e)
         {
             if (CompletedCommand == null)
             {
@@ -27,7 +27,7 @@ namespace TelnoZa.Views.Controls
 
             CompletedCommand.Execute(Text);
 
-            Task.Delay(1000);
+            await Task.Delay(1000);
             Text = "";
         }
 

@@ -110,7 +110,7 @@ namespace TelnoZa.Views.Controls
                 var size = new SKSizeI((int)(finalScale * svgDimensions.Width), (int)(finalScale * svgDimensions.Height));
 
                 var matrix = SKMatrix.CreateScale(finalScale, finalScale, 0.5f, 0.5f);
-                var skImage = SKImage.FromPicture(svg.Picture, size, matrix);
+                using var skImage = SKImage.FromPicture(svg.Picture, size, matrix);
                 var imageRect = imageInfo.Rect.AspectFit(size);
                 canvas.DrawImage(skImage, imageRect);
             }
