@@ -28,7 +28,8 @@ namespace TelnoZa.Extentions
             using var resized = bitmap.Resize(info, new SKSamplingOptions(SKCubicResampler.Mitchell));
             using var image = SKImage.FromBitmap(resized);
             var result = new MemoryStream();
-            image.Encode(SKEncodedImageFormat.Jpeg, 90).SaveTo(result);
+            using var encoded = image.Encode(SKEncodedImageFormat.Jpeg, 90);
+            encoded.SaveTo(result);
             result.Position = 0;
             return result;
         }

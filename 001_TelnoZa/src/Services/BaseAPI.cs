@@ -272,7 +272,7 @@ namespace TelnoZa.Services
                     files?.ForEach((file) =>
                     {
                         var fileContent = new ByteArrayContent(File.ReadAllBytes(file));
-                        fileContent.Headers.ContentType = MediaTypeHeaderValue.Parse("multipart/form-data");
+                        fileContent.Headers.ContentType = MediaTypeHeaderValue.Parse("application/octet-stream");
                         content.Add(fileContent, "files[]", Path.GetFileName(file));
                     });
 
@@ -297,7 +297,7 @@ namespace TelnoZa.Services
                         responsecontent = await response.Content.ReadAsStringAsync();
                         cancellationToken.ThrowIfCancellationRequested();
                     }
-                    catch (Exception readEx)
+                    catch (Exception readEx) when (!(readEx is OperationCanceledException))
                     {
                         _logService.Warn(nameof(BaseAPI), $"ExecuteSendCoreAsync({url}, {type}) - read content", readEx);
                     }

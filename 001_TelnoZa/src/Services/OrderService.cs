@@ -491,7 +491,7 @@ namespace TelnoZa.Services
                 var headers = BaseAPI.GetHydraHeaders();
                 headers.Add(CartTokenHeader, CartToken);
                 var path = $"{OrderApiRoot}checkouts/{CartId}";
-                path += string.IsNullOrWhiteSpace(promo) ? "" : $"?promo={promo}";
+                path += string.IsNullOrWhiteSpace(promo) ? "" : $"?promo={Uri.EscapeDataString(promo)}";
 
                 var result = await BaseAPI
                     .SendAsync<Checkout>(path, RequestMethodType.GET,

@@ -526,7 +526,7 @@ namespace TelnoZa.Services
 
         public async Task<Promo> GetPromoByCode(string promoCode)
         {
-            var response = await BaseAPI.SendAsync<Promo>($"{ProductApiUrl}/promos/promocode/{promoCode}");
+            var response = await BaseAPI.SendAsync<Promo>($"{ProductApiUrl}/promos/promocode/{Uri.EscapeDataString(promoCode)}");
             if(!string.IsNullOrWhiteSpace(response.ResponseObject?.PromoId))
             {
                 response.ResponseObject.PromoCode = promoCode;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -61,8 +62,8 @@ namespace TelnoZa.Views.Controls
                 return;
             }
 
-            var reader = new StreamReader(stream);
-            _originalContent = reader.ReadToEnd();
+            using (var reader = new StreamReader(stream))
+                _originalContent = reader.ReadToEnd();
             TryParseImageSize(_originalContent);
             this.InvalidateMeasure();
         }
@@ -73,7 +74,7 @@ namespace TelnoZa.Views.Controls
             if (assembly == null)
                 return null;
 
-            var res = assembly.GetManifestResourceNames().FirstOrDefault(x => x.Contains(pattern));
+            var res = assembly.GetManifestResourceNames().FirstOrDefault(x => x.EndsWith("." + pattern));
 
             return res;
         }
@@ -89,8 +90,8 @@ namespace TelnoZa.Views.Controls
         protected void TryParseImageSize(string svgContent)
         {
             var elem = XDocument.Parse(svgContent).Root;
-            double.TryParse(elem.Attribute("height")?.Value.Replace("px", string.Empty), out _svgHeight);
-            double.TryParse(elem.Attribute("width")?.Value.Replace("px", string.Empty), out _svgWidth);
+            double.TryParse(elem.Attribute("height")?.Value.Replace("px", string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture, out _svgHeight);
+            double.TryParse(elem.Attribute("width")?.Value.Replace("px", string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture, out _svgWidth);
 
         }
 

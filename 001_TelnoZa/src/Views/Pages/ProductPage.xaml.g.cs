@@ -58,6 +58,7 @@ namespace TelnoZa.Views.Pages {
                 Margin = new Thickness(0, 0, 0, 10)
             };
             imagesIndicator.SetBinding(IndicatorView.ItemsSourceProperty, "Product.Media");
+            images.IndicatorView = imagesIndicator;
             
             var wishlistImage = new Image {
                 Source = "ic_heart_empty",
