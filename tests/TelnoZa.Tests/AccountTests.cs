@@ -290,7 +290,7 @@ namespace TelnoZa.Tests
         }
 
         [Theory]
-        [InlineData("Публічний договір", "<web https://drive.google.com/viewerng/viewer?embedded=true&url={api}/media/docs/offer-agreement.pdf>")]
+        [InlineData("Публічний договір", "<web https://drive.google.com/viewerng/viewer?embedded=true&url={api}%2Fmedia%2Fdocs%2Foffer-agreement.pdf>")]
         [InlineData("Співпраця", "<web https://shop.example/cooperation?for_app=1>")]
         [InlineData("Про бренд", "<web https://shop.example/about-us/?for_app=1>")]
         public void The_agreement_from_the_configuration_and_the_shops_pages_open_in_a_web_view(string item, string expected)
@@ -303,7 +303,7 @@ namespace TelnoZa.Tests
             var screen = phone.Do("tap " + item);
 
             Assert.Contains($"== {(item == "Публічний договір" ? "ContractPage" : "WebViewPage")} ==\n{item}", screen);
-            Assert.Contains(expected.Replace("{api}", Environment.GetEnvironmentVariable("TELNOZA_API_URL")), screen);
+            Assert.Contains(expected.Replace("{api}", Uri.EscapeDataString(Environment.GetEnvironmentVariable("TELNOZA_API_URL"))), screen);
         }
 
         // A new user, signed up through the app's services (in the data folder that is current then).

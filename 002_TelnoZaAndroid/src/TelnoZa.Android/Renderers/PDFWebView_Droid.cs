@@ -24,7 +24,7 @@ namespace TelnoZa.Droid.Renderers
                 if (!string.IsNullOrWhiteSpace(pdfWebView.Url))
                 {
                     Control.Settings.AllowUniversalAccessFromFileURLs = true;
-                    Control.LoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + pdfWebView.Url);
+                    Control.LoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + System.Uri.EscapeDataString(pdfWebView.Url));
 
                 }
 
@@ -40,7 +40,7 @@ namespace TelnoZa.Droid.Renderers
                 if (!string.IsNullOrWhiteSpace(pdfWebView.Url))
                 {
                     Control.Settings.AllowUniversalAccessFromFileURLs = true;
-                    Control.LoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + pdfWebView.Url);
+                    Control.LoadUrl("https://drive.google.com/viewerng/viewer?embedded=true&url=" + System.Uri.EscapeDataString(pdfWebView.Url));
                 }
             }
         }
