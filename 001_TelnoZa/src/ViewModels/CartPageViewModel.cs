@@ -134,6 +134,7 @@ namespace TelnoZa.ViewModels
             catch (Exception e)
             {
                 Logger.Debug(this, null, e);
+                await ShowDefaultErrorAsync();
             }
             finally
             {
